@@ -27,7 +27,9 @@ namespace CalbeVo
         /// Public is 0, so an unset visibility reads as Public.
         /// </summary>
         Public,
-        Private
+        Private,
+        PUBLIC = Public,
+        PRIVATE = Private
     }
 
     /// <summary>
@@ -48,7 +50,11 @@ namespace CalbeVo
         /// <summary>
         /// Trasmissiona dati manuale: lascio la gestione all'utente a fine lavori roba
         /// </summary>
-        Manual
+        Manual,
+        ALWAYS = Always,
+        ONLY_WIFI = WiFiOnly,
+        WifiOnly = WiFiOnly,
+        MANUAL = Manual
     }
 
     /// <summary>
@@ -108,7 +114,23 @@ namespace CalbeVo
         LabelHTML,
         CustomPicker,
         Scanner,
-        Shortcut
+        Shortcut,
+        SecureEntry,
+        File_Signature,
+        File_Photo,
+        File_Capture,
+        CheckBox,
+        ToggleButton,
+        Filter,
+        ImageBase64,
+        Camera,
+        AppVersion,
+        Action,
+        Entry = Text,
+        DatePicker = Date,
+        ListView = DropdownList,
+        TimePicker = Time,
+        HtmlLabel = LabelHTML
     }
 
     /// <summary>
@@ -121,7 +143,12 @@ namespace CalbeVo
         /// </summary>
         None,
         Visible,        
-        Enabled
+        Enabled,
+        Mandatory,
+        Undefined = None,
+        Show = Visible,
+        hidden = Visible,
+        ReadOnly = Enabled
     }
 
     /// <summary>
@@ -181,7 +208,21 @@ namespace CalbeVo
         /// </summary>
         Between,
 
-        BetweenOrEquals
+        BetweenOrEquals,
+
+        NotBetween,
+
+        Undefined = None,
+        Filled = NotEmpty,
+        IsRequired = NotEmpty,
+        Higher = GreaterThan,
+        Major = GreaterThan,
+        Less = LowerThan,
+        Minor = LowerThan,
+        HigherOrEqual = GreaterThanOrEquals,
+        MajorOrEquals = GreaterThanOrEquals,
+        LessOrEqutal = LowerThanOrEquals,
+        MinorOrEquals = LowerThanOrEquals
     }
 
     /// <summary>
@@ -194,7 +235,12 @@ namespace CalbeVo
         /// </summary>
         All,
         Read,
-        ToRead
+        ToRead,
+        TUTTE = All,
+        None = All,
+        Readed = Read,
+        NotReaded = ToRead,
+        Active = ToRead
     }
 
     /// <summary>
@@ -224,7 +270,9 @@ namespace CalbeVo
         Single,
         Multi,
         Custom,
-        Formatted
+        Formatted,
+        Concatenation = Multi,
+        CIF = Custom
     }
 
     /// <summary>
@@ -239,7 +287,9 @@ namespace CalbeVo
         NewRecord,
         OpenRecord,
         GoToPage,
-        GoToComponent
+        GoToComponent,
+        New = NewRecord,
+        Edit = OpenRecord
     }
 
     /// <summary>

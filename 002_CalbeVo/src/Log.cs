@@ -16,7 +16,7 @@ namespace CalbeVo
 		}
 
 		public Log(DateTime timeStamp, string nameFunction, string message, string section, string messageException, string level, string username,
-			string deviceInfo, string debugError) 
+			string deviceInfo, string debugError = "") 
 		{
 			TimeStamp = timeStamp;
 			NameFunction = nameFunction;

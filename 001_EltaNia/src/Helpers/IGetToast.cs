@@ -3,8 +3,8 @@ namespace EltaNia.Helpers
     public interface IGetToast
     {
         /// <summary>
-        /// All three arguments are required, and delayLong has no default.
+        /// title is empty and delayLong false unless the caller passes them.
         /// </summary>
-        void GetToast(string message, string title, bool delayLong);
+        void GetToast(string message, string title = "", bool delayLong = false);
     }
 }

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using Condition = CalbeVo.Condition;
 
 namespace EltaNia.Model
 {

@@ -1,7 +1,5 @@
-using EltaNia.Extension;
 using EltaNia.Model;
 using EltaNia.Popup;
-using EltaNia.Resources;
 using EltaNia.Services;
 using EltaNia.UIControls;
 using Newtonsoft.Json;

@@ -48,7 +48,7 @@ namespace EltaNia.Pages
         }
 
         #region Constructors
-        public ListObjectSaved(bool isFromPopup = false)
+        public ListObjectSaved(bool isGoingOnline = false)
         {
             try
             {
@@ -137,7 +137,7 @@ namespace EltaNia.Pages
                     // carica la lista
                     // nel caso di una nuova select dalla lista dei server
                     // per evitare crash
-                    if (!isFromPopup)
+                    if (!isGoingOnline)
                     {
                         // Coming from the popup skips the upload attempt and only loads the list;
                         // otherwise the list is loaded after an upload attempt.
@@ -254,8 +254,8 @@ namespace EltaNia.Pages
                 // ran or failed.
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
-                    if (Session.User.DataTransmissionType == DataTransmissionType.Always ||
-                        (Session.User.DataTransmissionType == DataTransmissionType.WifiOnly && profiles.Any(x => x == ConnectionProfile.WiFi)))
+                    if (Session.User.DataTransmissionType == (int)UserDataTransmissionType.Always ||
+                        (Session.User.DataTransmissionType == (int)UserDataTransmissionType.WifiOnly && profiles.Any(x => x == ConnectionProfile.WiFi)))
                     {
                         await UploadAll(false);
                     }

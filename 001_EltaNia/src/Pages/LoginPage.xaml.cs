@@ -1,7 +1,6 @@
 using EltaNia.Helpers;
 using EltaNia.Popup;
 using EltaNia.Services;
-using EltaNia.Shared.Storages;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using CalbeVo;

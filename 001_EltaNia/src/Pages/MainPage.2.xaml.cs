@@ -1,4 +1,3 @@
-using EltaNia.Converters;
 using EltaNia.CustomRenderer;
 using EltaNia.Model;
 using EltaNia.Popup;
@@ -163,7 +162,8 @@ namespace EltaNia.Pages
                             Source = ImageSource.FromResource($"{this.GetType().Assembly.GetName().Name}.Images.add.png", (Assembly)null),
                             IsVisible = !IsEditing || IsComponentsEnabled
                         };
-                        ListView listCloneSection = new ListView
+                        ListView listCloneSection = null;
+                        listCloneSection = new ListView
                         {
                             HorizontalOptions = LayoutOptions.FillAndExpand,
                             VerticalOptions = LayoutOptions.Start,

@@ -23,10 +23,8 @@ using MediaManager;
 using Xamarin.Essentials;
 using EltaNia.Model;
 using EltaNia.Services;
-using EltaNia.Enums;
 using EltaNia.Popup;
 using Newtonsoft.Json.Linq;
-using Section = CalbeVo.Section;
 
 
 namespace EltaNia.Pages
@@ -716,7 +714,7 @@ namespace EltaNia.Pages
                             if (condition.CommandedObjects.Any(x => x.Object.Equals((item.Component as BaseUIObject).Name) && x.Action == ActionType.Mandatory))
                             {
                                 bool toManage = true;
-                                ComponentObject.CheckCondition(condition, (item.Component as BaseUIObject).Name, out toManage);
+                                ComponentObject.CheckCondition(condition, (item.Component as BaseUIObject).Name, ref toManage);
                                 if (!toManage)
                                 {
                                     toRemove.Add(item);

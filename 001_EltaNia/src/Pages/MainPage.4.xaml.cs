@@ -1,5 +1,4 @@
-using EltaNia.Components;
-using EltaNia.Controls;
+using CalbeVo;
 using EltaNia.Helpers;
 using EltaNia.Model;
 using EltaNia.Popup;

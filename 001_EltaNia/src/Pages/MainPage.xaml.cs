@@ -9,13 +9,10 @@ using Xamarin.Forms;
 using EltaNia.Model;
 using System.Linq;
 using System.Threading.Tasks;
-using CalbeVo.Helper;
 using Plugin.Calendars;
-using EltaNia.Pages.Widgets;
 using Newtonsoft.Json;
 using Action = CalbeVo.Action;
 using Xamarin.Essentials;
-using EltaNia.UIControls.Popups;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
@@ -24,10 +21,8 @@ using System.Net.Http;
 using EltaNia.Helpers;
 using Plugin.Media;
 using ZXing.Net.Mobile.Forms;
-using EltaNia.MiscModel;
 using System.IO;
 using FFImageLoading.Forms;
-using CalbeVo.Report;
 
 namespace EltaNia.Pages
 {
@@ -81,15 +76,15 @@ namespace EltaNia.Pages
                 badgeVideo.SetColor("#008000", "#fff");
                 badgeAudio.SetColor("#008000", "#fff");
 
-                imagePrevPage.Source = ImageSource.FromResource("EltaNia.Images.arrow-left.png", null);
-                imageNextPage.Source = ImageSource.FromResource("EltaNia.Images.arrow-right.png", null);
-                imagePin.Source = ImageSource.FromResource("EltaNia.Images.pin.png", null);
-                imagePhoto.Source = ImageSource.FromResource("EltaNia.Images.photo.png", null);
-                imageVideo.Source = ImageSource.FromResource("EltaNia.Images.video_white.png", null);
-                imageAudio.Source = ImageSource.FromResource("EltaNia.Images.audio.png", null);
-                imageEdit.Source = ImageSource.FromResource("EltaNia.Images.edit_white.png", null);
-                imageLock.Source = ImageSource.FromResource("EltaNia.Images.lock_white.png", null);
-                imageUndo.Source = ImageSource.FromResource("EltaNia.Images.undo.png", null);
+                imagePrevPage.Source = ImageSource.FromResource("EltaNia.Images.arrow-left.png");
+                imageNextPage.Source = ImageSource.FromResource("EltaNia.Images.arrow-right.png");
+                imagePin.Source = ImageSource.FromResource("EltaNia.Images.pin.png");
+                imagePhoto.Source = ImageSource.FromResource("EltaNia.Images.photo.png");
+                imageVideo.Source = ImageSource.FromResource("EltaNia.Images.video_white.png");
+                imageAudio.Source = ImageSource.FromResource("EltaNia.Images.audio.png");
+                imageEdit.Source = ImageSource.FromResource("EltaNia.Images.edit_white.png");
+                imageLock.Source = ImageSource.FromResource("EltaNia.Images.lock_white.png");
+                imageUndo.Source = ImageSource.FromResource("EltaNia.Images.undo.png");
 
                 // If the configuration cannot be read, the exception skips every later step of
                 // this constructor and is only logged. This leaves the sliders, lists and recorder
@@ -102,7 +97,7 @@ namespace EltaNia.Pages
                 }
                 else
                 {
-                    imageSave.Source = ImageSource.FromResource("EltaNia.Images.save.png", null);
+                    imageSave.Source = ImageSource.FromResource("EltaNia.Images.save.png");
                     imageSave.HeightRequest = 25;
                 }
 
@@ -112,7 +107,7 @@ namespace EltaNia.Pages
                 }
                 else
                 {
-                    imageCancel.Source = ImageSource.FromResource("EltaNia.Images.cancel.png", null);
+                    imageCancel.Source = ImageSource.FromResource("EltaNia.Images.cancel.png");
                     imageCancel.HeightRequest = 25;
                 }
 

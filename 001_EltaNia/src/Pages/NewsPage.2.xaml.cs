@@ -1,8 +1,6 @@
 using EltaNia.Helpers;
 using EltaNia.Model;
-using EltaNia.Models;
 using EltaNia.Services;
-using EltaNia.Services.Infrastructure;
 using EltaNia.UIControls;
 using Plugin.LocalNotifications;
 using Rg.Plugins.Popup.Services;
@@ -19,17 +17,12 @@ using Xamarin.Forms.Xaml;
 
 namespace EltaNia.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewsPage : ContentPage
     {
         void AddNews(InfoContent info)
         {
             try
             {
-                bool isOpen = false;
-                bool isAudioOpen = false;
-                bool isDocumentOpen = false;
-
                 Frame frame = new Frame()
                 {
                     IsClippedToBounds = true,
@@ -218,6 +211,10 @@ namespace EltaNia.Pages
                     IsVisible = false
                 };
 
+                // The taps of this item share its state through these contexts.
+                NewsItemContext newsItem = new NewsItemContext { page = this, info = info };
+                NewsSectionContext section = new NewsSectionContext { imageArrowAudio = imageArrowAudio, stackContentAudio = stackContentAudio, stackMedia = stackMedia, labelContent = labelContent, labelOpen = labelOpen, boxNotRead = boxNotRead, labelTitle = labelTitle, item = newsItem };
+
                 foreach (AudioStream item in info.ListUriAudio.Select(item => new AudioStream(item.Uri, null, 0, DateTime.Now, string.Empty, item.IsOnline)).ToList())
                 {
                     StackLayout stackAudioPlay = new StackLayout()
@@ -300,28 +297,12 @@ namespace EltaNia.Pages
 
                     var gestureclick = new TapGestureRecognizer();
                     gestureclick.CommandParameter = item;
-                    gestureclick.Tapped += async (s, o) =>
-                    {
-                        try
-                        {
-                            await MediaControls.CrossMediaControls.Current.PlayPauseAsync((AudioStream)((TappedEventArgs)o).Parameter);
-                        }
-                        catch { }
-                    };
+                    gestureclick.Tapped += new NewsAudioContext { imagePlay = imagePlay, imagePause = imagePause, indicator = indicator, labelDuration = labelDuration, slider = slider, section = section }.AudioPlayTapped;
                     imagePlay.GestureRecognizers.Add(gestureclick);
 
                     var gestureclick2 = new TapGestureRecognizer();
                     gestureclick2.CommandParameter = item;
-                    gestureclick2.Tapped += (s, o) =>
-                    {
-                        try
-                        {
-                            AudioStream audioStream = (AudioStream)((TappedEventArgs)o).Parameter;
-                            PhotoVideo photoVideo = new PhotoVideo(string.IsNullOrEmpty(audioStream.Metadata) ? (!audioStream.DoubleUri ? audioStream.Uri : audioStream.Uri2) : audioStream.Metadata, !audioStream.IsOnline, audioStream.Description, audioStream.IsOnline);
-                            PopupNavigation.Instance.PushAsync(new ViewMedia(photoVideo));
-                        }
-                        catch { }
-                    };
+                    gestureclick2.Tapped += newsItem.AudioPauseTapped;
                     imagePause.GestureRecognizers.Add(gestureclick2);
 
                     BoxView boxLineAudio = new BoxView()
@@ -346,21 +327,7 @@ namespace EltaNia.Pages
                 }
 
                 var gestureOpenAudio = new TapGestureRecognizer();
-                gestureOpenAudio.Tapped += (s, o) =>
-                {
-                    if (!isAudioOpen)
-                    {
-                        isAudioOpen = true;
-                        stackContentAudio.IsVisible = true;
-                        imageArrowAudio.Source = ImageSource.FromResource("EltaNia.Images.minus_expand.png");
-                    }
-                    else
-                    {
-                        isAudioOpen = false;
-                        stackContentAudio.IsVisible = false;
-                        imageArrowAudio.Source = ImageSource.FromResource("EltaNia.Images.plus_expand.png");
-                    }
-                };
+                gestureOpenAudio.Tapped += section.AudioTapped;
                 frameAudio.GestureRecognizers.Add(gestureOpenAudio);
 
                 stackHeaderAudio.Children.Add(labelAudio);
@@ -487,21 +454,9 @@ namespace EltaNia.Pages
                 }
 
                 var gestureOpenDoc = new TapGestureRecognizer();
-                gestureOpenDoc.Tapped += (s, o) =>
-                {
-                    if (!isDocumentOpen)
-                    {
-                        isDocumentOpen = true;
-                        stackContentDoc.IsVisible = true;
-                        imageArrowDoc.Source = ImageSource.FromResource("EltaNia.Images.minus_expand.png");
-                    }
-                    else
-                    {
-                        isDocumentOpen = false;
-                        stackContentDoc.IsVisible = false;
-                        imageArrowDoc.Source = ImageSource.FromResource("EltaNia.Images.plus_expand.png");
-                    }
-                };
+                section.imageArrowDoc = imageArrowDoc;
+                section.stackContentDoc = stackContentDoc;
+                gestureOpenDoc.Tapped += section.DocumentTapped;
                 frameDoc.GestureRecognizers.Add(gestureOpenDoc);
 
                 stackHeaderDoc.Children.Add(labelDoc);
@@ -577,18 +532,7 @@ namespace EltaNia.Pages
 
                 var gestureClickNews = new TapGestureRecognizer();
                 gestureClickNews.CommandParameter = info;
-                gestureClickNews.Tapped += (s, o) =>
-                {
-                    bool check = ConnectionStatus.Instance.IsConnected();
-                    if (check)
-                    {
-                        OpenNewsPage((InfoContent)((TappedEventArgs)o).Parameter);
-                    }
-                    else
-                    {
-                        DependencyService.Get<Interfaces.IMessage>().LongAlert(Language.CHECK_CONNECTION);
-                    }
-                };
+                gestureClickNews.Tapped += section.FrameTapped;
                 frame.GestureRecognizers.Add(gestureClickNews);
                 stackHeader.GestureRecognizers.Add(gestureClickNews);
 

@@ -1,6 +1,5 @@
 using EltaNia.Helpers;
 using EltaNia.Model;
-using EltaNia.Pages.Popup;
 using EltaNia.Services;
 using Newtonsoft.Json;
 using Plugin.AudioRecorder;
@@ -15,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace EltaNia.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewsPage : ContentPage
     {
         List<InfoContent> ListNews { get; set; }

@@ -6,6 +6,38 @@ namespace EltaNia.Pages {
     [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class NewsPage : ContentPage {
 
+        RelativeLayout RelativeContainer;
+        StackLayout stackParentPage;
+        StackLayout stackTopbar;
+        Grid gridTopbar;
+        Image imageBack;
+        Label labelTitle;
+        Image imageRefresh;
+        Image imageFilter;
+        Label labelInfoFilter;
+        StackLayout stackNews;
+        StackLayout stackScrollMore;
+        Image imageScrollMore;
+        StackLayout stackIndicator;
+        ActivityIndicator indicator;
+        StackLayout stackNoResult;
+        Image imageNoResult;
+        Label labelNoResult;
+        StackLayout stackFilter;
+        StackLayout stackFilterRead;
+        Frame frameReadAll;
+        Label labelReadAll;
+        Frame frameReadReaded;
+        Label labelReadReaded;
+        Frame frameReadNotReaded;
+        Label labelReadNotReaded;
+        DatePicker dateFrom;
+        DatePicker dateTo;
+        Entry entryFilterText;
+        StackLayout stackFilterButton;
+        Button buttonFilter;
+        Button buttonReset;
+
         private void InitializeComponent() {
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
 
@@ -68,7 +100,7 @@ namespace EltaNia.Pages {
                 StyleId = "labelTitle",
                 TextColor = Color.White,
                 FontSize = 16,
-                FontFamily = (string)Application.Current.Resources["BoldFont"],
+                FontFamily = (OnPlatform<string>)Application.Current.Resources["BoldFont"],
                 LineBreakMode = LineBreakMode.TailTruncation,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand

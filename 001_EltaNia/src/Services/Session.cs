@@ -38,7 +38,7 @@ namespace EltaNia.Services
 
         private static AppContent _appContent;
         private static PageList pages;
-        private static List<RegexMatch> matches;
+        private static List<RegexChecker> matches;
         private static List<RegularExpression> expressions;
         private static List<ApplicationParameter> applicationParameters;
         private static List<PositionObject> _listPosition;
@@ -89,13 +89,13 @@ namespace EltaNia.Services
             }
         }
 
-        public static List<RegexMatch> RegexMatches
+        public static List<RegexChecker> RegexMatches
         {
             get
             {
                 if (matches == null)
                 {
-                    matches = new List<RegexMatch>();
+                    matches = new List<RegexChecker>();
                 }
 
                 return matches;
@@ -267,7 +267,7 @@ namespace EltaNia.Services
                 }
                 else
                 {
-                    _ = DependencyService.Get<IGetToast>().GetToast("Non è stato possibile caricare la posizione", "", false);
+                    DependencyService.Get<IGetToast>().GetToast("Non è stato possibile caricare la posizione", "", false);
                 }
             }
             catch (Exception ex)
@@ -299,7 +299,7 @@ namespace EltaNia.Services
                         // location await may run on another thread.
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            _ = DependencyService.Get<IGetToast>().GetToast("Posizione salvata correttamente", "", false);
+                            DependencyService.Get<IGetToast>().GetToast("Posizione salvata correttamente", "", false);
                         });
                     }
                     return true;
@@ -328,7 +328,7 @@ namespace EltaNia.Services
                 }
                 else
                 {
-                    _ = DependencyService.Get<IGetToast>().GetToast("Vai in impostazioni ed autorizza l'accesso al calendario", "", false);
+                    DependencyService.Get<IGetToast>().GetToast("Vai in impostazioni ed autorizza l'accesso al calendario", "", false);
                     return new List<Calendar>();
                 }
             }

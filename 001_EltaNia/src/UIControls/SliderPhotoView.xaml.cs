@@ -53,9 +53,9 @@ namespace EltaNia.UIControls
                 labelAddPhoto.Text = "Aggiungi foto dalla galleria o dalla fotocamera";
                 entryDescription.Placeholder = "Descrizione";
 
-                buttonLoadPhoto.Source = ImageSource.FromResource("EltaNia.Images.gallery.png", null);
-                buttonAddPhoto.Source = ImageSource.FromResource("EltaNia.Images.photo_blk.png", null);
-                imageClose.Source = ImageSource.FromResource("EltaNia.Images.minimize.png", null);
+                buttonLoadPhoto.Source = ImageSource.FromResource("EltaNia.Images.gallery.png");
+                buttonAddPhoto.Source = ImageSource.FromResource("EltaNia.Images.photo_blk.png");
+                imageClose.Source = ImageSource.FromResource("EltaNia.Images.minimize.png");
 
                 ListPhoto = new List<PhotoVideo>();
                 ListPhotoToAdd = new List<PhotoVideoToSend>();

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using EltaNia.Globalization;
 using EltaNia.Model;
 using EltaNia.Pages;
 using EltaNia.Popup;

@@ -1,7 +1,5 @@
 using System;
 using EltaNia.Helpers;
-using EltaNia.Pages.Home;
-using EltaNia.Pages.Observation;
 using EltaNia.Services;
 using Rg.Plugins.Popup.Pages;
 using CalbeVo;
@@ -9,7 +7,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static EltaNia.Services.Logger;
-using static EltaNia.MetaConfig;
 using Rg.Plugins.Popup.Extensions;
 
 namespace EltaNia.Popup

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace EltaNia.Popup
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserPopup : PopupPage
     {
         /// <summary>
@@ -227,7 +226,7 @@ namespace EltaNia.Popup
             {
                 TextColor = Color.Red,
                 FontSize = 20,
-                FontFamily = (string)Application.Current.Resources["BoldFont"],
+                FontFamily = (OnPlatform<string>)Application.Current.Resources["BoldFont"],
                 Margin = new Thickness(0, 10, 0, 0),
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.StartAndExpand,

@@ -89,9 +89,9 @@ namespace EltaNia.Popup
             labelInfoTransmissionTitle.Text = "Modalità di sincronizzazione";
             List<PickerBinding> listPayment = ObjectCreater.GetListBinding(new Dictionary<object, string>
             {
-                { (int)DataTransmissionType.ALWAYS, "Sempre" },
-                { (int)DataTransmissionType.ONLY_WIFI, "Solo con Wi-Fi" },
-                { (int)DataTransmissionType.MANUAL, "Manuale" }
+                { (int)UserDataTransmissionType.ALWAYS, "Sempre" },
+                { (int)UserDataTransmissionType.ONLY_WIFI, "Solo con Wi-Fi" },
+                { (int)UserDataTransmissionType.MANUAL, "Manuale" }
             });
             pickerTransmission.ItemsSource = listPayment;
             pickerTransmission.ItemDisplayBinding = new Binding(nameof(PickerBinding.Value));
