@@ -33,6 +33,8 @@ namespace Host
         /// </summary>
         public static App Start(string server, string dataFolder)
         {
+            Toasts.Clear();
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync();
             Directory.CreateDirectory(dataFolder);
             Xamarin.Essentials.FileSystem.AppDataDirectory = dataFolder;
             ServiceClient.BaseAddress = server;
@@ -48,6 +50,17 @@ namespace Host
             DependencyService.RegisterSingleton<IVideoConverter>(new VideoConverter());
 
             App app = new App();
+            // As on the phone, a new main page takes the place of every page shown over the old one.
+            app.PropertyChanging += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                {
+                    while (app.MainPage.Navigation.ModalStack.Count > 0)
+                    {
+                        app.MainPage.Navigation.PopModalAsync(false);
+                    }
+                }
+            };
             app.SendStart();
             return app;
         }

@@ -1,7 +1,6 @@
 using EltaNia.Pages;
-using Host;
-using System;
-using System.IO;
+using EltaNia.Services;
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -9,15 +8,16 @@ using Xunit;
 
 namespace EltaNia.Tests
 {
-    public class StartTests
+    public class StartTests : AppTest
     {
         [Fact]
-        public async Task WithNothingStoredTheAppEndsOnTheLoginPage()
+        public async Task WithNothingStoredTheAppLoadsTheParametersAndShowsTheLoginPage()
         {
-            string data = Path.Combine(Path.GetTempPath(), "EltaNia.Tests", Guid.NewGuid().ToString());
-            PhoneHost.Start("http://127.0.0.1:9/api/", data);
+            StartApp();
 
-            Assert.IsType<LoginPage>(await Wait.ForPage<LoginPage>());
+            Assert.NotNull(await Wait.ForPage<LoginPage>());
+            Assert.Contains(Session.ApplicationParameters, x => x.KeyDict == "VisibleSupportEmail");
+            Assert.False(string.IsNullOrEmpty(await Xamarin.Essentials.SecureStorage.GetAsync("UID")));
         }
     }
 }

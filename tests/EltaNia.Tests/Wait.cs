@@ -1,5 +1,8 @@
 using Host;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -10,14 +13,31 @@ namespace EltaNia.Tests
     /// </summary>
     public static class Wait
     {
-        public static async Task<T> ForPage<T>(int seconds = 20) where T : Page
+        public static async Task<bool> For(Func<bool> condition, int seconds = 20)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!(PhoneHost.ShowingPage is T) && DateTime.Now < end)
+            while (!condition() && DateTime.Now < end)
             {
                 await Task.Delay(50);
             }
+            return condition();
+        }
+
+        public static async Task<T> ForPage<T>() where T : Page
+        {
+            await For(() => PhoneHost.ShowingPage is T);
             return PhoneHost.ShowingPage as T;
+        }
+
+        public static async Task<T> ForPopup<T>() where T : PopupPage
+        {
+            await For(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is T);
+            return PopupNavigation.Instance.PopupStack.LastOrDefault() as T;
+        }
+
+        public static Task<bool> ForToast(string message)
+        {
+            return For(() => PhoneHost.Toasts.Contains(message));
         }
     }
 }

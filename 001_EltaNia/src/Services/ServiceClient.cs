@@ -1,9 +1,13 @@
 using CalbeVo;
 using EltaNia.Model;
+using EltaNia.Popup;
 using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -16,7 +20,9 @@ namespace EltaNia.Services
     /// Calls the back end at the base address + the relative url ("AuthWS/UserAppLogin"). Each
     /// call returns the response body, the JSON of a WSResponse, or null when it fails; none
     /// throws. Every call sends the app's API token; a call that is not anonymous also sends the
-    /// user's access token.
+    /// user's access token. When the back end no longer knows that token (401), the user is asked
+    /// to log in again in ExpiredTokenPopup, except for the logout's own log and for uploads that
+    /// run in the background.
     /// </summary>
     public static class ServiceClient
     {
@@ -29,7 +35,7 @@ namespace EltaNia.Services
 
         public static Task<string> GetData(string url, INavigation navigation, bool isAnonymous = false)
         {
-            return Send(() => new HttpRequestMessage(HttpMethod.Get, GetUrl(url)), navigation, isAnonymous);
+            return Send(() => new HttpRequestMessage(HttpMethod.Get, GetUrl(url)), isAnonymous, true);
         }
 
         public static Task<string> SendData(string url, object request, INavigation navigation, bool isAnonymous = false)
@@ -37,7 +43,7 @@ namespace EltaNia.Services
             return Send(() => new HttpRequestMessage(HttpMethod.Post, GetUrl(url))
             {
                 Content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json")
-            }, navigation, isAnonymous);
+            }, isAnonymous, url != "SharedWS/SendUserLog");
         }
 
         /// <summary>
@@ -63,7 +69,7 @@ namespace EltaNia.Services
                     }
                 }
                 return new HttpRequestMessage(HttpMethod.Post, GetUrl(url)) { Content = content };
-            }, navigation, false);
+            }, false, isManually);
         }
 
         private static void AddFiles(MultipartFormDataContent content, string name, List<PhotoVideoToSend> files)
@@ -97,7 +103,7 @@ namespace EltaNia.Services
             return baseUrl.TrimEnd('/') + "/" + url.TrimStart('/');
         }
 
-        private static async Task<string> Send(Func<HttpRequestMessage> createRequest, INavigation navigation, bool isAnonymous)
+        private static async Task<string> Send(Func<HttpRequestMessage> createRequest, bool isAnonymous, bool askLogin)
         {
             try
             {
@@ -112,6 +118,10 @@ namespace EltaNia.Services
                     using (HttpResponseMessage response = await client.SendAsync(request))
                     {
                         string body = await response.Content.ReadAsStringAsync();
+                        if (response.StatusCode == HttpStatusCode.Unauthorized && !isAnonymous && askLogin && !PopupNavigation.Instance.PopupStack.Any(x => x is ExpiredTokenPopup))
+                        {
+                            Device.BeginInvokeOnMainThread(async () => await PopupNavigation.Instance.PushAsync(new ExpiredTokenPopup()));
+                        }
                         if (response.IsSuccessStatusCode)
                         {
                             return body;

@@ -1,0 +1,69 @@
+// Stand-in for the back end: the AuthWS endpoints (login and passwords).
+using CalbeVo;
+using System;
+
+namespace Server
+{
+    public partial class BackEnd
+    {
+        private void MapAuth()
+        {
+            endpoints["AuthWS/UserAppLogin"] = call =>
+            {
+                UserAppLoginRequest request = call.Read<UserAppLoginRequest>();
+                User user = Store.UserByName(request.Username);
+                if (user == null || string.IsNullOrEmpty(request.Password) || user.Password != request.Password)
+                {
+                    return Refuse("Username o password non corretti");
+                }
+                if (!user.IsActive)
+                {
+                    return Refuse("Utente non attivo");
+                }
+                if (user.RecoveryPassword)
+                {
+                    return Refuse("La password è scaduta: è necessario modificarla", 501);
+                }
+
+                string access = Guid.NewGuid().ToString("N");
+                Store.Sessions[access] = user.Id;
+                return Ok(new UserClient(user), access, Guid.NewGuid().ToString("N"));
+            };
+
+            endpoints["AuthWS/ModifyExpiredPassword"] = call =>
+            {
+                ModifyExpiredPasswordRequest request = call.Read<ModifyExpiredPasswordRequest>();
+                User user = Store.UserByName(request.Username);
+                if (user == null || user.Password != request.OldPassword)
+                {
+                    return Refuse("Credenziali non corrette");
+                }
+                if (string.IsNullOrEmpty(request.NewPassword) || request.NewPassword == request.OldPassword)
+                {
+                    return Refuse("La nuova password deve essere diversa dalla vecchia");
+                }
+
+                user.Password = request.NewPassword;
+                user.RecoveryPassword = false;
+                user.LastDateChangePassword = DateTime.UtcNow;
+                return Ok();
+            };
+
+            endpoints["AuthWS/RecoveryPassword"] = call =>
+            {
+                RecoveryPasswordRequest request = call.Read<RecoveryPasswordRequest>();
+                User user = Store.Users.Find(x => x.IsActive && string.Equals(x.Email, request.Email, StringComparison.OrdinalIgnoreCase));
+                if (user == null)
+                {
+                    return Refuse("Email non trovata");
+                }
+
+                // A temporary password, which the next login asks to change.
+                user.Password = Guid.NewGuid().ToString("N").Substring(0, 10);
+                user.RecoveryPassword = true;
+                Store.SendMail(user.Email, "Recupero password", $"La tua password temporanea è: {user.Password}");
+                return Ok();
+            };
+        }
+    }
+}

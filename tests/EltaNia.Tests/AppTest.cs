@@ -1,0 +1,43 @@
+using Host;
+using Server;
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using EltaNia.Pages;
+using Xamarin.Forms;
+
+namespace EltaNia.Tests
+{
+    /// <summary>
+    /// Each test gets its own back end, with the data of data.json, and its own phone data folder.
+    /// </summary>
+    public abstract class AppTest : IDisposable
+    {
+        protected BackEnd BackEnd { get; } = BackEnd.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "data.json"));
+        protected string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "EltaNia.Tests", Guid.NewGuid().ToString());
+
+        /// <summary>
+        /// Starts the app on the phone, as the host does.
+        /// </summary>
+        protected Application StartApp()
+        {
+            return PhoneHost.Start(BackEnd.ApiAddress, DataFolder);
+        }
+
+        /// <summary>
+        /// Types the credentials on the login page showing and taps "Login".
+        /// </summary>
+        protected static async Task LogIn(string username, string password)
+        {
+            LoginPage login = await Wait.ForPage<LoginPage>();
+            Ui.Named<Entry>(login, "entryUsername").Text = username;
+            Ui.Named<Entry>(login, "entryPassword").Text = password;
+            Ui.Tap(Ui.Named<Label>(login, "labelLogin"));
+        }
+
+        public void Dispose()
+        {
+            BackEnd.App.StopAsync().Wait();
+        }
+    }
+}
