@@ -1,6 +1,7 @@
 // Stand-in for the back end: the AuthWS endpoints (login and passwords).
 using CalbeVo;
 using System;
+using System.Linq;
 
 namespace Server
 {
@@ -46,6 +47,37 @@ namespace Server
                 user.Password = request.NewPassword;
                 user.RecoveryPassword = false;
                 user.LastDateChangePassword = DateTime.UtcNow;
+                return Ok();
+            };
+
+            endpoints["AuthWS/CheckCompanyExist"] = call => Ok(Store.CompanyByVat(call.Read<CheckCompanyExistRequest>().CompanyVAT) != null);
+
+            endpoints["AuthWS/RegisterAccount"] = call =>
+            {
+                RegisterAccountRequest request = call.Read<RegisterAccountRequest>();
+                if (Store.UserByName(request.Email) != null)
+                {
+                    return Refuse("Email già registrata");
+                }
+
+                Company company = request.CompanyExist ? Store.CompanyByVat(request.CompanyVAT) : null;
+                if (company == null && !request.IsPrivate)
+                {
+                    company = new Company { Id = Store.Companies.Count + 1, Guid = Guid.NewGuid().ToString(), CompanyName = request.CompanyName, VAT = request.CompanyVAT, RegisteredOffice = request.RegisteredOffice, Website = request.Website, Phone = request.Phone, Email = request.Email, CreationDate = DateTime.UtcNow };
+                    Store.Companies.Add(company);
+                }
+
+                // The first login asks to change the temporary password.
+                User user = new User
+                {
+                    Id = Store.Users.Max(x => x.Id) + 1, Guid = Guid.NewGuid().ToString(), Username = request.Email, Email = request.Email,
+                    Password = Guid.NewGuid().ToString("N").Substring(0, 10), RecoveryPassword = true, Name = request.Name, Surname = request.Surname,
+                    IsActive = true, IsPrivate = request.IsPrivate, UserType = "USER", RoleId = 1, InformationPrivacy = true,
+                    NewsletterPrivacy = request.Newsletter, CreationDate = DateTime.UtcNow, CompanyId = company?.Id ?? 0,
+                    CompanyName = company?.CompanyName, CompanyVAT = company?.VAT
+                };
+                Store.Users.Add(user);
+                Store.SendMail(user.Email, "Benvenuto", $"Il tuo account è stato creato. Username: {user.Username}, la tua password temporanea è: {user.Password}");
                 return Ok();
             };
 

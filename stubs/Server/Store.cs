@@ -47,6 +47,15 @@ namespace Server
         }
 
         /// <summary>
+        /// The company with this VAT, spaces and case aside; none for an empty VAT.
+        /// </summary>
+        public Company CompanyByVat(string vat)
+        {
+            string key = (vat ?? string.Empty).Replace(" ", "");
+            return key.Length == 0 ? null : Companies.FirstOrDefault(x => string.Equals((x.VAT ?? string.Empty).Replace(" ", ""), key, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
         /// Prints the mail that the back end would send, and keeps it.
         /// </summary>
         public void SendMail(string to, string subject, string body)
