@@ -58,6 +58,7 @@ namespace Server
             Store = Store.Load(dataFile);
             MapAuth();
             MapShared();
+            MapApps();
         }
 
         /// <summary>

@@ -9,6 +9,18 @@ namespace Server
         {
             endpoints["SharedWS/GetApplicationParameter"] = call => Ok(Store.Parameters);
 
+            endpoints["SharedWS/SendMailToSupport"] = call =>
+            {
+                SendMailToSupportRequest request = call.Read<SendMailToSupportRequest>();
+                if (string.IsNullOrWhiteSpace(request.Object) || string.IsNullOrWhiteSpace(request.Body))
+                {
+                    return Refuse("Compilare oggetto e testo");
+                }
+
+                Store.SendMail(Store.SupportEmail, request.Object, $"Da {call.User.Name} {call.User.Surname} ({request.Email}, {request.Telephone}):\n{request.Body}");
+                return Ok();
+            };
+
             endpoints["SharedWS/SendLog"] = call =>
             {
                 Store.Logs.Add(call.Read<UpdateLogRequest>());

@@ -2,6 +2,7 @@
 // and what the server did that a mail server or a log table would keep.
 using CalbeVo;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,12 +10,27 @@ using System.Linq;
 
 namespace Server
 {
+    /// <summary>
+    /// An app as the data file holds it: its definition, configuration, style and custom actions
+    /// as JSON objects, which the app receives as JSON strings inside App.
+    /// </summary>
+    public class AppData
+    {
+        public App App { get; set; }
+        public JToken Content { get; set; }
+        public JToken Configuration { get; set; }
+        public JToken Style { get; set; }
+        public JToken CustomActions { get; set; }
+        public List<AppCustomValuesReturn> CustomValues { get; set; } = new List<AppCustomValuesReturn>();
+    }
+
     public class Store
     {
         /// <summary>
         /// The API tokens of the app's builds: a call with any other is refused.
         /// </summary>
         public List<string> ApiTokens { get; set; } = new List<string>();
+        public string SupportEmail { get; set; }
         public List<ApplicationParameter> Parameters { get; set; } = new List<ApplicationParameter>();
         public List<Company> Companies { get; set; } = new List<Company>();
 
@@ -22,6 +38,13 @@ namespace Server
         /// User.RecoveryPassword set means the password must be changed at the next login.
         /// </summary>
         public List<User> Users { get; set; } = new List<User>();
+
+        public List<AppData> Apps { get; set; } = new List<AppData>();
+
+        /// <summary>
+        /// User-app associations; IsValid is an approved one, the others wait for the admin.
+        /// </summary>
+        public List<AppUsers> AppUsers { get; set; } = new List<AppUsers>();
 
         public List<UpdateLogRequest> Logs { get; } = new List<UpdateLogRequest>();
         public List<string> Mails { get; } = new List<string>();
@@ -33,7 +56,21 @@ namespace Server
 
         public static Store Load(string dataFile)
         {
-            return JsonConvert.DeserializeObject<Store>(File.ReadAllText(dataFile));
+            Store store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(dataFile));
+            foreach (AppData app in store.Apps)
+            {
+                app.App.AppContent = app.Content.ToString(Formatting.None);
+                app.App.AppContentDev = app.App.AppContent;
+                app.App.Configuration = app.Configuration.ToString(Formatting.None);
+                app.App.AppStyleColor = app.Style?.ToString(Formatting.None) ?? string.Empty;
+                app.App.ListCustomActions = app.CustomActions?.ToString(Formatting.None);
+            }
+            return store;
+        }
+
+        public AppData AppByGuid(string guid)
+        {
+            return Apps.FirstOrDefault(x => x.App.Guid == guid);
         }
 
         public User UserOfToken(string token)
