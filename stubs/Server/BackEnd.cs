@@ -28,6 +28,7 @@ namespace Server
         public HttpContext Context { get; set; }
         public User User { get; set; }
         public string Body { get; set; }
+        public IFormCollection Form { get; set; }
 
         public T Read<T>() => JsonConvert.DeserializeObject<T>(Body ?? string.Empty);
     }
@@ -59,6 +60,7 @@ namespace Server
             MapAuth();
             MapShared();
             MapApps();
+            MapData();
         }
 
         /// <summary>
@@ -73,6 +75,8 @@ namespace Server
             builder.WebHost.UseUrls(url);
             backEnd.App = builder.Build();
             backEnd.App.Map("/api/{area}/{name}", backEnd.Answer);
+            backEnd.App.MapGet("/api/Media/{guid}/{name}", (string guid, string name) => backEnd.Store.Files.TryGetValue($"Media/{guid}/{name}", out byte[] file)
+                ? Results.File(file, "application/octet-stream", name) : Results.NotFound());
             backEnd.App.StartAsync().Wait();
             return backEnd;
         }
@@ -80,7 +84,17 @@ namespace Server
         private async Task Answer(HttpContext context, string area, string name)
         {
             string route = area + "/" + name;
-            Call call = new Call { Context = context, Body = await new StreamReader(context.Request.Body).ReadToEndAsync() };
+            Call call = new Call { Context = context };
+            // A record comes as a multipart form: the request in the part "request", then its files.
+            if (context.Request.HasFormContentType)
+            {
+                call.Form = await context.Request.ReadFormAsync();
+                call.Body = call.Form["request"];
+            }
+            else
+            {
+                call.Body = await new StreamReader(context.Request.Body).ReadToEndAsync();
+            }
             WSResponse response;
             lock (Store)
             {

@@ -1,6 +1,7 @@
 // Stand-in for the back end: the app list, for users (AuthWS/GetListApp) and developers
 // (DevWS/GetListApp).
 using CalbeVo;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,7 +16,12 @@ namespace Server
         /// </summary>
         private WSResponse ListApps(User user, IEnumerable<AppData> apps)
         {
-            return Ok(apps.Select(x => new AppPlusCustomValues(x.App, x.CustomValues, 0, null, new List<UserAppCountState>())).ToList());
+            return Ok(apps.Select(x =>
+            {
+                List<RecordData> records = Store.Records.Where(y => y.AppGuid == x.App.Guid && (x.App.ViewAllSave != AppViewSave.Owner || y.UserId == user.Id)).ToList();
+                DateTime? lastSave = records.Where(y => y.UserId == user.Id).Select(y => (DateTime?)y.CreationDate).Max();
+                return new AppPlusCustomValues(x.App, x.CustomValues, records.Count, lastSave, new List<UserAppCountState>());
+            }).ToList());
         }
 
         private void MapApps()

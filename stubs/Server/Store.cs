@@ -46,6 +46,13 @@ namespace Server
         /// </summary>
         public List<AppUsers> AppUsers { get; set; } = new List<AppUsers>();
 
+        public List<RecordData> Records { get; set; } = new List<RecordData>();
+
+        /// <summary>
+        /// The media files by their relative URI, "Media/<guid>/<file name>".
+        /// </summary>
+        public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
+
         public List<UpdateLogRequest> Logs { get; } = new List<UpdateLogRequest>();
         public List<string> Mails { get; } = new List<string>();
 
@@ -64,6 +71,15 @@ namespace Server
                 app.App.Configuration = app.Configuration.ToString(Formatting.None);
                 app.App.AppStyleColor = app.Style?.ToString(Formatting.None) ?? string.Empty;
                 app.App.ListCustomActions = app.CustomActions?.ToString(Formatting.None);
+            }
+            foreach (RecordData record in store.Records.Where(x => x.Saved != null))
+            {
+                record.Saved["JsonApp"] = record.Saved["JsonApp"].ToString(Formatting.None);
+                record.AppContent = record.Saved.ToString(Formatting.None);
+                record.Description = (string)record.Saved["Description"];
+                record.Username = store.Users.First(x => x.Id == record.UserId).Username;
+                record.Saved = null;
+                record.CreationDate = DateTime.UtcNow.Date.AddHours(9).AddDays(-record.DaysAgo);
             }
             return store;
         }

@@ -4,6 +4,10 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using EltaNia.Pages;
+using EltaNia.Services;
+using System.Linq;
+using System.Reflection;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace EltaNia.Tests
@@ -15,6 +19,19 @@ namespace EltaNia.Tests
     {
         protected BackEnd BackEnd { get; } = BackEnd.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "data.json"));
         protected string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "EltaNia.Tests", Guid.NewGuid().ToString());
+
+        /// <summary>
+        /// Each test is a fresh phone: what a new process would not remember is forgotten.
+        /// </summary>
+        protected AppTest()
+        {
+            foreach (string field in new[] { "instance", "db" })
+            {
+                typeof(SqlLiteService).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+            typeof(Connectivity).GetField(nameof(Connectivity.ConnectivityChanged), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Session.HasConnectivityEvent = false;
+        }
 
         /// <summary>
         /// Starts the app on the phone, as the host does.
@@ -33,6 +50,17 @@ namespace EltaNia.Tests
             Ui.Named<Entry>(login, "entryUsername").Text = username;
             Ui.Named<Entry>(login, "entryPassword").Text = password;
             Ui.Tap(Ui.Named<Label>(login, "labelLogin"));
+        }
+
+        /// <summary>
+        /// Logs in as Mario and opens the app of the card with this name.
+        /// </summary>
+        protected static async Task OpenApp(string name)
+        {
+            await LogIn("mario.rossi@example.com", "Password1!");
+            ListAppPage page = await Wait.ForPage<ListAppPage>();
+            await Wait.For(() => Ui.Descendants(page).OfType<Label>().Any(x => x.Text == name));
+            Ui.Tap(Ui.Label(page, name));
         }
 
         public void Dispose()
