@@ -61,6 +61,7 @@ namespace Server
             MapShared();
             MapApps();
             MapData();
+            MapNews();
         }
 
         /// <summary>

@@ -53,6 +53,15 @@ namespace Server
         /// </summary>
         public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
 
+        public List<NewsData> News { get; set; } = new List<NewsData>();
+        public List<InfoContentUser> NewsReads { get; set; } = new List<InfoContentUser>();
+
+        /// <summary>
+        /// Media files of the data file, by relative URI: a text file's content, or for a ".wav"
+        /// its length in seconds (of silence).
+        /// </summary>
+        public Dictionary<string, string> DataFiles { get; set; } = new Dictionary<string, string>();
+
         public List<UpdateLogRequest> Logs { get; } = new List<UpdateLogRequest>();
         public List<string> Mails { get; } = new List<string>();
 
@@ -81,7 +90,39 @@ namespace Server
                 record.Saved = null;
                 record.CreationDate = DateTime.UtcNow.Date.AddHours(9).AddDays(-record.DaysAgo);
             }
+            foreach (NewsData news in store.News)
+            {
+                news.Timestamp = DateTime.UtcNow.Date.AddHours(8).AddDays(-news.DaysAgo);
+            }
+            foreach (KeyValuePair<string, string> file in store.DataFiles)
+            {
+                store.Files[file.Key] = file.Key.EndsWith(".wav") ? Wav(int.Parse(file.Value)) : System.Text.Encoding.UTF8.GetBytes(file.Value);
+            }
             return store;
+        }
+
+        /// <summary>
+        /// A WAV file of that many seconds of silence: 8 kHz, 8 bit, mono.
+        /// </summary>
+        private static byte[] Wav(int seconds)
+        {
+            int samples = 8000 * seconds;
+            MemoryStream wav = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(wav);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("RIFF"));
+            writer.Write(36 + samples);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+            writer.Write(16);
+            writer.Write((short)1);
+            writer.Write((short)1);
+            writer.Write(8000);
+            writer.Write(8000);
+            writer.Write((short)1);
+            writer.Write((short)8);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("data"));
+            writer.Write(samples);
+            writer.Write(Enumerable.Repeat((byte)128, samples).ToArray());
+            return wav.ToArray();
         }
 
         public AppData AppByGuid(string guid)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Xamarin.Forms;
 
 namespace EltaNia.Tests
@@ -12,6 +13,14 @@ namespace EltaNia.Tests
         public static T Named<T>(Element page, string name) where T : Element
         {
             return page.FindByName<T>(name);
+        }
+
+        /// <summary>
+        /// A control of a page whose layout is built in code, where names are fields only.
+        /// </summary>
+        public static T Field<T>(object page, string name)
+        {
+            return (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
         }
 
         public static IEnumerable<Element> Descendants(Element element)
