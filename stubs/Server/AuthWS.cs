@@ -81,6 +81,11 @@ namespace Server
                 return Ok();
             };
 
+            // The public colleagues of the caller's company.
+            endpoints["AuthWS/GetAddresBookUser"] = call => Ok(Store.Users
+                .Where(x => x.CompanyId == call.User.CompanyId && x.Id != call.User.Id && x.IsActive && x.Visibility == UserVisibility.Public)
+                .OrderBy(x => x.Surname).ThenBy(x => x.Name).Select(x => new UserClient(x)).ToList());
+
             endpoints["AuthWS/RecoveryPassword"] = call =>
             {
                 RecoveryPasswordRequest request = call.Read<RecoveryPasswordRequest>();
