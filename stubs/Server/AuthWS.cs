@@ -86,6 +86,62 @@ namespace Server
                 .Where(x => x.CompanyId == call.User.CompanyId && x.Id != call.User.Id && x.IsActive && x.Visibility == UserVisibility.Public)
                 .OrderBy(x => x.Surname).ThenBy(x => x.Name).Select(x => new UserClient(x)).ToList());
 
+            endpoints["AuthWS/GetConnectedUserInfo"] = call => Ok(new UserClient(call.User));
+
+            endpoints["AuthWS/UpdateUserInfo"] = call =>
+            {
+                UpdateUserInfoRequest request = call.Read<UpdateUserInfoRequest>();
+                if (string.IsNullOrWhiteSpace(request.Name) || string.IsNullOrWhiteSpace(request.Surname))
+                {
+                    return Refuse("Nome e cognome sono obbligatori");
+                }
+
+                User user = call.User;
+                user.Name = request.Name.Trim();
+                user.Surname = request.Surname.Trim();
+                user.PhoneNumber = request.PhoneNumber?.Trim();
+                user.AddressHQ = request.AddressHQ;
+                user.AddressRegisteredOffice = request.AddressRegisteredOffice;
+                user.AddressShipment = request.AddressShipment;
+                user.Visibility = request.Visibility;
+                user.ExternalCode = request.ExternalCode;
+                if (request.NewsLetterChanged)
+                {
+                    user.NewsletterPrivacy = request.NewsLetterValue;
+                    user.NewsletterAcceptDate = request.NewsLetterValue ? DateTime.UtcNow : (DateTime?)null;
+                }
+                return Ok();
+            };
+
+            endpoints["AuthWS/ModifyPassword"] = call =>
+            {
+                ModifyPasswordRequest request = call.Read<ModifyPasswordRequest>();
+                if (call.User.Password != request.OldPassword)
+                {
+                    return Refuse("La vecchia password non è corretta");
+                }
+                if (string.IsNullOrEmpty(request.NewPassword) || request.NewPassword == request.OldPassword)
+                {
+                    return Refuse("La nuova password deve essere diversa dalla vecchia");
+                }
+
+                call.User.Password = request.NewPassword;
+                call.User.LastDateChangePassword = DateTime.UtcNow;
+                return Ok();
+            };
+
+            endpoints["AuthWS/UpdateUserDataTransmissionType"] = call =>
+            {
+                UserDataTransmissionType type = call.Read<UpdateUserDataTransmissionTypeRequest>().TransmissionType;
+                if (type < UserDataTransmissionType.Always || type > UserDataTransmissionType.Manual)
+                {
+                    return Refuse("Valore non valido");
+                }
+
+                call.User.DataTransmissionType = (int)type;
+                return Ok();
+            };
+
             endpoints["AuthWS/RecoveryPassword"] = call =>
             {
                 RecoveryPasswordRequest request = call.Read<RecoveryPasswordRequest>();

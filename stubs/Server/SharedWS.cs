@@ -1,5 +1,6 @@
 // Stand-in for the back end: the SharedWS endpoints (parameters and logs).
 using CalbeVo;
+using System;
 
 namespace Server
 {
@@ -18,6 +19,18 @@ namespace Server
                 }
 
                 Store.SendMail(Store.SupportEmail, request.Object, $"Da {call.User.Name} {call.User.Surname} ({request.Email}, {request.Telephone}):\n{request.Body}");
+                return Ok();
+            };
+
+            // A logout also ends the session of its access token.
+            endpoints["SharedWS/SendUserLog"] = call =>
+            {
+                SendUserLogRequest request = call.Read<SendUserLogRequest>();
+                Store.UserLogs.Add($"{DateTime.UtcNow:o} {call.User.Username} {request.Typology}");
+                if (request.Typology == "LOGOUT")
+                {
+                    Store.Sessions.Remove(call.Context.Request.Headers.Authorization.ToString().Replace("Bearer ", ""));
+                }
                 return Ok();
             };
 

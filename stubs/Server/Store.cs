@@ -66,6 +66,11 @@ namespace Server
         public List<string> Mails { get; } = new List<string>();
 
         /// <summary>
+        /// What the users did that the app reports (LOGOUT), one line each.
+        /// </summary>
+        public List<string> UserLogs { get; } = new List<string>();
+
+        /// <summary>
         /// Access token -> user id, one per login.
         /// </summary>
         public Dictionary<string, long> Sessions { get; } = new Dictionary<string, long>();
