@@ -88,6 +88,10 @@ namespace Server
                 return Ok(new AppContentPlusImagesAndCount(page, page.Count, found.Count));
             };
 
+            // The methods are code that the app's developers upload to the back end, which does
+            // not run here.
+            endpoints["DataWS/ExecuteMethod"] = call => Refuse("L'esecuzione dei metodi personalizzati non è disponibile");
+
             endpoints["DataWS/DeleteUserAppSave"] = call =>
             {
                 DeleteUserAppSaveRequest request = call.Read<DeleteUserAppSaveRequest>();

@@ -502,9 +502,9 @@ namespace EltaNia.Pages
         }
 
         /// <summary>
-        /// Builds one regex check for every field the user can see and then validates them all. A
-        /// section is included when it is not cloneable and either has no role restriction or lists
-        /// the current user's RoleId.
+        /// Builds one regex check for every field with a pattern that the user can see and then
+        /// validates them all. A section is included when it is not cloneable and either has no
+        /// role restriction or lists the current user's RoleId.
         /// </summary>
         public bool CheckAllRegex()
         {
@@ -529,7 +529,7 @@ namespace EltaNia.Pages
                                 totalObjects.AddRange(row.Column2.Objects);
                                 totalObjects.AddRange(row.Column3.Objects);
                                 totalObjects.AddRange(row.Column4.Objects);
-                                foreach (var obj in totalObjects)
+                                foreach (var obj in totalObjects.Where(x => !string.IsNullOrEmpty(x.Regex)))
                                 {
                                     regexList.Add(new RegexChecker(obj, obj.Regex, obj.RegexMessage));
                                 }
