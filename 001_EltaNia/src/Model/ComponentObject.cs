@@ -471,7 +471,7 @@ namespace EltaNia.Model
                                 // failing.
                                 double.TryParse(valueCommander, out double nub1);
                                 double.TryParse(obj.Condition, out double nub2);
-                                if (nub1 <= nub2)
+                                if (nub1 > nub2)
                                 {
                                     conditionRespected = false;
                                 }
@@ -479,7 +479,7 @@ namespace EltaNia.Model
                             case TypeRule.HigherOrEqual:
                                 double.TryParse(valueCommander, out double nub3);
                                 double.TryParse(obj.Condition, out double nub4);
-                                if (nub3 >= nub4)
+                                if (nub3 < nub4)
                                 {
                                     conditionRespected = false;
                                 }
@@ -487,7 +487,7 @@ namespace EltaNia.Model
                             case TypeRule.Less:
                                 double.TryParse(valueCommander, out double nub5);
                                 double.TryParse(obj.Condition, out double nub6);
-                                if (nub5 < nub6)
+                                if (nub5 >= nub6)
                                 {
                                     conditionRespected = false;
                                 }
@@ -495,7 +495,7 @@ namespace EltaNia.Model
                             case TypeRule.Higher:
                                 double.TryParse(valueCommander, out double nub7);
                                 double.TryParse(obj.Condition, out double nub8);
-                                if (nub7 > nub8)
+                                if (nub7 <= nub8)
                                 {
                                     conditionRespected = false;
                                 }
@@ -519,7 +519,7 @@ namespace EltaNia.Model
                                     int min = interval[0];
                                     int max = interval[1];
                                     double.TryParse(valueCommander, out double value);
-                                    if (value <= min || value >= max)
+                                    if (value >= min && value <= max)
                                     {
                                         conditionRespected = false;
                                     }
@@ -534,7 +534,7 @@ namespace EltaNia.Model
                                         int min = interval1[0];
                                         int max = interval1[1];
                                         double.TryParse(valueCommander, out double value);
-                                        if (value < min && value > max)
+                                        if (value < min || value > max)
                                         {
                                             conditionRespected = false;
                                         }

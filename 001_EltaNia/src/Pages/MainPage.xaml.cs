@@ -112,6 +112,8 @@ namespace EltaNia.Pages
                 }
 
                 currentObject = new ObjectDetail();
+                // The pin and the save work on the session's positions.
+                currentObject.Object.Position = Session.ListPosition;
                 PhotoSlider = new SliderPhotoView(false, badgePhoto, this);
                 VideoSlider = new SliderVideoView(false, badgeVideo, this);
                 audioView = new AudioView(badgeAudio, this);
@@ -345,7 +347,8 @@ namespace EltaNia.Pages
                 stackSave.IsVisible = true;
 
                 // FirstOrDefault passes null to ViewLayout when there are no pages, where the
-                // editing constructor would throw instead.
+                // editing constructor would throw instead. indexPages is shared, so it is reset.
+                indexPages = 0;
                 ViewLayout(Session.Pages.Objects.FirstOrDefault());
             }
             catch (Exception ex)

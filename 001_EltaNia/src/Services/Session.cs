@@ -440,10 +440,9 @@ namespace EltaNia.Services
         /// <summary>
         /// Builds one control from its server-sent type and places it in rowLayout at
         /// (objectUI.Column, countRow). Most types are also registered in ListComponents by name.
-        /// Switch is added to the grid directly, not wrapped in mainstacklayout, and Slider fills
-        /// mainstacklayout itself; the code here registers neither, so only whatever their creators
-        /// do registers them. An unknown type adds nothing. Any failure is logged and the row is
-        /// left partly built.
+        /// Slider fills mainstacklayout itself; the code here registers neither Switch nor Slider,
+        /// so only whatever their creators do registers them. An unknown type adds nothing. Any
+        /// failure is logged and the row is left partly built.
         /// </summary>
         public static void CreateComponent(BaseUIObject objectUI, List<ComponentObject> ListComponents, Grid rowLayout, int countRow, List<RegexChecker> ListRegexChecker, PrimaryObject primaryObject, MainPage mainPage = null, bool readOnly = false, bool IsEditing = false, INavigation Navigation = null, List<View> ListInvertVisible = null, ScrollView scrollParentContent=null)
         {
@@ -488,7 +487,8 @@ namespace EltaNia.Services
                 else if (objectUI.Object.Type == TypeUI.Switch)
                 {
                     Switch switchUI = ObjectCreater.Instance.CreateSwitch(objectUI, ListComponents, readOnly, mainPage);
-                    rowLayout.Children.Add(switchUI, objectUI.Column, countRow);
+                    mainstacklayout.Children.Add(switchUI);
+                    rowLayout.Children.Add(mainstacklayout, objectUI.Column, countRow);
                 }
 
                 else if (objectUI.Object.Type == TypeUI.Slider)
