@@ -109,7 +109,7 @@ namespace Server
         /// <summary>
         /// A WAV file of that many seconds of silence: 8 kHz, 8 bit, mono.
         /// </summary>
-        private static byte[] Wav(int seconds)
+        public static byte[] Wav(int seconds)
         {
             int samples = 8000 * seconds;
             MemoryStream wav = new MemoryStream();

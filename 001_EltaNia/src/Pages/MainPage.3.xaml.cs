@@ -431,6 +431,7 @@ namespace EltaNia.Pages
                 stackSave.IsVisible = true;
                 imageUndo.IsVisible = true;
                 PhotoSlider.EnableDisableComponent(true);
+                VideoSlider.EnableDisableComponent(true);
                 audioView.EnableDisableComponent(true);
                 MessagingCenter.Subscribe<object>(this, "STOP_TIMER_GPS", (args) =>
                 {
@@ -549,6 +550,7 @@ namespace EltaNia.Pages
             {
                 isPhotoOpened = false;
                 isAudioOpened = false;
+                isVideoOpened = false;
                 ForegroundLayout.IsVisible = false;
                 CrossSimpleAudioPlayer.Current.Stop();
             }

@@ -432,10 +432,11 @@ namespace EltaNia.UIControls
                     indicator.IsVisible = true;
                     indicator.IsRunning = true;
 
-                    // The target is a new name, fourteen digits of time plus an underscore and
-                    // ".mp4", in the same folder as the recorded clip. The captured file is left
+                    // The target is a new name, seventeen digits of time (to the millisecond) plus
+                    // an underscore and ".mp4", in the same folder as the recorded clip. The
+                    // capture is named to the second, so even a clip shorter than a second is left
                     // separate from the converted one.
-                    var newfile = Path.GetDirectoryName(file.Path) + "/"  + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".mp4";
+                    var newfile = Path.GetDirectoryName(file.Path) + "/"  + DateTime.Now.ToString("yyyyMMdd_HHmmssfff") + ".mp4";
 
                     // Android converts the clip through the platform IVideoConverter service.
                     // Other platforms copy the file unchanged.
