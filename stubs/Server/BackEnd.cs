@@ -27,6 +27,7 @@ namespace Server
     {
         public HttpContext Context { get; set; }
         public User User { get; set; }
+        public string Token { get; set; }
         public string Body { get; set; }
         public IFormCollection Form { get; set; }
 
@@ -85,7 +86,7 @@ namespace Server
         private async Task Answer(HttpContext context, string area, string name)
         {
             string route = area + "/" + name;
-            Call call = new Call { Context = context };
+            Call call = new Call { Context = context, Token = context.Request.Headers.Authorization.ToString().Replace("Bearer ", "") };
             // A record comes as a multipart form: the request in the part "request", then its files.
             if (context.Request.HasFormContentType)
             {
@@ -104,7 +105,7 @@ namespace Server
                     context.Response.StatusCode = 403;
                     response = Refuse("Applicazione non autorizzata", 403);
                 }
-                else if (!anonymous.Contains(route) && (call.User = Store.UserOfToken(context.Request.Headers.Authorization.ToString().Replace("Bearer ", ""))) == null)
+                else if (!anonymous.Contains(route) && (call.User = Store.UserOfToken(call.Token)) == null)
                 {
                     context.Response.StatusCode = 401;
                     response = Refuse("Sessione scaduta", 401);
@@ -122,6 +123,14 @@ namespace Server
             Console.WriteLine($"{route}: {(response.IsValid ? "valid" : response.RequestRefusedInfo.Message)}");
             context.Response.ContentType = "application/json; charset=utf-8";
             await context.Response.WriteAsync(JsonConvert.SerializeObject(response));
+        }
+
+        /// <summary>
+        /// The items of one page, the first being page 1.
+        /// </summary>
+        private static IEnumerable<T> Page<T>(IEnumerable<T> items, int pageNumber, int pageSize)
+        {
+            return items.Skip((Math.Max(pageNumber, 1) - 1) * pageSize).Take(pageSize);
         }
 
         private static WSResponse Ok(params object[] data)

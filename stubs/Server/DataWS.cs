@@ -26,7 +26,7 @@ namespace Server
         private AppData AssociatedApp(Call call, string appGuid)
         {
             AppData app = Store.AppByGuid(appGuid);
-            return app != null && Store.AppUsers.Any(x => x.AppId == app.App.Id && x.UserId == call.User.Id && x.IsValid) ? app : null;
+            return app != null && Store.IsAssociated(app, call.User) ? app : null;
         }
 
         /// <summary>
@@ -70,12 +70,11 @@ namespace Server
                     return Refuse("App non associata");
                 }
 
-                List<RecordData> found = Store.Records
-                    .Where(x => x.AppGuid == app.App.Guid && (app.App.ViewAllSave != AppViewSave.Owner || x.UserId == call.User.Id))
+                List<RecordData> found = Store.VisibleRecords(app, call.User)
                     .Where(x => !request.FilterDate || (x.CreationDate.Date >= request.DateFrom.Date && x.CreationDate.Date <= request.DateTo.Date))
                     .Where(x => string.IsNullOrWhiteSpace(request.SearchText) || (x.Description ?? string.Empty).IndexOf(request.SearchText.Trim(), StringComparison.OrdinalIgnoreCase) >= 0)
                     .OrderByDescending(x => x.CreationDate).ToList();
-                List<AppContentPlusImages> page = found.Skip((Math.Max(request.PageNumber, 1) - 1) * request.PageSize).Take(request.PageSize).Select(x =>
+                List<AppContentPlusImages> page = Page(found, request.PageNumber, request.PageSize).Select(x =>
                 {
                     AppContentPlusImages item = JsonConvert.DeserializeObject<AppContentPlusImages>(JsonConvert.SerializeObject(x));
                     item.ListURI = Absolute(call, x.ListURI);

@@ -18,7 +18,7 @@ namespace Server
         {
             return Ok(apps.Select(x =>
             {
-                List<RecordData> records = Store.Records.Where(y => y.AppGuid == x.App.Guid && (x.App.ViewAllSave != AppViewSave.Owner || y.UserId == user.Id)).ToList();
+                List<RecordData> records = Store.VisibleRecords(x, user).ToList();
                 DateTime? lastSave = records.Where(y => y.UserId == user.Id).Select(y => (DateTime?)y.CreationDate).Max();
                 return new AppPlusCustomValues(x.App, x.CustomValues, records.Count, lastSave, new List<UserAppCountState>());
             }).ToList());
@@ -27,7 +27,7 @@ namespace Server
         private void MapApps()
         {
             endpoints["AuthWS/GetListApp"] = call =>
-                ListApps(call.User, Store.Apps.Where(x => Store.AppUsers.Any(y => y.AppId == x.App.Id && y.UserId == call.User.Id && y.IsValid)));
+                ListApps(call.User, Store.Apps.Where(x => Store.IsAssociated(x, call.User)));
 
             // A developer works on the apps of the developer's company.
             endpoints["DevWS/GetListApp"] = call => IsDeveloper(call.User)

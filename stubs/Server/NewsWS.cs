@@ -14,6 +14,11 @@ namespace Server
     {
         public string AppGuid { get; set; }
         public int DaysAgo { get; set; }
+
+        /// <summary>
+        /// The date it is out: its scheduled one when it was set for later.
+        /// </summary>
+        public DateTime? Published => DateDeferred ? ScheduledTime : Timestamp;
     }
 
     public partial class BackEnd
@@ -39,12 +44,12 @@ namespace Server
                 }
 
                 List<NewsData> found = PublishedNews(request.AppGuid)
-                    .Where(x => (x.DateDeferred ? x.ScheduledTime : x.Timestamp)?.Date >= request.DateFrom.Date && (x.DateDeferred ? x.ScheduledTime : x.Timestamp)?.Date <= request.DateTo.Date)
+                    .Where(x => x.Published?.Date >= request.DateFrom.Date && x.Published?.Date <= request.DateTo.Date)
                     .Where(x => string.IsNullOrWhiteSpace(request.SearchText) || (x.Title + " " + x.Text).IndexOf(request.SearchText.Trim(), StringComparison.OrdinalIgnoreCase) >= 0)
                     .Where(x => request.State != InfoContentState.Read || IsRead(x, call.User))
                     .Where(x => request.State != InfoContentState.ToRead || !IsRead(x, call.User))
-                    .OrderByDescending(x => x.DateDeferred ? x.ScheduledTime : x.Timestamp).ToList();
-                List<InfoContent> page = found.Skip((Math.Max(request.PageNumber, 1) - 1) * request.PageSize).Take(request.PageSize).Select(x => new InfoContent
+                    .OrderByDescending(x => x.Published).ToList();
+                List<InfoContent> page = Page(found, request.PageNumber, request.PageSize).Select(x => new InfoContent
                 {
                     Id = x.Id, Guid = x.Guid, Title = x.Title, Text = x.Text, Timestamp = x.Timestamp, AppId = x.AppId, Visible = x.Visible,
                     ScheduledTime = x.ScheduledTime, DateDeferred = x.DateDeferred, CountRead = x.CountRead, Read = IsRead(x, call.User),
@@ -55,7 +60,10 @@ namespace Server
 
             // The dates and paging of the request are not used: all the app's news count.
             endpoints["DataWS/CountNotReadInfoContent"] = call =>
-                Ok(AssociatedApp(call, call.Read<GetInfoContentRequest>().AppGuid) == null ? 0 : PublishedNews(call.Read<GetInfoContentRequest>().AppGuid).Count(x => !IsRead(x, call.User)));
+            {
+                string appGuid = call.Read<GetInfoContentRequest>().AppGuid;
+                return Ok(AssociatedApp(call, appGuid) == null ? 0 : PublishedNews(appGuid).Count(x => !IsRead(x, call.User)));
+            };
 
             endpoints["DataWS/UpdateReadInfoContentUser"] = call =>
             {

@@ -29,7 +29,7 @@ namespace Server
                 Store.UserLogs.Add($"{DateTime.UtcNow:o} {call.User.Username} {request.Typology}");
                 if (request.Typology == "LOGOUT")
                 {
-                    Store.Sessions.Remove(call.Context.Request.Headers.Authorization.ToString().Replace("Bearer ", ""));
+                    Store.Sessions.Remove(call.Token);
                 }
                 return Ok();
             };

@@ -140,6 +140,23 @@ namespace Server
             return Sessions.TryGetValue(token, out long id) ? Users.FirstOrDefault(x => x.Id == id) : null;
         }
 
+        /// <summary>
+        /// Whether the user's association with the app is approved.
+        /// </summary>
+        public bool IsAssociated(AppData app, User user)
+        {
+            return AppUsers.Any(x => x.AppId == app.App.Id && x.UserId == user.Id && x.IsValid);
+        }
+
+        /// <summary>
+        /// The app's records the user sees: the user's own, or all of them when the app shows
+        /// every user's records.
+        /// </summary>
+        public IEnumerable<RecordData> VisibleRecords(AppData app, User user)
+        {
+            return Records.Where(x => x.AppGuid == app.App.Guid && (app.App.ViewAllSave != AppViewSave.Owner || x.UserId == user.Id));
+        }
+
         public User UserByName(string username)
         {
             return Users.FirstOrDefault(x => string.Equals(x.Username, (username ?? string.Empty).Trim(), StringComparison.OrdinalIgnoreCase));

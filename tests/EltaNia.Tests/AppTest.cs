@@ -63,6 +63,17 @@ namespace EltaNia.Tests
             Ui.Tap(Ui.Label(page, name));
         }
 
+        /// <summary>
+        /// Starts the app, opens Manutenzioni as Mario and taps "+" for a new record.
+        /// </summary>
+        protected async Task<MainPage> NewRecord()
+        {
+            StartApp();
+            await OpenApp("Manutenzioni");
+            Ui.Tap(Ui.Named<Image>(await Wait.ForPage<ListObjectSaved>(), "imageAdd"));
+            return await Wait.ForPage<MainPage>();
+        }
+
         public void Dispose()
         {
             BackEnd.App.StopAsync().Wait();

@@ -33,13 +33,6 @@ namespace EltaNia.Tests
             return page;
         }
 
-        private async Task<MainPage> NewRecord()
-        {
-            ListObjectSaved records = await OpenRecords();
-            Ui.Tap(Ui.Named<Image>(records, "imageAdd"));
-            return await Wait.ForPage<MainPage>();
-        }
-
         private async Task<MainPage> OpenRecord(int card)
         {
             ListObjectSaved records = await OpenRecords();

@@ -39,14 +39,6 @@ namespace EltaNia.Tests
             app.Configuration = System.Text.RegularExpressions.Regex.Replace(app.Configuration, $"\"{name}\":\\d+", $"\"{name}\":{value}");
         }
 
-        private async Task<MainPage> NewRecord()
-        {
-            StartApp();
-            await OpenApp("Manutenzioni");
-            Ui.Tap(Ui.Named<Image>(await Wait.ForPage<ListObjectSaved>(), "imageAdd"));
-            return await Wait.ForPage<MainPage>();
-        }
-
         private static async Task<T> OpenPanel<T>(MainPage form, string icon) where T : Rg.Plugins.Popup.Pages.PopupPage
         {
             Ui.Tap(Ui.Field<Image>(form, icon));

@@ -140,7 +140,7 @@ namespace EltaNia.Helpers
                     {
                         Text = isPrimary ? objectUI.Label + " *" : objectUI.Label,
                         TextColor = ColorOf(objectUI.TextColor, Color.Black),
-                        FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16,
+                        FontSize = FontSizeOf(objectUI),
                         HorizontalOptions = LayoutOptions.Start
                     };
                     container.Children.Add(caption);
@@ -227,7 +227,7 @@ namespace EltaNia.Helpers
                 entry.IsPassword = isPassword;
                 entry.Placeholder = TextOf(objectUI.Placeholder);
                 entry.Text = TextOf(objectUI.Value);
-                entry.FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16;
+                entry.FontSize = FontSizeOf(objectUI);
                 entry.TextColor = ColorOf(objectUI.TextColor, Color.Black);
                 entry.BackgroundColor = Color.White;
                 entry.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -254,7 +254,7 @@ namespace EltaNia.Helpers
             try
             {
                 picker.StyleId = objectUI.Name;
-                picker.FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16;
+                picker.FontSize = FontSizeOf(objectUI);
                 picker.TextColor = ColorOf(objectUI.TextColor, Color.Black);
                 picker.BackgroundColor = Color.White;
                 picker.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -307,7 +307,7 @@ namespace EltaNia.Helpers
                     StyleId = objectUI.Name,
                     Title = objectUI.Label,
                     ItemsSource = values,
-                    FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16,
+                    FontSize = FontSizeOf(objectUI),
                     TextColor = ColorOf(objectUI.TextColor, Color.Black),
                     BackgroundColor = Color.White,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -414,7 +414,7 @@ namespace EltaNia.Helpers
                 {
                     Text = slider.Value.ToString("0.##"),
                     TextColor = ColorOf(objectUI.TextColor, Color.Black),
-                    FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16,
+                    FontSize = FontSizeOf(objectUI),
                     HorizontalOptions = LayoutOptions.Center
                 };
                 container.Children.Add(slider);
@@ -476,7 +476,7 @@ namespace EltaNia.Helpers
                     Label label = new Label
                     {
                         TextColor = ColorOf(objectUI.TextColor, Color.Black),
-                        FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16,
+                        FontSize = FontSizeOf(objectUI),
                         HorizontalOptions = LayoutOptions.StartAndExpand,
                         VerticalOptions = LayoutOptions.Center
                     };
@@ -573,7 +573,7 @@ namespace EltaNia.Helpers
                 editor.StyleId = objectUI.Name;
                 editor.Placeholder = TextOf(objectUI.Placeholder);
                 editor.Text = TextOf(objectUI.Value);
-                editor.FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16;
+                editor.FontSize = FontSizeOf(objectUI);
                 editor.TextColor = ColorOf(objectUI.TextColor, Color.Black);
                 editor.BackgroundColor = Color.White;
                 editor.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -618,7 +618,7 @@ namespace EltaNia.Helpers
                 label.StyleId = objectUI.Name;
                 label.Text = string.IsNullOrEmpty(objectUI.Label) ? TextOf(objectUI.Value) : objectUI.Label;
                 label.TextColor = ColorOf(objectUI.TextColor, Color.Black);
-                label.FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16;
+                label.FontSize = FontSizeOf(objectUI);
                 label.HorizontalOptions = LayoutOptions.FillAndExpand;
                 label.HorizontalTextAlignment = TextAlignmentOf(objectUI.Align);
                 return label;
@@ -639,7 +639,7 @@ namespace EltaNia.Helpers
             try
             {
                 picker.StyleId = objectUI.Name;
-                picker.FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16;
+                picker.FontSize = FontSizeOf(objectUI);
                 picker.TextColor = ColorOf(objectUI.TextColor, Color.Black);
                 picker.BackgroundColor = Color.White;
                 picker.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -688,7 +688,7 @@ namespace EltaNia.Helpers
             {
                 button.StyleId = objectUI.Name;
                 button.Text = objectUI.Label;
-                button.FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16;
+                button.FontSize = FontSizeOf(objectUI);
                 button.BackgroundColor = Session.GetColor(ColorStyle.ButtonBackground);
                 button.TextColor = Session.GetColor(ColorStyle.ButtonTextColor, true);
                 button.CornerRadius = 10;
@@ -809,7 +809,7 @@ namespace EltaNia.Helpers
                         Label label = new Label
                         {
                             Text = item.Value,
-                            FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16,
+                            FontSize = FontSizeOf(objectUI),
                             VerticalOptions = LayoutOptions.Center
                         };
                         CustomStackPicker stackChoice = new CustomStackPicker
@@ -911,7 +911,7 @@ namespace EltaNia.Helpers
                     StyleId = objectUI.Name,
                     Placeholder = TextOf(objectUI.Placeholder),
                     Text = TextOf(objectUI.Value),
-                    FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16,
+                    FontSize = FontSizeOf(objectUI),
                     TextColor = ColorOf(objectUI.TextColor, Color.Black),
                     BackgroundColor = Color.White,
                     HorizontalOptions = LayoutOptions.FillAndExpand
@@ -1028,7 +1028,7 @@ namespace EltaNia.Helpers
                 {
                     Text = objectUI.Label,
                     TextColor = ColorOf(objectUI.TextColor, Color.Black),
-                    FontSize = objectUI.FontSize > 0 ? objectUI.FontSize : 16,
+                    FontSize = FontSizeOf(objectUI),
                     VerticalOptions = LayoutOptions.Center
                 });
                 if (type == ShortcutType.Save)
@@ -1439,6 +1439,11 @@ namespace EltaNia.Helpers
         {
             return double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out size) && size > 0;
         }
+
+        /// <summary>
+        /// The field's font size, 16 when the definition gives none.
+        /// </summary>
+        private static double FontSizeOf(BaseUIObject objectUI) => objectUI.FontSize > 0 ? objectUI.FontSize : 16;
 
         private static Color ColorOf(string hex, Color fallback)
         {
