@@ -134,11 +134,11 @@ namespace Server
                 }
 
                 RecordData record = Store.Records.FirstOrDefault(x => x.AppGuid == app.App.Guid && x.RowKey == request.RowKey);
-                if (record == null)
+                bool isNew = record == null;
+                if (isNew)
                 {
                     AppConfiguration configuration = JsonConvert.DeserializeObject<AppConfiguration>(app.App.Configuration);
                     record = new RecordData { AppGuid = app.App.Guid, RowKey = request.RowKey, UserId = call.User.Id, Username = call.User.Username, CreationDate = DateTime.UtcNow, StateId = configuration.ListState.FirstOrDefault()?.Code, StateDescription = configuration.ListState.FirstOrDefault()?.Description };
-                    Store.Records.Add(record);
                 }
                 else if (!AllowModify(app, record, call.User))
                 {
@@ -168,6 +168,11 @@ namespace Server
                     {
                         photo.Description = description.Description;
                     }
+                }
+                // A new record is listed once it is whole.
+                if (isNew)
+                {
+                    Store.Records.Add(record);
                 }
                 return Ok(record.RowKey);
             };

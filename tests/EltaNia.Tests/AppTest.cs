@@ -7,6 +7,7 @@ using EltaNia.Pages;
 using EltaNia.Services;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -17,6 +18,8 @@ namespace EltaNia.Tests
     /// </summary>
     public abstract class AppTest : IDisposable
     {
+        private readonly MainThread mainThread = new MainThread();
+
         protected BackEnd BackEnd { get; } = BackEnd.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "data.json"));
         protected string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "EltaNia.Tests", Guid.NewGuid().ToString());
 
@@ -25,6 +28,7 @@ namespace EltaNia.Tests
         /// </summary>
         protected AppTest()
         {
+            SynchronizationContext.SetSynchronizationContext(mainThread);
             foreach (string field in new[] { "instance", "db" })
             {
                 typeof(SqlLiteService).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -76,7 +80,14 @@ namespace EltaNia.Tests
 
         public void Dispose()
         {
-            BackEnd.App.StopAsync().Wait();
+            // The stop resumes on the thread that asks for it, so it is asked off the main thread.
+            // Disposing the server also lets go of the files it watches.
+            Task.Run(async () =>
+            {
+                await BackEnd.App.StopAsync();
+                await BackEnd.App.DisposeAsync();
+            }).Wait();
+            mainThread.Dispose();
         }
     }
 }

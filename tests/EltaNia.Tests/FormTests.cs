@@ -289,8 +289,9 @@ namespace EltaNia.Tests
             Assert.Contains("Guasto", JsonConvert.DeserializeObject<SavedObject>(record.AppContent).JsonApp);
 
             ListObjectSaved records = await Wait.ForPage<ListObjectSaved>();
-            Assert.True(await Wait.For(() => Ui.Named<StackLayout>(records, "stackRecord").Children.Cast<RecordCardView>().Any(x => x.Record.Object.Description == "Pompa nuova")));
-            Ui.Tap(Ui.Named<StackLayout>(records, "stackRecord").Children.Cast<RecordCardView>().First(x => x.Record.Object.Description == "Pompa nuova"));
+            RecordCardView card = null;
+            Assert.True(await Wait.For(() => (card = Ui.Named<StackLayout>(records, "stackRecord").Children.OfType<RecordCardView>().FirstOrDefault(x => x.Record.Object.Description == "Pompa nuova")) != null));
+            Ui.Tap(card);
             page = await Wait.ForPage<MainPage>();
             Assert.Equal("4", Value("Priorita"));
             TapIcon(page, "imageEdit");

@@ -148,9 +148,8 @@ namespace EltaNia.Tests
             RecordData record = BackEnd.Store.Records.Single(x => x.Description == "Caldaia nuova");
             Assert.Equal("Caldaia", record.ListURI.Single().Description);
             Assert.True(await Wait.For(() => SqlLiteService.GetInstance.SelectRecords(Manutenzioni, Mario).Count == 0));
-            List<RecordCardView> cards = await Cards(page, 10);
-            RecordCardView uploaded = cards.First(x => x.Record.Object.Description == "Caldaia nuova");
-            Assert.False(uploaded.Record.IsOffline);
+            RecordCardView uploaded = null;
+            Assert.True(await Wait.For(() => (uploaded = Ui.Named<StackLayout>(page, "stackRecord").Children.OfType<RecordCardView>().FirstOrDefault(x => x.Record.Object.Description == "Caldaia nuova" && !x.Record.IsOffline)) != null));
             using (HttpClient client = new HttpClient())
             {
                 Assert.Equal(new byte[] { 1, 2, 3, 4 }, await client.GetByteArrayAsync(uploaded.Record.ListImages.Single().Uri));

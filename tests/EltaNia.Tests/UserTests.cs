@@ -53,9 +53,7 @@ namespace EltaNia.Tests
             Ui.Tap(Ui.Field<Frame>(popup, "framePrivate"));
             Ui.Field<Switch>(popup, "switchGDPR2").IsToggled = true;
             Ui.Field<Button>(popup, "buttonSaveInfo").SendClicked();
-            Assert.True(await Wait.For(() => Mario.Name == "Mariano"));
-            Assert.Equal(UserVisibility.Private, Mario.Visibility);
-            Assert.True(Mario.NewsletterPrivacy);
+            Assert.True(await Wait.For(() => Mario.Name == "Mariano" && Mario.Visibility == UserVisibility.Private && Mario.NewsletterPrivacy));
             Assert.True(await Wait.For(() => Session.User.Name == "Mariano" && Session.User.Visibility == UserVisibility.Private));
         }
 

@@ -15,12 +15,29 @@ namespace EltaNia.Tests
     {
         public static async Task<bool> For(Func<bool> condition, int seconds = 20)
         {
+            // What was seen last is the answer: the page may be changing again meanwhile.
             DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
+            bool met;
+            while (!(met = Seen(condition)) && DateTime.Now < end)
             {
                 await Task.Delay(50);
             }
-            return condition();
+            return met;
+        }
+
+        /// <summary>
+        /// The app rebuilds its lists on its own threads; a list caught halfway is not seen yet.
+        /// </summary>
+        private static bool Seen(Func<bool> condition)
+        {
+            try
+            {
+                return condition();
+            }
+            catch (Exception e) when (e is InvalidOperationException || e is ArgumentOutOfRangeException)
+            {
+                return false;
+            }
         }
 
         public static async Task<T> ForPage<T>() where T : Page
