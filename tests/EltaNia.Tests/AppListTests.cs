@@ -29,6 +29,7 @@ namespace EltaNia.Tests
             ListAppPage page = await Wait.ForPage<ListAppPage>();
             List<AppCardView> cards = await Cards(page, 2);
             Assert.Equal(new[] { "Manutenzioni", "Sopralluoghi" }, cards.Select(CardName));
+            Assert.False(Ui.Named<StackLayout>(page, "stackNoResult").IsVisible);
 
             Ui.Tap(Ui.Named<Image>(page, "imageUser"));
             Assert.NotNull(await Wait.ForPopup<UserPopup>());
@@ -49,10 +50,15 @@ namespace EltaNia.Tests
         public async Task TheOnlyAppOpensByItself()
         {
             BackEnd.Store.UserByName("anna.verdi@example.com").RecoveryPassword = false;
-            BackEnd.Store.AppUsers.Add(new AppUsers { AppId = 1, UserId = 2, IsValid = true });
             StartApp();
             await LogIn("anna.verdi@example.com", "Temporanea1");
+            ListAppPage page = await Wait.ForPage<ListAppPage>();
+            Assert.True(await Wait.For(() => Ui.Named<StackLayout>(page, "stackNoResult").IsVisible));
+            Button refresh = Ui.Named<Button>(page, "buttonRefresh");
+            Assert.Equal("Cerca", refresh.Text);
 
+            BackEnd.Store.AppUsers.Add(new AppUsers { AppId = 1, UserId = 2, IsValid = true });
+            refresh.SendClicked();
             Assert.NotNull(await Wait.ForPage<ListObjectSaved>());
             Assert.Equal("MANUT01", Session.AppWithValues.App.Code);
         }

@@ -24,6 +24,14 @@ namespace EltaNia.Tests
             await Wait.For(() => Shown(page).Count == 3);
             Assert.Equal(new[] { "Bianchi", "Neri", "Verdi" }, Shown(page).Select(x => x.Surname));
 
+            StackLayout noResult = Ui.Named<StackLayout>(page, "stackNoResult");
+            Assert.False(noResult.IsVisible);
+            Ui.Named<Entry>(page, "entrySearch").Text = "nessuno";
+            Assert.True(noResult.IsVisible);
+            Ui.Named<Entry>(page, "entrySearch").Text = "";
+            Assert.Equal(3, Shown(page).Count);
+            Assert.False(noResult.IsVisible);
+
             Ui.Named<Entry>(page, "entrySearch").Text = "ann";
             Assert.Equal("Anna", Shown(page).Single().Name);
             Ui.Named<ListView>(page, "listView").NotifyRowTapped(0, null);

@@ -65,6 +65,7 @@ namespace EltaNia.Pages
 
                         listView.ItemsSource = null;
                         listView.ItemsSource = listContact;
+                        stackNoResult.IsVisible = listContact.Count == 0;
                         // Height grows with row count so the no-result area below can sit in view;
                         // for example 12 contacts at RowHeight 60 give 12 * 60 + 10 = 730.
                         listView.HeightRequest = (listContact.Count * listView.RowHeight) + 10;
@@ -154,6 +155,7 @@ namespace EltaNia.Pages
                 // the same contents.
                 listView.ItemsSource = null;
                 listView.ItemsSource = result;
+                stackNoResult.IsVisible = result.Count == 0;
             }
             catch (Exception ex)
             {

@@ -217,6 +217,7 @@ namespace EltaNia.Pages
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             stackApps.IsVisible = true;
+                            stackNoResult.IsVisible = listCards.Count == 0;
 
                             foreach (var item in listCards)
                             {
