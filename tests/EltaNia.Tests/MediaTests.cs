@@ -58,6 +58,25 @@ namespace EltaNia.Tests
         }
 
         /// <summary>
+        /// Fills the new record's mandatory fields, saves it with the first consent and gives the
+        /// record that the server then holds.
+        /// </summary>
+        private async Task<RecordData> Save(MainPage form, string description)
+        {
+            Ui.Descendants(form).OfType<Entry>().First(x => x.StyleId == "Descrizione").Text = description;
+            Ui.Tap(Ui.Descendants(form).OfType<Picker>().First(x => x.StyleId == "Tipo"));
+            EltaNia.popup.PickerPopup tipo = await Wait.ForPopup<EltaNia.popup.PickerPopup>();
+            Ui.Named<ListView>(tipo, "listViewFixed").NotifyRowTapped(0, null);
+            await Wait.For(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 0);
+            Ui.Tap(Ui.Field<Image>(form, "imageSave"));
+            ConfirmPopup save = await Wait.ForPopup<ConfirmPopup>();
+            Ui.Named<Switch>(save, "switchGDPR1").IsToggled = true;
+            Ui.Named<Button>(save, "buttonConfirm").SendClicked();
+            Assert.True(await Wait.For(() => BackEnd.Store.Records.Any(x => x.Description == description)));
+            return BackEnd.Store.Records.Single(x => x.Description == description);
+        }
+
+        /// <summary>
         /// The row that the video list shows for an item, built from its template.
         /// </summary>
         private static View Row(SliderVideoView panel, object item)
@@ -70,9 +89,9 @@ namespace EltaNia.Tests
         /// <summary>
         /// The icons of a voice note's row: Play, Pause and Delete.
         /// </summary>
-        private static Image AudioIcon(AudioView panel, string styleId)
+        private static Image AudioIcon(AudioView panel, string styleId, int row = 0)
         {
-            return Ui.Named<Grid>(panel, "gridAudio").Children.OfType<Image>().First(x => x.StyleId == styleId);
+            return Ui.Named<Grid>(panel, "gridAudio").Children.OfType<Image>().Where(x => x.StyleId == styleId).ElementAt(row);
         }
 
         [Fact]
@@ -146,38 +165,53 @@ namespace EltaNia.Tests
         }
 
         [Fact]
-        public async Task AVoiceNoteIsRecordedPlayedPausedAndDeletedUpToTheLimit()
+        public async Task VoiceNotesAreRecordedPlayedPausedAndDeletedUpToTheLimitEachInItsOwnFile()
         {
-            Configure("NumMaxAudio", 1);
-            byte[] wav = Store.Wav(3);
-            AudioRecorderService.RecordingFile = Input("voce.wav", wav);
+            Configure("NumMaxAudio", 2);
+            byte[][] notes = { Store.Wav(1), Store.Wav(2), Store.Wav(3) };
             MainPage form = await NewRecord();
             AudioView panel = await OpenPanel<AudioView>(form, "imageAudio");
-
-            Ui.Tap(Ui.Named<Image>(panel, "imageRec"));
             Label timer = Ui.Named<Label>(panel, "labelTimer");
-            Assert.True(await Wait.For(() => timer.Text == "00:01"));
-            Ui.Tap(Ui.Named<Image>(panel, "imageStop"));
-            Assert.True(await Wait.For(() => panel.ListPath.Count == 1));
-            Assert.Equal(wav, File.ReadAllBytes(panel.ListPath[0].Uri));
-            Assert.Equal("1", BadgeText(form, "badgeAudio"));
+            for (int i = 0; i < 2; i++)
+            {
+                AudioRecorderService.RecordingFile = Input($"voce{i}.wav", notes[i]);
+                Ui.Tap(Ui.Named<Image>(panel, "imageRec"));
+                Assert.True(await Wait.For(() => timer.Text == "00:01"));
+                Ui.Tap(Ui.Named<Image>(panel, "imageStop"));
+                Assert.True(await Wait.For(() => panel.ListPath.Count == i + 1));
+            }
+            Assert.Equal("2", BadgeText(form, "badgeAudio"));
             Ui.Tap(Ui.Named<Image>(panel, "imageRec"));
             Assert.True(await Wait.ForToast("Hai raggiunto il numero massimo di audio"));
 
             Ui.Tap(AudioIcon(panel, "Play"));
             Assert.True(await Wait.For(() => CrossSimpleAudioPlayer.IsPlaying));
-            Assert.Equal(wav, CrossSimpleAudioPlayer.LoadedAudio);
+            Assert.Equal(notes[0], CrossSimpleAudioPlayer.LoadedAudio);
             Assert.True(AudioIcon(panel, "Pause").IsEnabled);
             Ui.Tap(AudioIcon(panel, "Pause"));
             Assert.False(CrossSimpleAudioPlayer.IsPlaying);
             Assert.True(AudioIcon(panel, "Play").IsEnabled);
 
-            string saved = panel.ListPath[0].Uri;
+            string deleted = panel.ListPath[0].Uri;
             Ui.Tap(AudioIcon(panel, "Delete"));
             await Confirm("Sei sicuro di voler eliminare l'audio?");
-            Assert.True(await Wait.For(() => panel.ListPath.Count == 0));
-            Assert.False(File.Exists(saved));
-            Assert.False(Ui.Field<Badge>(form, "badgeAudio").Content.IsVisible);
+            Assert.True(await Wait.For(() => panel.ListPath.Count == 1));
+            Assert.False(File.Exists(deleted));
+            Assert.Equal("1", BadgeText(form, "badgeAudio"));
+            AudioRecorderService.RecordingFile = Input("voce2.wav", notes[2]);
+            Ui.Tap(Ui.Named<Image>(panel, "imageRec"));
+            Ui.Tap(Ui.Named<Image>(panel, "imageStop"));
+            Assert.True(await Wait.For(() => panel.ListPath.Count == 2));
+            Assert.Equal("2", BadgeText(form, "badgeAudio"));
+            for (int row = 0; row < 2; row++)
+            {
+                Ui.Tap(AudioIcon(panel, "Play", row));
+                Assert.True(await Wait.For(() => notes[row + 1].SequenceEqual(CrossSimpleAudioPlayer.LoadedAudio)));
+            }
+
+            Ui.Tap(Ui.Named<Image>(panel, "imageClose"));
+            RecordData record = await Save(form, "Note vocali");
+            Assert.Equal(new[] { notes[1], notes[2] }, record.ListAudio.Select(x => BackEnd.Store.Files[x.Uri]));
         }
 
         [Fact]
@@ -189,11 +223,6 @@ namespace EltaNia.Tests
             byte[] wav = Store.Wav(1);
             AudioRecorderService.RecordingFile = Input("voce.wav", wav);
             MainPage form = await NewRecord();
-            Ui.Descendants(form).OfType<Entry>().First(x => x.StyleId == "Descrizione").Text = "Caldaia con foto";
-            Ui.Tap(Ui.Descendants(form).OfType<Picker>().First(x => x.StyleId == "Tipo"));
-            EltaNia.popup.PickerPopup tipo = await Wait.ForPopup<EltaNia.popup.PickerPopup>();
-            Ui.Named<ListView>(tipo, "listViewFixed").NotifyRowTapped(0, null);
-            await Wait.For(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 0);
 
             SliderPhotoView photos = await OpenPanel<SliderPhotoView>(form, "imagePhoto");
             Ui.Tap(Ui.Named<Image>(photos, "buttonAddPhoto"));
@@ -212,12 +241,7 @@ namespace EltaNia.Tests
             await Wait.For(() => audio.ListPath.Count == 1);
             Ui.Tap(Ui.Named<Image>(audio, "imageClose"));
 
-            Ui.Tap(Ui.Field<Image>(form, "imageSave"));
-            ConfirmPopup save = await Wait.ForPopup<ConfirmPopup>();
-            Ui.Named<Switch>(save, "switchGDPR1").IsToggled = true;
-            Ui.Named<Button>(save, "buttonConfirm").SendClicked();
-            Assert.True(await Wait.For(() => BackEnd.Store.Records.Any(x => x.Description == "Caldaia con foto")));
-            RecordData record = BackEnd.Store.Records.Single(x => x.Description == "Caldaia con foto");
+            RecordData record = await Save(form, "Caldaia con foto");
             Assert.Equal(new[] { "Caldaia", "" }, record.ListURI.Select(x => x.Description));
             Assert.Equal(new byte[] { 4, 5, 6 }, BackEnd.Store.Files[record.ListURI[1].Uri]);
             Assert.Equal(new byte[] { 7, 8, 9 }, BackEnd.Store.Files[record.ListVideo.Single().Uri]);

@@ -288,13 +288,11 @@ namespace EltaNia.UIControls
             {
                 stackPlayer.IsVisible = true;
                 var stream = recorder.GetAudioFileStream();
-                // The file name comes from the running counter, so the third recording in a fresh
-                // panel is saved as "2.WAV" in the temp area. The same object goes into both
-                // lists.
-                ListPath.Add(new UriObject(DependencyService.Get<IFileService>().SaveFile(string.Format("{0}.WAV", IndexRecorder), stream, "temp"), DateTime.Now, string.Empty, false));
+                // Each recording gets a new file name in the temp area, so a note still listed is
+                // never overwritten, even after a delete. The same object goes into both lists.
+                ListPath.Add(new UriObject(DependencyService.Get<IFileService>().SaveFile(string.Format("{0}.WAV", Guid.NewGuid()), stream, "temp"), DateTime.Now, string.Empty, false));
                 ListPathToAdd.Add(ListPath.Last());
-                // The counter is raised only after saving, so the next recording gets a new name.
-                // AddRecord also reads it for the badge count.
+                // The counter counts the rows; AddRecord reads it for the badge count.
                 IndexRecorder++;
                 // The timestamp falls back to the current time when the item has none.
                 var path = ListPath.Last() ?? new UriObject();
@@ -528,8 +526,7 @@ namespace EltaNia.UIControls
                     AddRecord(myAudioStream);
                 }
 
-                // Keeping the counter equal to the list count makes the badge match the rows, and
-                // the next file name continues after the last index.
+                // Keeping the counter equal to the list count makes the badge match the rows.
                 IndexRecorder = ListPath.Count; // reset the index of counting record
 
                 if (IndexRecorder > 0)
