@@ -1,13 +1,16 @@
+using EltaNia.Model;
 using EltaNia.Pages;
 using EltaNia.Popup;
 using EltaNia.UIControls;
 using FFImageLoading.Forms;
 using MediaManager;
+using Newtonsoft.Json;
 using Plugin.AudioRecorder;
 using Plugin.Media;
 using Plugin.SimpleAudioPlayer;
 using Server;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -264,11 +267,12 @@ namespace EltaNia.Tests
             Ui.Tap(Ui.Named<Image>(photos, "imageClose"));
 
             videos = await OpenPanel<SliderVideoView>(form, "imageVideo");
-            Assert.True(await Wait.For(() => videos.ListVideoToAdd.Count == 1));
+            Assert.True(await Wait.For(() => videos.ListVideo.Count == 1 && videos.ListVideo[0].Stream != null));
             Ui.Tap(Ui.Descendants(Row(videos, videos.ListVideo.Single())).OfType<Label>().Single());
             VideoPlayerPopup player = await Wait.ForPopup<VideoPlayerPopup>();
             Assert.Equal(Path.GetFileName(record.ListVideo.Single().Uri), CrossMediaManager.Current.LastPlayed);
-            Assert.Equal(new byte[] { 7, 8, 9 }, ((MemoryStream)videos.ListVideoToAdd.Single().Stream).ToArray());
+            Assert.Equal(new byte[] { 7, 8, 9 }, ((MemoryStream)videos.ListVideo.Single().Stream).ToArray());
+            Assert.Empty(videos.ListVideoToAdd);
             Ui.Tap(Ui.Descendants(player).OfType<Image>().First());
             Ui.Tap(Ui.Named<Image>(videos, "videoClose"));
 
@@ -276,6 +280,45 @@ namespace EltaNia.Tests
             Assert.Equal("1", BadgeText(form, "badgeAudio"));
             Ui.Tap(AudioIcon(audio, "Play"));
             Assert.True(await Wait.For(() => wav.SequenceEqual(CrossSimpleAudioPlayer.LoadedAudio ?? new byte[0])));
+        }
+
+        [Fact]
+        public async Task AnEditKeptOnThePhoneKeepsTheServersMediaAsReferencesAndSendsNoneAgain()
+        {
+            RecordData roma = BackEnd.Store.Records.Single(x => x.Description == "Intervento caldaia via Roma");
+            foreach (string name in new[] { "uno.wav", "due.wav", "caldaia.mp4" })
+            {
+                (name.EndsWith(".wav") ? roma.ListAudio : roma.ListVideo).Add(new CalbeVo.UriObject("Media/rec-1/" + name, DateTime.UtcNow, string.Empty, true));
+                BackEnd.Store.Files["Media/rec-1/" + name] = Store.Wav(1);
+            }
+            roma.GDPR1 = true;
+            roma.ListGDPRDetail = new List<CalbeVo.GDPRDetailObject> { new CalbeVo.GDPRDetailObject("GDPR1", "Privacy", true, string.Empty, DateTime.UtcNow) };
+            StartApp();
+            await OpenApp("Manutenzioni");
+            StackLayout cards = Ui.Named<StackLayout>(await Wait.ForPage<ListObjectSaved>(), "stackRecord");
+            await Wait.For(() => cards.Children.Count == 10);
+            Ui.Tap(cards.Children.Cast<RecordCardView>().Single(x => x.Record.Object.Description == roma.Description));
+            MainPage form = await Wait.ForPage<MainPage>();
+            SliderVideoView videos = Ui.Field<SliderVideoView>(form, "VideoSlider");
+            Assert.True(await Wait.For(() => Ui.Named<CollectionView>(videos, "collectionVideo").ItemsSource != null));
+
+            Ui.Tap(Ui.Field<Image>(form, "imageEdit"));
+            Ui.Descendants(form).OfType<Entry>().First(x => x.StyleId == "Descrizione").Text = "Caldaia rifatta";
+            Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.None;
+            Ui.Tap(Ui.Field<Image>(form, "imageSave"));
+            Ui.Named<Button>(await Wait.ForPopup<ConfirmPopup>(), "buttonConfirm").SendClicked();
+            Assert.True(await Wait.ForToast("Il record è stato salvato in locale."));
+            EltaNia.Services.SavedRecord kept = EltaNia.Services.SqlLiteService.GetInstance.SelectRecord(roma.AppGuid, "2a9e4c7d-61b0-4f3e-8d25-7c1a0b9e3f01", roma.RowKey);
+            foreach ((string list, int count) in new[] { (kept.ListPhoto, 2), (kept.ListAudio, 2), (kept.ListVideo, 1) })
+            {
+                Assert.Equal(count, JsonConvert.DeserializeObject<List<LocalMedia>>(list).Count(x => x.IsOnline && x.Path.Contains("/api/Media/rec-1/")));
+            }
+            Assert.Contains("Privacy", kept.ListGdpr);
+            Assert.Empty(BackEnd.Store.Logs);
+
+            Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
+            Assert.True(await Wait.For(() => roma.Description == "Caldaia rifatta"));
+            Assert.Equal(new[] { 2, 2, 1 }, new[] { roma.ListURI.Count, roma.ListAudio.Count, roma.ListVideo.Count });
         }
 
         [Fact]

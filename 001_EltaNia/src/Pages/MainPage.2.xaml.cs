@@ -58,7 +58,13 @@ namespace EltaNia.Pages
                     // fetches. Because this method is async void, the caller goes on before they
                     // finish.
                     Stream stream = await Session.GetStream(video.Uri);
-                    VideoSlider.ListVideoToAdd.Add(new PhotoVideoToSend(stream, video.Uri,video.Description));
+                    // A video already on the server keeps its stream for playing only: as for
+                    // photos and audio, only those not yet online are queued to be sent.
+                    videoToAdd.Stream = stream;
+                    if (!video.IsOnline)
+                    {
+                        VideoSlider.ListVideoToAdd.Add(new PhotoVideoToSend(stream, video.Uri,video.Description));
+                    }
                     VideoSlider.IndicatorBehavior(false);
                 }
                 // UpdateVideo runs only after every stream has been fetched and added.

@@ -1031,6 +1031,14 @@ namespace EltaNia.Popup
                             listLocalAudios.Add(new LocalMedia(audio.Uri, true, audio.Timestamp.HasValue ? Convert.ToDateTime(audio.Timestamp) : DateTime.Now, string.Empty));
                         }
                     }
+                    foreach (var video in listVideo ?? new List<PhotoVideo>())
+                    {
+                        // Videos on the server are kept as references too, and never sent again.
+                        if (video.IsOnline && !listLocalVideos.Any(x => x.Path.Equals(video.Image)))
+                        {
+                            listLocalVideos.Add(new LocalMedia(video.Image, true, DateTime.Now, video.Description));
+                        }
+                    }
                     if (listGdpr == null)
                     {
                         listGdpr = new List<GDPRDetailObject>();
