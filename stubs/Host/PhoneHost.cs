@@ -28,10 +28,20 @@ namespace Host
         public static List<string> Toasts { get; } = new List<string>();
 
         /// <summary>
+        /// The phone's main thread, where the app runs.
+        /// </summary>
+        public static MainThread MainThread { get; } = new MainThread();
+
+        /// <summary>
         /// Sets up the phone with its data in dataFolder and the back end at server
-        /// ("http://127.0.0.1:PORT/api/"), then creates the app and starts it.
+        /// ("http://127.0.0.1:PORT/api/"), then creates the app and starts it on the main thread.
         /// </summary>
         public static App Start(string server, string dataFolder)
+        {
+            return MainThread.Run(() => StartOnMainThread(server, dataFolder));
+        }
+
+        private static App StartOnMainThread(string server, string dataFolder)
         {
             Toasts.Clear();
             Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync();
@@ -79,13 +89,13 @@ namespace Host
 
         private class PlatformServices : IPlatformServices
         {
-            public bool IsInvokeRequired => false;
+            public bool IsInvokeRequired => !MainThread.IsCurrent;
 
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
             public string RuntimePlatform => Device.Android;
 
-            public void BeginInvokeOnMainThread(Action action) => action();
+            public void BeginInvokeOnMainThread(Action action) => MainThread.Post(_ => action(), null);
 
             public Ticker CreateTicker() => new PhoneTicker();
 
@@ -124,13 +134,17 @@ namespace Host
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
                 Timer timer = null;
-                timer = new Timer(_ =>
+                timer = new Timer(_ => MainThread.Post(state =>
                 {
-                    if (!callback())
+                    if (callback())
+                    {
+                        timer.Change(interval, Timeout.InfiniteTimeSpan);
+                    }
+                    else
                     {
                         timer.Dispose();
                     }
-                }, null, interval, interval);
+                }, null), null, interval, Timeout.InfiniteTimeSpan);
             }
 
             public void QuitApplication()
@@ -164,7 +178,7 @@ namespace Host
         {
             private Timer timer;
 
-            protected override void EnableTimer() => timer = new Timer(_ => SendSignals(), null, 16, 16);
+            protected override void EnableTimer() => timer = new Timer(_ => MainThread.Post(state => SendSignals(), null), null, 16, 16);
 
             protected override void DisableTimer() => timer?.Dispose();
         }

@@ -24,7 +24,7 @@ string shown = null;
 DateTime changed = DateTime.Now;
 while (DateTime.Now - changed < TimeSpan.FromSeconds(5))
 {
-    string name = PhoneHost.ShowingPage?.GetType().Name;
+    string name = PhoneHost.MainThread.Run(() => PhoneHost.ShowingPage?.GetType().Name);
     if (name != shown)
     {
         Console.WriteLine($"Showing: {name}");

@@ -18,8 +18,6 @@ namespace EltaNia.Tests
     /// </summary>
     public abstract class AppTest : IDisposable
     {
-        private readonly MainThread mainThread = new MainThread();
-
         protected BackEnd BackEnd { get; } = BackEnd.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "data.json"));
         protected string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "EltaNia.Tests", Guid.NewGuid().ToString());
 
@@ -28,7 +26,7 @@ namespace EltaNia.Tests
         /// </summary>
         protected AppTest()
         {
-            SynchronizationContext.SetSynchronizationContext(mainThread);
+            SynchronizationContext.SetSynchronizationContext(PhoneHost.MainThread);
             foreach (string field in new[] { "instance", "db" })
             {
                 typeof(SqlLiteService).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -87,7 +85,6 @@ namespace EltaNia.Tests
                 await BackEnd.App.StopAsync();
                 await BackEnd.App.DisposeAsync();
             }).Wait();
-            mainThread.Dispose();
         }
     }
 }

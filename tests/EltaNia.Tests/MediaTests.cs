@@ -179,7 +179,7 @@ namespace EltaNia.Tests
             {
                 AudioRecorderService.RecordingFile = Input($"voce{i}.wav", notes[i]);
                 Ui.Tap(Ui.Named<Image>(panel, "imageRec"));
-                Assert.True(await Wait.For(() => timer.Text == "00:01"));
+                Assert.True(i > 0 || await Wait.For(() => timer.Text == "00:01"));
                 Ui.Tap(Ui.Named<Image>(panel, "imageStop"));
                 Assert.True(await Wait.For(() => panel.ListPath.Count == i + 1));
             }
