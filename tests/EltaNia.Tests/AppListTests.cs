@@ -13,12 +13,6 @@ namespace EltaNia.Tests
 {
     public class AppListTests : AppTest
     {
-        private async Task<List<AppCardView>> Cards(ListAppPage page, int count)
-        {
-            await Wait.For(() => Ui.Descendants(page).OfType<AppCardView>().Count() == count);
-            return Ui.Descendants(page).OfType<AppCardView>().ToList();
-        }
-
         private static string CardName(AppCardView card) => Ui.Named<Label>(card, "labelName").Text;
 
         [Fact]

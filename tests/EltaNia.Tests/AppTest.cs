@@ -5,6 +5,8 @@ using System.IO;
 using System.Threading.Tasks;
 using EltaNia.Pages;
 using EltaNia.Services;
+using EltaNia.UIControls;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -52,6 +54,15 @@ namespace EltaNia.Tests
             Ui.Named<Entry>(login, "entryUsername").Text = username;
             Ui.Named<Entry>(login, "entryPassword").Text = password;
             Ui.Tap(Ui.Named<Label>(login, "labelLogin"));
+        }
+
+        /// <summary>
+        /// The app list's cards, once that many show.
+        /// </summary>
+        protected static async Task<List<AppCardView>> Cards(ListAppPage page, int count)
+        {
+            await Wait.For(() => Ui.Descendants(page).OfType<AppCardView>().Count() == count);
+            return Ui.Descendants(page).OfType<AppCardView>().ToList();
         }
 
         /// <summary>

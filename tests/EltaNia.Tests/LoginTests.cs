@@ -94,7 +94,7 @@ namespace EltaNia.Tests
             StartApp();
             await LogIn("mario.rossi@example.com", "Password1!");
             ListAppPage apps = await Wait.ForPage<ListAppPage>();
-            await Wait.For(() => Ui.Descendants(apps).OfType<EltaNia.UIControls.AppCardView>().Count() == 2);
+            await Cards(apps, 2);
 
             BackEnd.Store.Sessions.Clear();
             apps.RefreshCommand.Execute(null);

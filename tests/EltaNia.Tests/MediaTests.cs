@@ -308,7 +308,7 @@ namespace EltaNia.Tests
             Ui.Tap(Ui.Field<Image>(form, "imageSave"));
             Ui.Named<Button>(await Wait.ForPopup<ConfirmPopup>(), "buttonConfirm").SendClicked();
             Assert.True(await Wait.ForToast("Il record è stato salvato in locale."));
-            EltaNia.Services.SavedRecord kept = EltaNia.Services.SqlLiteService.GetInstance.SelectRecord(roma.AppGuid, "2a9e4c7d-61b0-4f3e-8d25-7c1a0b9e3f01", roma.RowKey);
+            EltaNia.Services.SavedRecord kept = EltaNia.Services.SqlLiteService.GetInstance.SelectRecord(roma.AppGuid, EltaNia.Services.Session.User.Guid, roma.RowKey);
             foreach ((string list, int count) in new[] { (kept.ListPhoto, 2), (kept.ListAudio, 2), (kept.ListVideo, 1) })
             {
                 Assert.Equal(count, JsonConvert.DeserializeObject<List<LocalMedia>>(list).Count(x => x.IsOnline && x.Path.Contains("/api/Media/rec-1/")));

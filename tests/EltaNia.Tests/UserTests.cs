@@ -22,7 +22,7 @@ namespace EltaNia.Tests
             StartApp();
             await LogIn("mario.rossi@example.com", "Password1!");
             ListAppPage apps = await Wait.ForPage<ListAppPage>();
-            await Wait.For(() => Ui.Descendants(apps).OfType<EltaNia.UIControls.AppCardView>().Count() == 2);
+            await Cards(apps, 2);
             Ui.Tap(Ui.Named<Image>(apps, "imageUser"));
             UserPopup popup = await Wait.ForPopup<UserPopup>();
             Assert.Equal("mario.rossi@example.com", Ui.Field<Label>(popup, "labelUsername").Text);
