@@ -18,6 +18,7 @@ namespace EltaNia.Tests
         [Fact]
         public async Task AUsersAppsShowAsCardsAndTheOpenedOneIsOpenedAgainAtTheNextStart()
         {
+            BackEnd.Store.Apps.Single(x => x.App.Name == "Sopralluoghi").App.UrlLogo = null;
             StartApp();
             await LogIn("mario.rossi@example.com", "Password1!");
             ListAppPage page = await Wait.ForPage<ListAppPage>();

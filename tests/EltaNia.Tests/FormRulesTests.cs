@@ -103,7 +103,7 @@ namespace EltaNia.Tests
         [Theory]
         [InlineData(EnumPrimaryObject.Single, "", "Rossi")]
         [InlineData(EnumPrimaryObject.Concatenation, "", "Rossi - Bergamo")]
-        [InlineData(EnumPrimaryObject.Formatted, "Cliente @ (@)", "Cliente Rossi (Bergamo)")]
+        [InlineData(EnumPrimaryObject.Formatted, "Cliente @ (@) @", "Cliente Rossi () Bergamo")]
         [InlineData(EnumPrimaryObject.Custom, "", "")]
         public void EachKindOfPrimaryObjectDescribesTheRecord(EnumPrimaryObject type, string formatted, string description)
         {

@@ -171,6 +171,9 @@ namespace EltaNia.Tests
         [Fact]
         public async Task SavingChecksRulesRegexesAndPrimaryFieldsAndConditionsCommandFields()
         {
+            // The condition commands a second field first, with another action.
+            CalbeVo.App app = BackEnd.Store.Apps.Single(x => x.App.Name == "Manutenzioni").App;
+            app.AppContent = app.AppContent.Replace("\"CommandedObjects\":[{", "\"CommandedObjects\":[{\"Object\":\"Codice\",\"ConditionType\":\"Equals\",\"Condition\":\"true\",\"Action\":\"ReadOnly\"},{");
             MainPage page = await NewRecord();
             TapIcon(page, "imageSave");
             Assert.True(await Wait.ForToast("La descrizione è obbligatoria"));
@@ -182,11 +185,15 @@ namespace EltaNia.Tests
             Assert.True(await Wait.ForToast("Il campo Tipo in pagina 1 è obbligatorio"));
 
             StackLayout motivo = Container(page, "Motivo");
+            VisualElement codice = (VisualElement)Field<Entry>(page, "Codice").Parent.Parent;
             Assert.False(motivo.IsVisible);
+            Assert.False(codice.IsEnabled);
             Field<Switch>(page, "Urgente").IsToggled = true;
             Assert.True(motivo.IsVisible);
+            Assert.True(codice.IsEnabled);
             Field<Switch>(page, "Urgente").IsToggled = false;
             Assert.False(motivo.IsVisible);
+            Assert.False(codice.IsEnabled);
 
             Ui.Tap(Ui.Descendants(Container(page, "Regione")).OfType<CustomStackPicker>().First());
             Assert.Equal(new[] { "Milano", "Bergamo" }, Ui.Descendants(Container(page, "Provincia")).OfType<CustomStackPicker>().Select(x => x.Children.OfType<Label>().First().Text));
@@ -252,6 +259,8 @@ namespace EltaNia.Tests
 
             TapIcon(page, "imagePin");
             Assert.True(await Wait.ForToast("Posizione salvata correttamente"));
+            // The second one is south and west of Greenwich.
+            Geolocation.CurrentLocation = new Location(-34.6037, -58.3816);
             TapIcon(page, "imagePin");
             await Answer("È presente una o più posizioni, vuoi aggiungerne una nuova o caricare quelle salvate?", true);
             Assert.True(await Wait.For(() => MainPage.currentObject.Object.Position.Count == 2));
@@ -264,6 +273,8 @@ namespace EltaNia.Tests
             Assert.True(await Wait.For(() => list.ItemsSource?.Cast<object>().Count() == 2));
             Ui.Tap(Row(list, 0));
             Assert.True(await Wait.For(() => Map.Opened.Any(x => x.Latitude == 45.4642)));
+            Ui.Tap(Row(list, 1));
+            Assert.True(await Wait.For(() => Map.Opened.Any(x => x.Latitude == -34.6037 && x.Longitude == -58.3816)));
         }
 
         [Fact]
@@ -282,7 +293,9 @@ namespace EltaNia.Tests
             Assert.True(Ui.Named<Button>(save, "buttonConfirm").IsEnabled);
             Ui.Named<Button>(save, "buttonConfirm").SendClicked();
 
-            Assert.True(await Wait.For(() => BackEnd.Store.Records.Any(x => x.Description == "Pompa nuova")));
+            // Online, it goes to the server at once, not by way of the phone.
+            Assert.True(await Wait.ForToast("Salvataggio effettuato"));
+            Assert.DoesNotContain("Il record è stato salvato in locale.", PhoneHost.Toasts);
             RecordData record = BackEnd.Store.Records.Single(x => x.Description == "Pompa nuova");
             Assert.True(record.GDPR1);
             Assert.Equal("Aperto", record.StateDescription);

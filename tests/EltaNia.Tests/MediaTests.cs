@@ -101,11 +101,16 @@ namespace EltaNia.Tests
         public async Task PhotosAreTakenOrPickedDescribedZoomedDeletedUpToTheLimit()
         {
             Configure("NumMaxPhoto", 2);
-            CrossMedia.CameraPhotoFile = Input("camera.jpg", new byte[] { 1, 2, 3 });
             CrossMedia.GalleryPhotoFile = Input("gallery.jpg", new byte[] { 4, 5, 6 });
             MainPage form = await NewRecord();
             SliderPhotoView panel = await OpenPanel<SliderPhotoView>(form, "imagePhoto");
 
+            // A camera that fails to store its picture leaves the panel usable.
+            CrossMedia.CameraPhotoFile = Path.Combine(DataFolder, "persa.jpg");
+            Ui.Tap(Ui.Named<Image>(panel, "buttonAddPhoto"));
+            Assert.True(await Wait.For(() => BackEnd.Store.Logs.Any(x => x.Message.StartsWith("OnAddPhotoTapped"))));
+            Assert.True(Ui.Named<Image>(panel, "buttonAddPhoto").IsEnabled && Ui.Named<Image>(panel, "buttonLoadPhoto").IsEnabled);
+            CrossMedia.CameraPhotoFile = Input("camera.jpg", new byte[] { 1, 2, 3 });
             Ui.Tap(Ui.Named<Image>(panel, "buttonAddPhoto"));
             Assert.True(await Wait.For(() => panel.ListPhoto.Count == 1));
             Ui.Tap(Ui.Named<Image>(panel, "buttonLoadPhoto"));
@@ -138,10 +143,14 @@ namespace EltaNia.Tests
         [Fact]
         public async Task AVideoIsRecordedConvertedPlayedAndDeleted()
         {
-            CrossMedia.CameraVideoFile = Input("clip.mp4", new byte[] { 7, 8, 9 });
             MainPage form = await NewRecord();
             SliderVideoView panel = await OpenPanel<SliderVideoView>(form, "imageVideo");
 
+            CrossMedia.CameraVideoFile = Path.Combine(DataFolder, "perso.mp4");
+            Ui.Tap(Ui.Named<Image>(panel, "buttonAddVideo"));
+            Assert.True(await Wait.For(() => BackEnd.Store.Logs.Any(x => x.Message.StartsWith("OnAddVideoTapped"))));
+            Assert.True(Ui.Named<Image>(panel, "buttonAddVideo").IsEnabled && Ui.Named<Image>(panel, "buttonLoadVideo").IsEnabled);
+            CrossMedia.CameraVideoFile = Input("clip.mp4", new byte[] { 7, 8, 9 });
             Ui.Tap(Ui.Named<Image>(panel, "buttonAddVideo"));
             Assert.True(await Wait.For(() => panel.ListVideo.Count == 1));
             Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes(panel.ListVideo[0].Image));

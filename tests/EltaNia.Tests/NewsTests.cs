@@ -72,6 +72,7 @@ namespace EltaNia.Tests
             Assert.True(await Wait.For(() => (Ui.Named<CachedImage>(carousel, "imagePhoto").Source as UriImageSource)?.Uri.ToString().EndsWith("ingresso.jpg") == true));
             Ui.Tap(Ui.Named<Image>(carousel, "imageArrowRight"));
             Assert.True(await Wait.For(() => (Ui.Named<CachedImage>(carousel, "imagePhoto").Source as UriImageSource)?.Uri.ToString().EndsWith("scaffali.jpg") == true));
+            Assert.Equal("Ingresso", carousel.ListPhoto[0].Description);
 
             CrossSimpleAudioPlayer.Calls.Clear();
             Ui.Tap(Tappable<Image>(items[1], x => x is AudioStream));
@@ -82,6 +83,13 @@ namespace EltaNia.Tests
             Assert.True(await Wait.For(() => slider.Value > 0));
             Ui.Tap(Ui.Descendants(items[1]).OfType<Image>().Where(x => x.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.CommandParameter is AudioStream)).Last());
             Assert.False(CrossSimpleAudioPlayer.IsPlaying);
+            // Played again to its end, the clip resets the page once.
+            Ui.Tap(Tappable<Image>(items[1], x => x is AudioStream));
+            Assert.True(await Wait.For(() => CrossSimpleAudioPlayer.IsPlaying));
+            int played = CrossSimpleAudioPlayer.Calls.LastIndexOf("Play");
+            Assert.True(await Wait.For(() => CrossSimpleAudioPlayer.Calls.Skip(played).Contains("Stop")));
+            await Task.Delay(500);
+            Assert.Single(CrossSimpleAudioPlayer.Calls.Skip(played), x => x == "Stop");
 
             Ui.Tap(Tappable<StackLayout>(items[0], x => x is CalbeVo.UriObject));
             Assert.True(await Wait.For(() => Launcher.Opened.Any(x => x.EndsWith("/manuale.pdf"))));

@@ -173,9 +173,60 @@ namespace EltaNia.Tests
             Ui.Named<Button>(await Wait.ForPopup<ConfirmPopup>(), "buttonConfirm").SendClicked();
 
             ListObjectSaved page = await Wait.ForPage<ListObjectSaved>();
-            Assert.Contains(BackEnd.Store.Records, x => x.Description == "Inviata all'apertura");
+            Assert.Equal("Caldaia", BackEnd.Store.Records.Single(x => x.Description == "Inviata all'apertura").ListURI.Single().Description);
             Assert.Empty(SqlLiteService.GetInstance.SelectRecords(Manutenzioni, Mario));
             Assert.Contains((await Cards(page, 10)), x => x.Record.Object.Description == "Inviata all'apertura");
+        }
+
+        [Fact]
+        public async Task ARefusedUploadKeepsEachPhoneRecordWholeWithMediaOfItsOwn()
+        {
+            StartApp();
+            await Wait.ForPage<LoginPage>();
+            SavedRecord first = SqlLiteService.GetInstance.SelectRecord(Manutenzioni, Mario, KeepOnPhone("Prima"));
+            KeepOnPhone("Seconda");
+            string online = BackEnd.ApiAddress + "Media/rec-1/caldaia.jpg";
+            List<LocalMedia> photos = JsonConvert.DeserializeObject<List<LocalMedia>>(first.ListPhoto);
+            photos.Add(new LocalMedia(online, true, DateTime.Now, "Caldaia"));
+            first.ListPhoto = JsonConvert.SerializeObject(photos);
+            first.ListPhotoUpdate = JsonConvert.SerializeObject(new List<FileDescription> { new FileDescription(online, "Caldaia vecchia") });
+            first.StateId = "2";
+            first.StateDescription = "Chiuso";
+            SavedObject form = JsonConvert.DeserializeObject<SavedObject>(BackEnd.Store.Records[0].AppContent);
+            form.Description = "Prima";
+            first.JsonContent = JsonConvert.SerializeObject(form);
+            SqlLiteService.GetInstance.UpsertRecord(first);
+            await LogIn("mario.rossi@example.com", "Password1!");
+            ListAppPage apps = await Wait.ForPage<ListAppPage>();
+            await Cards(apps, 2);
+
+            // Meanwhile the app is taken from Mario on the server, which then refuses his records.
+            BackEnd.Store.AppUsers.RemoveAll(x => x.UserId == 1 && x.AppId == 1);
+            Ui.Tap(Ui.Label(apps, "Manutenzioni"));
+            Ui.Named<Button>(await Wait.ForPopup<ConfirmPopup>(), "buttonConfirm").SendClicked();
+            ListObjectSaved page = await Wait.ForPage<ListObjectSaved>();
+            // The resend at the opening and the upload of the list are both refused.
+            Assert.True(await Wait.For(() => PhoneHost.Toasts.Count(x => x == "Il record è stato salvato in locale.") == 2));
+            Ui.Tap(Ui.Named<Image>(page, "imageUploadAll"));
+            Assert.True(await Wait.For(() => PhoneHost.Toasts.Count(x => x == "Il record è stato salvato in locale.") == 4));
+
+            List<SavedRecord> kept = SqlLiteService.GetInstance.SelectRecords(Manutenzioni, Mario);
+            Assert.Equal(2, kept.Count);
+            List<List<LocalMedia>> media = kept.Select(x => JsonConvert.DeserializeObject<List<LocalMedia>>(x.ListPhoto)).ToList();
+            Assert.All(media, x => Assert.True(File.Exists(x.Single(y => !y.IsOnline).Path)));
+            Assert.NotEqual(media[0].Single(x => !x.IsOnline).Path, media[1].Single(x => !x.IsOnline).Path);
+            first = kept.Single(x => x.Id == first.Id);
+            Assert.Contains(JsonConvert.DeserializeObject<List<LocalMedia>>(first.ListPhoto), x => x.IsOnline && x.Path == online);
+            Assert.Equal("Chiuso", first.StateDescription);
+            Assert.Contains("Caldaia vecchia", first.ListPhotoUpdate);
+            Assert.Equal("[]", first.ListVideoUpdate);
+
+            // Opened again, the record's photo captions are not taken for video ones.
+            List<RecordCardView> cards = await Cards(page, 2);
+            Ui.Tap(cards.Single(x => x.Record.IdRecordOffline == first.Id));
+            MainPage opened = await Wait.ForPage<MainPage>();
+            Assert.Equal("Caldaia vecchia", Ui.Field<SliderPhotoView>(opened, "PhotoSlider").ListPhotoToUpdate.Single().Description);
+            Assert.Empty(Ui.Field<SliderVideoView>(opened, "VideoSlider").ListVideoToUpdate);
         }
 
         [Fact]

@@ -116,7 +116,7 @@ namespace EltaNia.Model
         {
             try
             {
-                var action = Conditions.SelectMany(condition => condition.CommandedObjects, (condition, obj) => new { condition, obj }).Where(a => a.condition.Commander.Equals(name)).Select(a => a.obj.Action).FirstOrDefault();
+                var action = Conditions.SelectMany(condition => condition.CommandedObjects, (condition, obj) => new { condition, obj }).Where(a => a.condition.Commander.Equals(name) && a.obj.Object.Equals(Name)).Select(a => a.obj.Action).FirstOrDefault();
 
                 List<Condition> AndConditions = Conditions.SelectMany(condition => condition.CommandedObjects, (condition, obj) => new { condition, obj }).Where(a => a.obj.Object.Equals(Name) && a.obj.Action.Equals(action)).Select(a => a.condition).ToList();
 

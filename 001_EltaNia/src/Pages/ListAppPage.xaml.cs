@@ -190,9 +190,10 @@ namespace EltaNia.Pages
                                 indicator.IsVisible = true;
                                 indicator.IsRunning = true;
 
+                                // The page stays busy until the app is open.
                                 await Task.Run(() =>
                                 {
-                                    Device.BeginInvokeOnMainThread(async () =>
+                                    return Device.InvokeOnMainThreadAsync(async () =>
                                     {
                                         await SelectApp(app);
                                     });
@@ -341,7 +342,8 @@ namespace EltaNia.Pages
 
 
                 //#2 Aggiorno URL_LOGO e CODE
-                await SecureStorage.SetAsync("URL_LOGO", Session.AppWithValues.App.UrlLogo);
+                // An app without a logo stores an empty address: the storage takes no null.
+                await SecureStorage.SetAsync("URL_LOGO", Session.AppWithValues.App.UrlLogo ?? string.Empty);
                 await SecureStorage.SetAsync("CODE", item.App.Code);
 
                 //#3 Recupero eventuali record salvati da caricare

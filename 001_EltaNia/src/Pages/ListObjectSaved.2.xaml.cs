@@ -482,7 +482,7 @@ namespace EltaNia.Pages
                         listVideo.Add(new PhotoVideoToSend(stream, itemVideo.Uri, itemVideo.Description));
                     }
 
-                    var result = await ConfirmPopup.SaveRecord(true, JsonConvert.SerializeObject(item.Object), item.RowKey, listPhoto, new List<PhotoVideo>(), item.ListPhotoToUpdate, item.ListVideoToUpdate, item.ListAudio, new List<UriObject>(), listVideo, new List<PhotoVideo>(), null, true, Navigation, false, item.GDPR1, item.GDPR2, item.GDPR3, item.ListGDPRDetail, string.Empty, string.Empty, false);
+                    var result = await ConfirmPopup.SaveRecord(true, JsonConvert.SerializeObject(item.Object), item.RowKey, listPhoto, new List<PhotoVideo>(), item.ListPhotoToUpdate, item.ListVideoToUpdate, item.ListAudio, new List<UriObject>(), listVideo, new List<PhotoVideo>(), null, true, Navigation, false, item.GDPR1, item.GDPR2, item.GDPR3, item.ListGDPRDetail, item.StateId, item.StateDescription, false);
 
                     if (result)
                     {

@@ -268,9 +268,10 @@ namespace EltaNia.Pages
 
                     foreach (var val in listLocalAudio)
                     {
-                        // Audio is sent as a path reference for every entry, whether online or
-                        // not; the online flag travels with it.
-                        listAudioToSend.Add(new UriObject(val.Path, val.Timestamp, "", val.IsOnline));
+                        // As for photos and videos, only audio not yet online is sent; the online
+                        // entries are handed on as references below.
+                        if (!val.IsOnline)
+                            listAudioToSend.Add(new UriObject(val.Path, val.Timestamp, "", val.IsOnline));
                     }
 
                     var listLocalVideo = JsonConvert.DeserializeObject<List<LocalMedia>>(item.ListVideo);
@@ -286,10 +287,9 @@ namespace EltaNia.Pages
                     }
 
                     var listGdpr = JsonConvert.DeserializeObject<List<GDPRDetailObject>>(item.ListGdpr);
-                    // The photo update list is passed twice, for both update parameters; the
-                    // second holds a photo slot, so changing one argument position alone shifts
-                    // every later one.
-                    var result = await ConfirmPopup.SaveRecord(true, item.JsonContent, item.RowKey, listPhotoToSend, new List<PhotoVideo>(), listPhotoUpdate, listPhotoUpdate, listAudioToSend, new List<UriObject>(), listVideoToSend, new List<PhotoVideo>(), null, true, Navigation, true, item.GDPR1, item.GDPR2, item.GDPR3, listGdpr, "", "", isManually);
+                    // The media already online, and the record's state, go along as they are, so
+                    // that a refused upload keeps them on the phone.
+                    var result = await ConfirmPopup.SaveRecord(true, item.JsonContent, item.RowKey, listPhotoToSend, listLocalMedia.Where(x => x.IsOnline).Select(x => new PhotoVideo(x.Path, true, x.Description, true)).ToList(), listPhotoUpdate, listVideoUpload, listAudioToSend, listLocalAudio.Where(x => x.IsOnline).Select(x => new UriObject(x.Path, x.Timestamp, "", true)).ToList(), listVideoToSend, listLocalVideo.Where(x => x.IsOnline).Select(x => new PhotoVideo(x.Path, true, x.Description, true)).ToList(), null, true, Navigation, true, item.GDPR1, item.GDPR2, item.GDPR3, listGdpr, item.StateId, item.StateDescription, isManually);
 
                     // A record is deleted locally only after a successful send, so a failed upload
                     // keeps it for the next run. An exception thrown for one record ends the whole

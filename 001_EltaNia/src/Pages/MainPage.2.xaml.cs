@@ -29,9 +29,9 @@ namespace EltaNia.Pages
             try
             {
                 VideoSlider.ClearList();
-                // ListVideoToUpdate is taken from ListPhotoToUpdate, not a video list. When that
-                // is null an empty list is used, so the slider never holds null here.
-                VideoSlider.ListVideoToUpdate = currentObject.ListPhotoToUpdate ?? new List<FileDescription>();
+                // When the record has no video update list an empty one is used, so the slider
+                // never holds null here.
+                VideoSlider.ListVideoToUpdate = currentObject.ListVideoToUpdate ?? new List<FileDescription>();
                 // The badge shows the number of videos. With no videos the text is emptied and the
                 // badge hidden, so it never shows "0".
                 if (currentObject.ListVideo.Count > 0)

@@ -29,6 +29,7 @@ namespace EltaNia.Pages
                     case "png":
                     case "tiff":
                     case "bmp":
+                    case "svg":
                         return ImageSource.FromResource("EltaNia.Images.Extensions.picture.png");
                     case "doc":
                     case "dot":
@@ -39,7 +40,6 @@ namespace EltaNia.Pages
                     case "dotm":
                     case "docb":
                         return ImageSource.FromResource("EltaNia.Images.Extensions.word.png");
-                    case "svg":
                     case "xls":
                     case "xlt":
                     case "xlm":

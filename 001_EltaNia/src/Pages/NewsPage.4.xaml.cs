@@ -22,6 +22,8 @@ namespace EltaNia.Pages
 
             public void PlaybackEnded(object sender, EventArgs e)
             {
+                // The handler is held only while this item's clip plays.
+                CrossSimpleAudioPlayer.Current.PlaybackEnded -= PlaybackEnded;
                 page.ResetAudio(page.listImagesAudioPlay, page.listImagesAudioPause, page.listSlider);
             }
 
@@ -33,6 +35,7 @@ namespace EltaNia.Pages
                     // nothing is playing and ends its loop.
                     page.isAudioPlaying = false;
                     page.sliderPlaying = string.Empty;
+                    CrossSimpleAudioPlayer.Current.PlaybackEnded -= PlaybackEnded;
                     CrossSimpleAudioPlayer.Current.Stop();
                     page.ResetAudio(page.listImagesAudioPlay, page.listImagesAudioPause, page.listSlider);
                 }
@@ -240,9 +243,9 @@ namespace EltaNia.Pages
                     // A cached stream may have been read to its end by an earlier play. Rewinding
                     // it first lets Load start from the beginning.
                     audio.Stream.Position = 0;
-                    // This subscribes to the shared player's PlaybackEnded on every play and never
-                    // unsubscribes, so repeated plays add repeated handlers. ResetAudio then runs
-                    // once per subscription.
+                    // The item's handler is taken off the shared player before it is added, and it
+                    // takes itself off at the end or at a pause, so repeated plays never stack it.
+                    CrossSimpleAudioPlayer.Current.PlaybackEnded -= section.item.PlaybackEnded;
                     CrossSimpleAudioPlayer.Current.PlaybackEnded += section.item.PlaybackEnded;
                     CrossSimpleAudioPlayer.Current.Load(audio.Stream);
 

@@ -254,14 +254,13 @@ namespace EltaNia.Services
             try
             {
                 // The comgooglemaps scheme is tried first and gets no coordinate check. The
-                // platform map is used only when both latitude and longitude are strictly
-                // positive; a point with a zero or negative coordinate (west or south) goes to the
-                // toast instead.
+                // platform map is used only when both latitude and longitude are set (not zero),
+                // in any hemisphere; an unset position goes to the toast instead.
                 if (await Launcher.CanOpenAsync($"comgooglemaps://"))
                 {
                     await Launcher.OpenAsync($"comgooglemaps://?q={position.Latitude},{position.Longitude} (Pin)");
                 }
-                else if (position.Longitude > 0 && position.Latitude > 0)
+                else if (position.Longitude != 0 && position.Latitude != 0)
                 {
                     await Map.OpenAsync(position.Latitude, position.Longitude, new MapLaunchOptions { Name = "Pin" });
                 }

@@ -38,6 +38,7 @@ namespace EltaNia.UIControls
         private int rowIndexGrid = 0;
         private bool isRunningTimer = false;
         private int _duration;
+        private int _timerRun;
         public ObjectDetail CurrentObject { get; set; }
 
         public Badge Badge { get; set; }
@@ -231,6 +232,9 @@ namespace EltaNia.UIControls
             // minutes and seconds: 75 ticks show "01:15". Hours are not shown, so 3600 ticks show
             // "00:00".
             _duration = 0;
+            // Each start has its own run, so a loop left in its delay by a quick stop and new start
+            // ends instead of counting beside the new one.
+            var run = ++_timerRun;
 
             while (isRunningTimer)
             {
@@ -238,7 +242,7 @@ namespace EltaNia.UIControls
 
                 // The flag is checked again after the delay, so a stop during that second does not
                 // add an extra tick to the label.
-                if (!isRunningTimer)
+                if (!isRunningTimer || run != _timerRun)
                 {
                     return;
                 }

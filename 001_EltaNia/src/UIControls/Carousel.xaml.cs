@@ -267,7 +267,10 @@ namespace EltaNia.UIControls
            {
                 // This also runs with null arguments when navigating, so it must read the text
                 // from the entry rather than from the event args. If ListPhoto is empty, the
-                // indexer throws and the exception is only logged.
+                // indexer throws and the exception is only logged. A news carousel has no caption
+                // entry, so it changes no description.
+                if (isFromNews)
+                    return;
                 ListPhoto[_indexPhoto].Description = entryDescription.Text;
                 if (SliderPhotoView != null)
                 {

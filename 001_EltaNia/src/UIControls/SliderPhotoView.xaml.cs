@@ -367,59 +367,73 @@ namespace EltaNia.UIControls
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    // Both buttons are disabled while a capture is in progress, so a second tap
-                    // cannot start a parallel camera or picker session.
-                    buttonAddPhoto.IsEnabled = false;
-                    buttonLoadPhoto.IsEnabled = false;
-
-                    if (!await CheckPermissions())
+                    try
                     {
-                        buttonAddPhoto.IsEnabled = true;
-                        buttonLoadPhoto.IsEnabled = true;
-                        return;
-                    }
+                        // Both buttons are disabled while a capture is in progress, so a second tap
+                        // cannot start a parallel camera or picker session.
+                        buttonAddPhoto.IsEnabled = false;
+                        buttonLoadPhoto.IsEnabled = false;
 
-                    await CrossMedia.Current.Initialize();
-
-                        // The camera path only runs when the device reports both a camera and
-                        // photo capture support. Otherwise only a toast is shown.
-                        if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakePhotoSupported)
+                        if (!await CheckPermissions())
                         {
-                            //Lettura dalle opzioni presenti nella configuraizoni di applicazione
-                            string fileName = string.Concat(DateTime.Now.ToString("yyyyMMdd_HHmmss"), ".jpg");
-                            var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
-                            {
-                                Directory = "TorvaVio",
-                                DefaultCamera = CameraDevice.Rear,
-                                Name = fileName,
-                                PhotoSize = (conf != null && conf.ImageResizeRate >= 0 && conf.ImageResizeRate < 6) ? (PhotoSize)conf.ImageResizeRate : PhotoSize.Large,
-                                CompressionQuality = (conf != null && conf.ImageCompressionRate > 0) ? Convert.ToInt32(conf.ImageCompressionRate) : 75,
-                                SaveToAlbum = true,
-                                RotateImage = true
-                            });
-
-                            // The plugin returns null when the user cancels the camera or picker.
-                            // Nothing is added in that case, and the buttons are re-enabled.
-                            if (file == null)
-                            {
-                                buttonAddPhoto.IsEnabled = true;
-                                buttonLoadPhoto.IsEnabled = true;
-                                return;
-                            }
-
-                            // The record is flagged as modified only after a photo was actually
-                            // obtained.
-                            if (mainPage != null)
-                                mainPage.SetLabelModifiedVisiblity(true);
-
-                            AddImageToGrid(file);
                             buttonAddPhoto.IsEnabled = true;
                             buttonLoadPhoto.IsEnabled = true;
+                            return;
                         }
-                        else
-                        {
-                            DependencyService.Get<IGetToast>().GetToast("Errore durante il caricamento della fotocamera", "", false);
-                        }
+
+                        await CrossMedia.Current.Initialize();
+
+                            // The camera path only runs when the device reports both a camera and
+                            // photo capture support. Otherwise only a toast is shown.
+                            if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakePhotoSupported)
+                            {
+                                //Lettura dalle opzioni presenti nella configuraizoni di applicazione
+                                string fileName = string.Concat(DateTime.Now.ToString("yyyyMMdd_HHmmss"), ".jpg");
+                                var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                                {
+                                    Directory = "TorvaVio",
+                                    DefaultCamera = CameraDevice.Rear,
+                                    Name = fileName,
+                                    PhotoSize = (conf != null && conf.ImageResizeRate >= 0 && conf.ImageResizeRate < 6) ? (PhotoSize)conf.ImageResizeRate : PhotoSize.Large,
+                                    CompressionQuality = (conf != null && conf.ImageCompressionRate > 0) ? Convert.ToInt32(conf.ImageCompressionRate) : 75,
+                                    SaveToAlbum = true,
+                                    RotateImage = true
+                                });
+
+                                // The plugin returns null when the user cancels the camera or picker.
+                                // Nothing is added in that case, and the buttons are re-enabled.
+                                if (file == null)
+                                {
+                                    buttonAddPhoto.IsEnabled = true;
+                                    buttonLoadPhoto.IsEnabled = true;
+                                    return;
+                                }
+
+                                // The record is flagged as modified only after a photo was actually
+                                // obtained.
+                                if (mainPage != null)
+                                    mainPage.SetLabelModifiedVisiblity(true);
+
+                                AddImageToGrid(file);
+                                buttonAddPhoto.IsEnabled = true;
+                                buttonLoadPhoto.IsEnabled = true;
+                            }
+                            else
+                            {
+                                DependencyService.Get<IGetToast>().GetToast("Errore durante il caricamento della fotocamera", "", false);
+                            }
+                    }
+                    catch (Exception exc)
+                    {
+                        Logger.INSTANCE.SendLog(new Log(DateTime.Now, "SliderPhotoView", "OnAddPhotoTapped(object o, EventArgs e)", string.Empty, exc.ToString(), string.Empty, Session.User != null ? Session.User.Username : new UserClient().Username, Session.DeviceInfo, string.Empty));
+                    }
+                    finally
+                    {
+                        // The buttons come back on every way out, a failure and a missing
+                        // camera included.
+                        buttonAddPhoto.IsEnabled = true;
+                        buttonLoadPhoto.IsEnabled = true;
+                    }
                 });
             }
             catch(Exception exc)
@@ -454,39 +468,53 @@ namespace EltaNia.UIControls
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    buttonAddPhoto.IsEnabled = false;
-                    buttonLoadPhoto.IsEnabled = false;
-
-                    if (!await CheckPermissions())
+                    try
                     {
+                        buttonAddPhoto.IsEnabled = false;
+                        buttonLoadPhoto.IsEnabled = false;
+
+                        if (!await CheckPermissions())
+                        {
+                            buttonAddPhoto.IsEnabled = true;
+                            buttonLoadPhoto.IsEnabled = true;
+                            return;
+                        }
+
+                        await CrossMedia.Current.Initialize();
+
+                        var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                        {
+                            PhotoSize = PhotoSize.Medium,
+                            CompressionQuality = 75,
+                            RotateImage = true
+                        });
+
+                        // Same as the camera path: a null result means the pick was cancelled.
+                        if (file == null)
+                        {
+                            buttonAddPhoto.IsEnabled = true;
+                            buttonLoadPhoto.IsEnabled = true;
+                            return;
+                        }
+
+                        if (mainPage != null)
+                            mainPage.SetLabelModifiedVisiblity(true);
+
+                        AddImageToGrid(file);
                         buttonAddPhoto.IsEnabled = true;
                         buttonLoadPhoto.IsEnabled = true;
-                        return;
                     }
-
-                    await CrossMedia.Current.Initialize();
-
-                    var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                    catch (Exception exc)
                     {
-                        PhotoSize = PhotoSize.Medium,
-                        CompressionQuality = 75,
-                        RotateImage = true
-                    });
-
-                    // Same as the camera path: a null result means the pick was cancelled.
-                    if (file == null)
+                        Logger.INSTANCE.SendLog(new Log(DateTime.Now, "SliderPhotoView", "OnLoadPhotoTapped", string.Empty, exc.ToString(), string.Empty, Session.User != null ? Session.User.Username : new UserClient().Username, Session.DeviceInfo, string.Empty));
+                    }
+                    finally
                     {
+                        // The buttons come back on every way out, a failure and a missing
+                        // camera included.
                         buttonAddPhoto.IsEnabled = true;
                         buttonLoadPhoto.IsEnabled = true;
-                        return;
                     }
-
-                    if (mainPage != null)
-                        mainPage.SetLabelModifiedVisiblity(true);
-
-                    AddImageToGrid(file);
-                    buttonAddPhoto.IsEnabled = true;
-                    buttonLoadPhoto.IsEnabled = true;
                 });
             }
             catch(Exception exc)

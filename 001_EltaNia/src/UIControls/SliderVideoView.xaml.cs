@@ -379,92 +379,110 @@ namespace EltaNia.UIControls
                 // reach this method's catch or finally.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    // Both buttons are locked while capture is in progress, so a second tap cannot
-                    // start a second capture or pick.
-                    buttonAddVideo.IsEnabled = false;
-                    buttonLoadVideo.IsEnabled = false;
-                    
-                    if (! await CheckPermissions())
+                    try
                     {
+                        // Both buttons are locked while capture is in progress, so a second tap cannot
+                        // start a second capture or pick.
+                        buttonAddVideo.IsEnabled = false;
+                        buttonLoadVideo.IsEnabled = false;
+                    
+                        if (! await CheckPermissions())
+                        {
+                            buttonAddVideo.IsEnabled = true;
+                            buttonLoadVideo.IsEnabled = true;
+                        
+                            return;
+                        }
+
+                        await CrossMedia.Current.Initialize();
+
+                        // The camera must be present and photo, video capture and video pick must all
+                        // be supported. If any one fails, capture is aborted with a toast.
+                        if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported ||
+                            !CrossMedia.Current.IsTakeVideoSupported || !CrossMedia.Current.IsPickVideoSupported)
+                        {                                                
+                            DependencyService.Get<IGetToast>().GetToast("Errore durante il caricamento della fotocamera", "", false);
+                        
+                            return;
+                        }
+
+                        var filename = DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".mp4";
+
+                        // CompressionQuality falls back to 75 when no configuration exists or its rate
+                        // is zero or negative. For example, a rate of 60 gives 60 and a rate of 0
+                        // gives 75. Recording is capped at 30 seconds.
+                        var file = await CrossMedia.Current.TakeVideoAsync(new StoreVideoOptions
+                        {
+                            Directory = "TorvaVio",
+                            DefaultCamera = CameraDevice.Rear,
+                            Name = filename,
+                            CompressionQuality = conf != null && conf.ImageCompressionRate > 0 ? Convert.ToInt32(conf.ImageCompressionRate) : 75,
+                            SaveToAlbum = true,
+                            Quality = VideoQuality.Medium,
+                            DesiredLength = TimeSpan.FromSeconds(30)
+                        });
+
+                        // A null file means the user cancelled, so only the buttons are restored.
+                        if (file == null)
+                        {
+                            buttonAddVideo.IsEnabled = true;
+                            buttonLoadVideo.IsEnabled = true;
+
+                            return;
+                        }
+                    
+                        indicator.IsVisible = true;
+                        indicator.IsRunning = true;
+
+                        // The target is a new name, seventeen digits of time (to the millisecond) plus
+                        // an underscore and ".mp4", in the same folder as the recorded clip. The
+                        // capture is named to the second, so even a clip shorter than a second is left
+                        // separate from the converted one.
+                        var newfile = Path.GetDirectoryName(file.Path) + "/"  + DateTime.Now.ToString("yyyyMMdd_HHmmssfff") + ".mp4";
+
+                        // Android converts the clip through the platform IVideoConverter service.
+                        // Other platforms copy the file unchanged.
+                        if (Device.RuntimePlatform == Device.Android)
+                        {
+                            await DependencyService.Get<IVideoConverter>().Convert(file.Path, newfile);
+                        }
+                        else
+                        {
+                            File.Copy(file.Path, newfile);
+                        }
+
+                        // The original capture is removed once the converted or copied file exists, so
+                        // only the new file is listed.
+                        if (File.Exists(file.Path))
+                        {
+                            File.Delete(file.Path);
+                        }
+
+                        // The record is flagged as modified before the clip is added to the list.
+                        mainPage?.SetLabelModifiedVisiblity(true);
+                        AddVideoToGrid(newfile);
+
+                        indicator.IsVisible = false;
+                        indicator.IsRunning = false;
+
                         buttonAddVideo.IsEnabled = true;
                         buttonLoadVideo.IsEnabled = true;
-                        
-                        return;
                     }
-
-                    await CrossMedia.Current.Initialize();
-
-                    // The camera must be present and photo, video capture and video pick must all
-                    // be supported. If any one fails, capture is aborted with a toast.
-                    if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported ||
-                        !CrossMedia.Current.IsTakeVideoSupported || !CrossMedia.Current.IsPickVideoSupported)
-                    {                                                
-                        DependencyService.Get<IGetToast>().GetToast("Errore durante il caricamento della fotocamera", "", false);
-                        
-                        return;
+                    catch (Exception ex)
+                    {
+                        Logger.INSTANCE.SendLog(new Log(
+                           DateTime.Now, GetType().Name, "OnAddVideoTapped(object o, EventArgs e)", string.Empty, ex.ToString(),
+                           string.Empty, (Session.User ?? new UserClient()).Username, Session.DeviceInfo, string.Empty)
+                       );
                     }
-
-                    var filename = DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".mp4";
-
-                    // CompressionQuality falls back to 75 when no configuration exists or its rate
-                    // is zero or negative. For example, a rate of 60 gives 60 and a rate of 0
-                    // gives 75. Recording is capped at 30 seconds.
-                    var file = await CrossMedia.Current.TakeVideoAsync(new StoreVideoOptions
+                    finally
                     {
-                        Directory = "TorvaVio",
-                        DefaultCamera = CameraDevice.Rear,
-                        Name = filename,
-                        CompressionQuality = conf != null && conf.ImageCompressionRate > 0 ? Convert.ToInt32(conf.ImageCompressionRate) : 75,
-                        SaveToAlbum = true,
-                        Quality = VideoQuality.Medium,
-                        DesiredLength = TimeSpan.FromSeconds(30)
-                    });
-
-                    // A null file means the user cancelled, so only the buttons are restored.
-                    if (file == null)
-                    {
+                        // The indicator stops and the buttons come back on every way out, a failure
+                        // and a missing camera included.
+                        IndicatorBehavior(false);
                         buttonAddVideo.IsEnabled = true;
                         buttonLoadVideo.IsEnabled = true;
-
-                        return;
                     }
-                    
-                    indicator.IsVisible = true;
-                    indicator.IsRunning = true;
-
-                    // The target is a new name, seventeen digits of time (to the millisecond) plus
-                    // an underscore and ".mp4", in the same folder as the recorded clip. The
-                    // capture is named to the second, so even a clip shorter than a second is left
-                    // separate from the converted one.
-                    var newfile = Path.GetDirectoryName(file.Path) + "/"  + DateTime.Now.ToString("yyyyMMdd_HHmmssfff") + ".mp4";
-
-                    // Android converts the clip through the platform IVideoConverter service.
-                    // Other platforms copy the file unchanged.
-                    if (Device.RuntimePlatform == Device.Android)
-                    {
-                        await DependencyService.Get<IVideoConverter>().Convert(file.Path, newfile);
-                    }
-                    else
-                    {
-                        File.Copy(file.Path, newfile);
-                    }
-
-                    // The original capture is removed once the converted or copied file exists, so
-                    // only the new file is listed.
-                    if (File.Exists(file.Path))
-                    {
-                        File.Delete(file.Path);
-                    }
-
-                    // The record is flagged as modified before the clip is added to the list.
-                    mainPage?.SetLabelModifiedVisiblity(true);
-                    AddVideoToGrid(newfile);
-
-                    indicator.IsVisible = false;
-                    indicator.IsRunning = false;
-
-                    buttonAddVideo.IsEnabled = true;
-                    buttonLoadVideo.IsEnabled = true;
                 });
 
             }
@@ -507,49 +525,65 @@ namespace EltaNia.UIControls
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    buttonAddVideo.IsEnabled = false;
-                    buttonLoadVideo.IsEnabled = false;
-
-                    if (!await CheckPermissions())
+                    try
                     {
-                        buttonAddVideo.IsEnabled = true;
-                        buttonLoadVideo.IsEnabled = true;
+                        buttonAddVideo.IsEnabled = false;
+                        buttonLoadVideo.IsEnabled = false;
+
+                        if (!await CheckPermissions())
+                        {
+                            buttonAddVideo.IsEnabled = true;
+                            buttonLoadVideo.IsEnabled = true;
                         
-                        return;
-                    }
+                            return;
+                        }
 
-                    await CrossMedia.Current.Initialize();
+                        await CrossMedia.Current.Initialize();
 
-                    MediaFile file = null;
+                        MediaFile file = null;
 
-                    file = await CrossMedia.Current.PickVideoAsync();
+                        file = await CrossMedia.Current.PickVideoAsync();
 
-                    if (file == null)
-                    {
+                        if (file == null)
+                        {
+                            buttonAddVideo.IsEnabled = true;
+                            buttonLoadVideo.IsEnabled = true;
+
+                            return;
+                        }
+
+                        // The output goes next to the picked file under a time-stamped name, so the
+                        // gallery original is not overwritten.
+                        var newfile = Path.GetDirectoryName(file.Path) + "/" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".mp4";
+
+                        if (Device.RuntimePlatform == Device.Android)
+                        {
+                            await DependencyService.Get<IVideoConverter>().Convert(file.Path, newfile);
+                        }
+                        else
+                        {
+                            File.Copy(file.Path, newfile);
+                        }
+
+                        mainPage?.SetLabelModifiedVisiblity(true);
+                        AddVideoToGrid(newfile);
+
                         buttonAddVideo.IsEnabled = true;
                         buttonLoadVideo.IsEnabled = true;
-
-                        return;
                     }
-
-                    // The output goes next to the picked file under a time-stamped name, so the
-                    // gallery original is not overwritten.
-                    var newfile = Path.GetDirectoryName(file.Path) + "/" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".mp4";
-
-                    if (Device.RuntimePlatform == Device.Android)
+                    catch (Exception ex)
                     {
-                        await DependencyService.Get<IVideoConverter>().Convert(file.Path, newfile);
+                        Logger.INSTANCE.SendLog(new Log(
+                           DateTime.Now, GetType().Name, "OnLoadVideoTapped", string.Empty, ex.ToString(),
+                           string.Empty, (Session.User ?? new UserClient()).Username, Session.DeviceInfo, string.Empty)
+                       );
                     }
-                    else
+                    finally
                     {
-                        File.Copy(file.Path, newfile);
+                        // The buttons come back on every way out, a failure included.
+                        buttonAddVideo.IsEnabled = true;
+                        buttonLoadVideo.IsEnabled = true;
                     }
-
-                    mainPage?.SetLabelModifiedVisiblity(true);
-                    AddVideoToGrid(newfile);
-
-                    buttonAddVideo.IsEnabled = true;
-                    buttonLoadVideo.IsEnabled = true;
                 });
 
             }

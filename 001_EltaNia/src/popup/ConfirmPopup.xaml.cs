@@ -227,10 +227,10 @@ namespace EltaNia.Popup
             {
                 // When editing, the consents stored on the record are shown with their saved
                 // values. They carry no mandatory marker, and Confirm is not disabled here.
-                if (currentObject.ListGDPRDetail.Count > 0)
+                if (this.currentObject.ListGDPRDetail.Count > 0)
                 {
                     var count = 1;
-                    foreach (GDPRDetailObject gdpr in currentObject.ListGDPRDetail)
+                    foreach (GDPRDetailObject gdpr in this.currentObject.ListGDPRDetail)
                     {
                         switch (count)
                         {
@@ -465,7 +465,7 @@ namespace EltaNia.Popup
                                 return;
                             }
                             // Missing media views are replaced with empty ones so that
-                            // SaveLocalRecord always receives non-null lists.
+                            // SaveRecord always receives non-null lists.
                             if (SliderPhotoView == null)
                             {
                                 SliderPhotoView = new SliderPhotoView(false, null, null);
@@ -478,7 +478,9 @@ namespace EltaNia.Popup
                             {
                                 audioView = new AudioView(null, null);
                             }
-                            SaveLocalRecord(isEditing, obj, rowKey, SliderPhotoView.ListPhotoToAdd, SliderPhotoView.ListPhoto, SliderPhotoView.ListPhotoToUpdate, SliderVideoView.ListVideoToUpdate, audioView.ListPathToAdd, audioView.ListPath, SliderVideoView.ListVideoToAdd, SliderVideoView.ListVideo, listObjectSavedPage, Navigation, blockNavigation: false, switchGDPR1.IsToggled, switchGDPR2.IsToggled, switchGDPR3.IsToggled, currentObject.ListGDPRDetail, currentObject.StateId, currentObject.StateDescription);
+                            // Online, the record goes to the server at once; SaveRecord keeps it on
+                            // the phone only when the server does not take it.
+                            await SaveRecord(isEditing, JsonConvert.SerializeObject(obj), rowKey, SliderPhotoView.ListPhotoToAdd, SliderPhotoView.ListPhoto, SliderPhotoView.ListPhotoToUpdate, SliderVideoView.ListVideoToUpdate, audioView.ListPathToAdd, audioView.ListPath, SliderVideoView.ListVideoToAdd, SliderVideoView.ListVideo, listObjectSavedPage, loadRecordFromLocal, Navigation, blockNavigation: false, switchGDPR1.IsToggled, switchGDPR2.IsToggled, switchGDPR3.IsToggled, currentObject.ListGDPRDetail, currentObject.StateId, currentObject.StateDescription);
                         }
                         else
                         {
@@ -550,7 +552,7 @@ namespace EltaNia.Popup
                                 if (!photo.IsOnline)
                                 {
                                     var bytes = File.ReadAllBytes(photo.Path);
-                                    listPhotoToAdd.Add(new PhotoVideoToSend(new MemoryStream(bytes), photo.Path, string.Empty));
+                                    listPhotoToAdd.Add(new PhotoVideoToSend(new MemoryStream(bytes), photo.Path, photo.Description));
                                 }
                             }
                             var listPhotoUpdate = string.IsNullOrEmpty(record.ListPhotoUpdate) ? new List<FileDescription>() : JsonConvert.DeserializeObject<List<FileDescription>>(record.ListPhotoUpdate);
@@ -571,14 +573,15 @@ namespace EltaNia.Popup
                                 if (!video.IsOnline)
                                 {
                                     var bytes = File.ReadAllBytes(video.Path);
-                                    listVideosToAdd.Add(new PhotoVideoToSend(new MemoryStream(bytes), video.Path, string.Empty));
+                                    listVideosToAdd.Add(new PhotoVideoToSend(new MemoryStream(bytes), video.Path, video.Description));
                                 }
                             }
                             var listGdpr = JsonConvert.DeserializeObject<List<GDPRDetailObject>>(record.ListGdpr);
-                            // Every cached record is resent as an edit under its stored rowKey.
-                            // blockNavigation and loadRecordFromLocal stop SaveRecord from popping
-                            // the modal once per record inside this loop.
-                            var isSaved = await SaveRecord(true, record.JsonContent, record.RowKey, listPhotoToAdd, new List<EltaNia.Model.PhotoVideo>(), listPhotoUpdate, listVideoUpdate, listAudioToAdd, new List<UriObject>(), listVideosToAdd, new List<EltaNia.Model.PhotoVideo>(), listObjectSavedPage, loadRecordFromLocal, Navigation, blockNavigation: true, record.GDPR1, record.GDPR2, record.GDPR3, listGdpr);
+                            // Every cached record is resent as an edit under its stored rowKey, with
+                            // its online media as references and its state, which a refused resend
+                            // keeps on the phone. blockNavigation and loadRecordFromLocal stop
+                            // SaveRecord from popping the modal once per record inside this loop.
+                            var isSaved = await SaveRecord(true, record.JsonContent, record.RowKey, listPhotoToAdd, listPhotos.Where(x => x.IsOnline).Select(x => new EltaNia.Model.PhotoVideo(x.Path, true, x.Description, true)).ToList(), listPhotoUpdate, listVideoUpdate, listAudioToAdd, listAudios.Where(x => x.IsOnline).Select(x => new UriObject(x.Path, x.Timestamp, string.Empty, true)).ToList(), listVideosToAdd, listVideos.Where(x => x.IsOnline).Select(x => new EltaNia.Model.PhotoVideo(x.Path, true, x.Description, true)).ToList(), listObjectSavedPage, loadRecordFromLocal, Navigation, blockNavigation: true, record.GDPR1, record.GDPR2, record.GDPR3, listGdpr, record.StateId, record.StateDescription);
                             if (isSaved)
                             {
                                 // The local row is deleted only after the server accepts it. On
@@ -985,10 +988,10 @@ namespace EltaNia.Popup
                     {
                         using (var bytes = new MemoryStream())
                         {
-                            // The file name is a timestamp to the second plus a per-type index, so
-                            // two photos copied within the same second get distinct names such as
-                            // ..._0.jpg and ..._1.jpg.
-                            var path = $"{directory}{"Foto"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{count}.jpg";
+                            // The file name is a timestamp to the second plus a Guid, so photos
+                            // copied within the same second, by one save or by several, never
+                            // share a name.
+                            var path = $"{directory}{"Foto"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.jpg";
                             File.Copy(photo.FilePath, path);
                             listLocalPhotos.Add(new LocalMedia(path, false, DateTime.Now, photo.Description));
                         }
@@ -999,7 +1002,7 @@ namespace EltaNia.Popup
                     {
                         var rowKeyAudio = Guid.NewGuid().ToString();
                         var uriObject = audio.Uri;
-                        var audioPath = $"{directory}{"Audio"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{count}.WAV";
+                        var audioPath = $"{directory}{"Audio"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.WAV";
                         File.Copy(uriObject, audioPath);
                         listLocalAudios.Add(new LocalMedia(audioPath, false, audio.Timestamp.HasValue ? Convert.ToDateTime(audio.Timestamp) : DateTime.Now, string.Empty));
                         count++;
@@ -1007,7 +1010,7 @@ namespace EltaNia.Popup
                     count = 0;
                     foreach (var video in listVideoToAdd ?? new List<PhotoVideoToSend>())
                     {
-                        var path = $"{directory}{"Video"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{count}.mp4";
+                        var path = $"{directory}{"Video"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.mp4";
                         File.Copy(video.FilePath, path);
                         listLocalVideos.Add(new LocalMedia(path, false, DateTime.Now, video.Description));
                         count++;
@@ -1112,8 +1115,9 @@ namespace EltaNia.Popup
                         // Empty component values are dropped before joining, so a Concatenation
                         // never shows doubled separators. For example, "A", "" and "B" with
                         // separator ", " give "A, B". If every value is empty, Aggregate throws on
-                        // the empty list and the catch returns string.Empty.
-                        list.RemoveAll(x => string.IsNullOrEmpty(x));
+                        // the empty list and the catch returns string.Empty. A Formatted text
+                        // keeps them, so each value stays in its own placeholder.
+                        list.RemoveAll(x => string.IsNullOrEmpty(x) && primaryObject.Type == EnumPrimaryObject.Concatenation);
                         if (primaryObject.Type == EnumPrimaryObject.Concatenation)
                         {
                             // Join the non-empty values with the configured separator.
@@ -1123,8 +1127,8 @@ namespace EltaNia.Popup
                         {
                             // Each '@' in FormattedText becomes the next positional placeholder,
                             // so "@ - @" turns into "{0} - {1}". With component values "Rossi" and
-                            // "Mario" the result is "Rossi - Mario". Empty values were already
-                            // removed, so later values shift left into earlier placeholders.
+                            // "Mario" the result is "Rossi - Mario". An empty value leaves its
+                            // placeholder empty.
                             var count = 0;
                             var formattedString = string.Empty;
                             foreach (var c in primaryObject.FormattedText.ToList())
@@ -1139,7 +1143,7 @@ namespace EltaNia.Popup
                                     formattedString += c.ToString();
                                 }
                             }
-                            // Fill the built pattern with the remaining non-empty values in order.
+                            // Fill the built pattern with the values in order.
                             return string.Format(formattedString, list.ToArray());
                         }
                     default:
