@@ -252,7 +252,7 @@ namespace EltaNia.Model
                                     {
                                         if (!string.IsNullOrEmpty((val.Key ?? string.Empty).ToString()))
                                         {
-                                            result = listValues.DictionaryValues.Where(x => x.ReferencedKey.Equals((value as DictionaryAppCustomValues).Key)).ToList();
+                                            result = listValues.DictionaryValues.Where(x => Equals(x.ReferencedKey, (value as DictionaryAppCustomValues).Key)).ToList();
                                         }
                                     }
                                     else if (value is List<CheckListObjectUI> list)

@@ -27,6 +27,7 @@ namespace EltaNia.Pages
         DateTime dateToInitial;
         bool _uploadRecord;
         bool _isTimerStarted;
+        static ListObjectSaved connectivityPage;
         #endregion
 
         public ICommand RefreshCommand { get; }
@@ -148,13 +149,16 @@ namespace EltaNia.Pages
                         InitializeList();
                     }
 
-                    // The handler is registered once per session, not once per page, so building
-                    // this page again does not add a second upload on each network change.
-                    if (!Session.HasConnectivityEvent)
+                    // One handler is registered per session: building this page again moves it
+                    // from the page before to this one, so a network change uploads once and
+                    // reloads the page that is showing.
+                    if (Session.HasConnectivityEvent)
                     {
-                        Connectivity.ConnectivityChanged += OnConnectivityChanged;
-                        Session.HasConnectivityEvent = true;
+                        Connectivity.ConnectivityChanged -= connectivityPage.OnConnectivityChanged;
                     }
+                    connectivityPage = this;
+                    Connectivity.ConnectivityChanged += OnConnectivityChanged;
+                    Session.HasConnectivityEvent = true;
 
                     MessagingCenter.Subscribe<object>(this, "STOP_TIMER_UPLOAD", sender =>
                     {

@@ -486,10 +486,9 @@ namespace EltaNia.Pages
                                 testLayout.Children.Add(mainStack);
                             }
                         }
-                        // A separator appears after every section except the last one.
-                        // indexSection goes up only for non-clonable sections, while role-hidden
-                        // sections still count toward the total.
-                        if (indexSection < sectionUI.Objects.Count - 1)
+                        // A separator appears after every section that another shown section
+                        // follows; sections hidden by role are not shown.
+                        if (sectionUI.Objects.Skip(sectionUI.Objects.IndexOf(section) + 1).Any(x => x.ListRolesVisibility.Count == 0 || x.ListRolesVisibility.Contains(Session.User.RoleId)))
                         {
                             Image separatorImage = new Image
                             {

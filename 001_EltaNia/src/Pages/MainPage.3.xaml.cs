@@ -402,8 +402,8 @@ namespace EltaNia.Pages
         /// <summary>
         /// Switches the page into edit mode, then tries to get a GPS fix in the background. It
         /// retries every 2 minutes until _hasTakedPosition becomes true, whether from a fix, from
-        /// "STOP_TIMER_GPS", or from leaving the page. Each call subscribes to "STOP_TIMER_GPS"
-        /// again.
+        /// "STOP_TIMER_GPS", or from leaving the page. Each call replaces the "STOP_TIMER_GPS"
+        /// subscription and the retries of the call before.
         /// </summary>
         public void OnEditTapped(object sender, EventArgs e)
         {
@@ -433,10 +433,12 @@ namespace EltaNia.Pages
                 PhotoSlider.EnableDisableComponent(true);
                 VideoSlider.EnableDisableComponent(true);
                 audioView.EnableDisableComponent(true);
+                MessagingCenter.Unsubscribe<object>(this, "STOP_TIMER_GPS");
                 MessagingCenter.Subscribe<object>(this, "STOP_TIMER_GPS", (args) =>
                 {
                     _hasTakedPosition = true;
                 });
+                int run = ++_editRun;
                 Task.Run(() =>
                 {
                     Device.BeginInvokeOnMainThread(async () =>
@@ -448,7 +450,7 @@ namespace EltaNia.Pages
                             // check skips a fix when the flag was set between ticks.
                             Device.StartTimer(TimeSpan.FromMinutes(2), () =>
                             {
-                                if (_hasTakedPosition)
+                                if (_hasTakedPosition || run != _editRun)
                                 {
                                     return false;
                                 }

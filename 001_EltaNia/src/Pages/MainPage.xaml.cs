@@ -218,6 +218,7 @@ namespace EltaNia.Pages
         }
 
         private bool _hasTakedPosition;
+        private int _editRun;
         private bool _isGettingPosition;
 
         /// <summary>

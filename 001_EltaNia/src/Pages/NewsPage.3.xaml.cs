@@ -45,7 +45,7 @@ namespace EltaNia.Pages
                     case "xlm":
                     case "xlsx":
                     case "xlsm":
-                    case "sltx":
+                    case "xltx":
                     case "xltm":
                     case "xlsb":
                     case "xla":

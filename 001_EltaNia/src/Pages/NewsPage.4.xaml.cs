@@ -265,7 +265,10 @@ namespace EltaNia.Pages
                     page.sliderPlaying = slider.StyleId;
                     page.isAudioPlaying = true;
 
-                    Device.StartTimer(TimeSpan.FromSeconds(page.sliderInterval), SliderTimerTick);
+                    // Each play has its own run, so the loop of a play paused just before stops
+                    // at its next tick instead of moving the slider too.
+                    int run = ++page.sliderRun;
+                    Device.StartTimer(TimeSpan.FromSeconds(page.sliderInterval), () => run == page.sliderRun && SliderTimerTick());
                 }
                 catch (Exception ex)
                 {

@@ -29,6 +29,7 @@ namespace EltaNia.Pages
 
         private double sliderInterval = 0.5;
         private string sliderPlaying = string.Empty;
+        private int sliderRun;
         private readonly int pageSize = 10;
         private int pageNumber = 1;
 

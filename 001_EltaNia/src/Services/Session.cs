@@ -546,10 +546,9 @@ namespace EltaNia.Services
                                     try
                                     {
                                         DictionaryAppCustomValues valueObj = JsonConvert.DeserializeObject<DictionaryAppCustomValues>(valueObjSource);
-                                        // An entry with a null ReferencedKey throws here. The
-                                        // empty catch below then leaves listobj holding whatever
-                                        // was added before the failure.
-                                        foreach (DictionaryAppCustomValues item in appCustomValuesReturn.DictionaryValues.Where(x => x.ReferencedKey.Equals(valueObj.Key)).ToList())
+                                        // An entry with a null ReferencedKey refers to no key, so
+                                        // it is left out.
+                                        foreach (DictionaryAppCustomValues item in appCustomValuesReturn.DictionaryValues.Where(x => Equals(x.ReferencedKey, valueObj.Key)).ToList())
                                         {
                                             listobj.Add(new CheckListObjectUI(Convert.ToInt32(item.Key), item.Value, false));
                                         }

@@ -20,6 +20,7 @@ namespace EltaNia.UIControls
         public SliderPhotoView SliderPhotoView { get; set; }
         public MainPage MainPage { get; set; }        
         bool isFromNews = false;        
+        bool isImagePending = false;
 
         public Carousel()
         {
@@ -73,11 +74,14 @@ namespace EltaNia.UIControls
             {
                 // The UI work is queued through Task.Run and then marshalled back to the main
                 // thread, so SetImage returns before the image changes. Exceptions thrown inside
-                // that work are not caught by the surrounding try.
+                // that work are not caught by the surrounding try. Until it runs, the entry still
+                // shows the caption of the photo before.
+                isImagePending = true;
                 Task.Run(() =>
                 {                
                     Device.BeginInvokeOnMainThread(() =>
                         {
+                            isImagePending = false;
                             // The index can pass the end of the list when the list shrinks after
                             // this call was queued; the update is then skipped and the previous
                             // image stays on screen.
@@ -268,8 +272,9 @@ namespace EltaNia.UIControls
                 // This also runs with null arguments when navigating, so it must read the text
                 // from the entry rather than from the event args. If ListPhoto is empty, the
                 // indexer throws and the exception is only logged. A news carousel has no caption
-                // entry, so it changes no description.
-                if (isFromNews)
+                // entry, so it changes no description, and a caption left from the photo before is
+                // not written to the photo now selected.
+                if (isFromNews || isImagePending)
                     return;
                 ListPhoto[_indexPhoto].Description = entryDescription.Text;
                 if (SliderPhotoView != null)

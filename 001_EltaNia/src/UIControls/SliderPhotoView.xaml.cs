@@ -701,11 +701,12 @@ namespace EltaNia.UIControls
                     ListPhoto.Remove(ListPhoto.Where(x => x.Image.Equals(p.Image)).First());
                 }
 
-                // The pending upload with the same path is dropped too, so a deleted photo that
-                // was never sent is not uploaded. Photos that came from remote storage have no
-                // entry here.
+                // The pending upload with the same path is dropped too, with the stream it holds
+                // open, so a deleted photo that was never sent is not uploaded. Photos that came
+                // from remote storage have no entry here.
                 if(ListPhotoToAdd.Any(x => x.FilePath.Equals(p.Image)))
                 {
+                    ListPhotoToAdd.Where(x => x.FilePath.Equals(p.Image)).First().Stream?.Dispose();
                     ListPhotoToAdd.Remove(ListPhotoToAdd.Where(x => x.FilePath.Equals(p.Image)).First());
                 }
 

@@ -54,7 +54,7 @@ namespace EltaNia.Popup
 
             } catch(Exception ex)
             {
-                ex.ToString();
+                Services.Logger.INSTANCE.SendLog(new CalbeVo.Log(DateTime.Now, "ExpiredTokenPopup", "OnConfirmClicked", string.Empty, ex.ToString(), string.Empty, (Services.Session.User ?? new CalbeVo.UserClient()).Username, Services.Session.DeviceInfo, string.Empty));
             }
             finally
             {
@@ -75,7 +75,7 @@ namespace EltaNia.Popup
                 await Navigation.PopAllPopupAsync();
             } catch(Exception ex)
             {
-                ex.ToString();
+                Services.Logger.INSTANCE.SendLog(new CalbeVo.Log(DateTime.Now, "ExpiredTokenPopup", "OnDeleteClicked", string.Empty, ex.ToString(), string.Empty, (Services.Session.User ?? new CalbeVo.UserClient()).Username, Services.Session.DeviceInfo, string.Empty));
             }
          
 

@@ -33,10 +33,11 @@ namespace EltaNia.Popup
         public void Handle_OnScanResult(Result result)
         {
             // ZXing raises OnScanResult off the UI thread, so stopping the scanner, raising the
-            // event and popping must run on the main thread.
+            // event and popping must run on the main thread. Frames queued before the first one
+            // stopped the scanner are let go.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                if (result != null)
+                if (result != null && _scanView.IsScanning)
                 {
                     // Stop scanning before popping so later frames don't raise the event again
                     // while the popup closes.

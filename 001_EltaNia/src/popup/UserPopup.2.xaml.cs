@@ -271,11 +271,12 @@ namespace EltaNia.Popup
                 if (!string.IsNullOrEmpty(responseString))
                 {
                     var responseObj = Newtonsoft.Json.JsonConvert.DeserializeObject<WSResponse>(responseString);
-                    if (responseObj.IsValid)
+                    // With no list item, an empty string is deserialized. If that yields no user,
+                    // the session keeps the user it had and the error panel below is shown.
+                    var user = responseObj.IsValid ? Newtonsoft.Json.JsonConvert.DeserializeObject<UserClient>((responseObj.RequestAcceptedInfo.ListData.FirstOrDefault() ?? string.Empty).ToString()) : null;
+                    if (user != null)
                     {
-                        // With no list item, an empty string is deserialized. If that yields no
-                        // user, the next lines throw and the catch block shows the error panel.
-                        Services.Session.User = Newtonsoft.Json.JsonConvert.DeserializeObject<UserClient>((responseObj.RequestAcceptedInfo.ListData.FirstOrDefault() ?? string.Empty).ToString());
+                        Services.Session.User = user;
 
                         indicatorInfoLoader.IsRunning = false;
                         stackInfoLoader.IsVisible = false;
