@@ -17,8 +17,8 @@ namespace CalbeVo
         }
 
         /// <summary>
-        /// Skips this(), so ReferencedDictionaryValues stays null and ProfilingEnabled is not
-        /// copied. DeserializeObject throws on invalid JSON and yields null for JSON "null".
+        /// Skips this(), so ReferencedDictionaryValues stays null. DeserializeObject throws on
+        /// invalid JSON and yields null for JSON "null".
         /// </summary>
         public AppCustomValuesReturn(AppCustomValues obj)
         {
@@ -29,6 +29,7 @@ namespace CalbeVo
             DictionaryValues = Newtonsoft.Json.JsonConvert.DeserializeObject<List<DictionaryAppCustomValues>>(obj.DictionaryValues);
             AppId = obj.AppId;
             ReferencedKey = obj.ReferencedKey;
+            ProfilingEnabled = obj.ProfilingEnabled;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace CalbeVo
         {
             App = new App();
             ListCustomValues = new List<AppCustomValuesReturn>();
-            LastDateSave = new DateTime();
+            LastDateSave = null;
             ListCountState = new List<UserAppCountState>();
             DateUploadCustomDLL = new DateTime();
         }

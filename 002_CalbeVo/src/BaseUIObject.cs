@@ -41,11 +41,13 @@ namespace CalbeVo
 			HeightRequest = obj.HeightRequest;
 			WidthRequest = obj.WidthRequest;
 			IsEnabled = obj.IsEnabled;
+			Column = obj.Column;
 
-			// this() leaves ObjectExpression null, so these assignments throw when the source has
-			// an expression.
+			// this() leaves ObjectExpression null, so the copy gets an expression of its own when
+			// the source has one.
 			if (obj.ObjectExpression != null)
 			{
+				ObjectExpression = new RegularExpression();
 				ObjectExpression.Id = obj.ObjectExpression.Id;
 				ObjectExpression.Result = obj.ObjectExpression.Result;
 				ObjectExpression.StyleIdToRefer = obj.ObjectExpression.StyleIdToRefer;

@@ -60,7 +60,7 @@ namespace CalbeVo
         /// dataTransmissionType), so positional callers must follow this signature, not the
         /// property list.
         /// </summary>
-        public UserClient(long id, string guid, string username, long companyId, string companyName, string companyVAT, string name, string surname, string email, bool isActive, string userType, int dataTransmissionType, bool isPrivate, string phoneNumber, string addressHQ, string addressRegisteredOffice, string addressShipment, UserVisibility visibility, bool informationPrivacy, string informationIP, bool newsletterPrivacy, string newsletterIP, DateTime? newsletterDateAccept, long developerId, Developer dev, DateTime? creationDate, string externalCode, string userextensions, long roleId) : this()
+        public UserClient(long id, string guid, string username, long companyId, string companyName, string companyVAT, string name, string surname, string email, bool isActive, string userType, int dataTransmissionType, bool isPrivate, string phoneNumber, string addressHQ, string addressRegisteredOffice, string addressShipment, UserVisibility visibility, bool informationPrivacy, string informationIP, bool newsletterPrivacy, string newsletterIP, DateTime? newsletterDateAccept, long? developerId, Developer dev, DateTime? creationDate, string externalCode, string userextensions, long roleId) : this()
         {
             Id = id;
             Guid = guid;

@@ -72,9 +72,20 @@ namespace EltaNia.Tests
 
         private static View Row(ListView list, int index) => ((ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[index]).View;
 
+        /// <summary>
+        /// Changes the Manutenzioni app's form, as its developer would.
+        /// </summary>
+        private void ChangeForm(string from, string to)
+        {
+            CalbeVo.App app = BackEnd.Store.Apps.Single(x => x.App.Name == "Manutenzioni").App;
+            app.AppContent = app.AppContent.Replace(from, to);
+        }
+
         [Fact]
         public async Task ANewRecordShowsItsFirstPageWithEveryFieldForTheUsersRole()
         {
+            // A field may carry a style expression, which the new record's copy of the form keeps.
+            ChangeForm("\"Label\":\"Descrizione\",", "\"Label\":\"Descrizione\",\"ObjectExpression\":{\"Id\":1,\"StyleIdToRefer\":\"#Descrizione\",\"Objects\":[]},");
             MainPage page = await NewRecord();
 
             Assert.Equal("1 / 2", Ui.Field<Label>(page, "labelIndexPage").Text);
@@ -172,8 +183,7 @@ namespace EltaNia.Tests
         public async Task SavingChecksRulesRegexesAndPrimaryFieldsAndConditionsCommandFields()
         {
             // The condition commands a second field first, with another action.
-            CalbeVo.App app = BackEnd.Store.Apps.Single(x => x.App.Name == "Manutenzioni").App;
-            app.AppContent = app.AppContent.Replace("\"CommandedObjects\":[{", "\"CommandedObjects\":[{\"Object\":\"Codice\",\"ConditionType\":\"Equals\",\"Condition\":\"true\",\"Action\":\"ReadOnly\"},{");
+            ChangeForm("\"CommandedObjects\":[{", "\"CommandedObjects\":[{\"Object\":\"Codice\",\"ConditionType\":\"Equals\",\"Condition\":\"true\",\"Action\":\"ReadOnly\"},{");
             MainPage page = await NewRecord();
             TapIcon(page, "imageSave");
             Assert.True(await Wait.ForToast("La descrizione è obbligatoria"));
