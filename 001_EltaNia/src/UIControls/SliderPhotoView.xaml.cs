@@ -510,8 +510,7 @@ namespace EltaNia.UIControls
                     }
                     finally
                     {
-                        // The buttons come back on every way out, a failure and a missing
-                        // camera included.
+                        // The buttons come back on every way out, a failure included.
                         buttonAddPhoto.IsEnabled = true;
                         buttonLoadPhoto.IsEnabled = true;
                     }
