@@ -53,6 +53,17 @@ namespace EltaNia.Tests
             return Ui.Named<Label>(Ui.Field<Badge>(form, badge), "labelNumber").Text;
         }
 
+        /// <summary>
+        /// Taps a panel's camera button with a camera that fails to store what it took: the
+        /// failure is logged and both the panel's buttons are usable again.
+        /// </summary>
+        private async Task TapFailingCamera(Rg.Plugins.Popup.Pages.PopupPage panel, string add, string load, string handler)
+        {
+            Ui.Tap(Ui.Named<Image>(panel, add));
+            Assert.True(await Wait.For(() => BackEnd.Store.Logs.Any(x => x.Message.StartsWith(handler))));
+            Assert.True(Ui.Named<Image>(panel, add).IsEnabled && Ui.Named<Image>(panel, load).IsEnabled);
+        }
+
         private static async Task Confirm(string text)
         {
             ConfirmPopup confirm = await Wait.ForPopup<ConfirmPopup>();
@@ -107,9 +118,7 @@ namespace EltaNia.Tests
 
             // A camera that fails to store its picture leaves the panel usable.
             CrossMedia.CameraPhotoFile = Path.Combine(DataFolder, "persa.jpg");
-            Ui.Tap(Ui.Named<Image>(panel, "buttonAddPhoto"));
-            Assert.True(await Wait.For(() => BackEnd.Store.Logs.Any(x => x.Message.StartsWith("OnAddPhotoTapped"))));
-            Assert.True(Ui.Named<Image>(panel, "buttonAddPhoto").IsEnabled && Ui.Named<Image>(panel, "buttonLoadPhoto").IsEnabled);
+            await TapFailingCamera(panel, "buttonAddPhoto", "buttonLoadPhoto", "OnAddPhotoTapped");
             CrossMedia.CameraPhotoFile = Input("camera.jpg", new byte[] { 1, 2, 3 });
             Ui.Tap(Ui.Named<Image>(panel, "buttonAddPhoto"));
             Assert.True(await Wait.For(() => panel.ListPhoto.Count == 1));
@@ -147,9 +156,7 @@ namespace EltaNia.Tests
             SliderVideoView panel = await OpenPanel<SliderVideoView>(form, "imageVideo");
 
             CrossMedia.CameraVideoFile = Path.Combine(DataFolder, "perso.mp4");
-            Ui.Tap(Ui.Named<Image>(panel, "buttonAddVideo"));
-            Assert.True(await Wait.For(() => BackEnd.Store.Logs.Any(x => x.Message.StartsWith("OnAddVideoTapped"))));
-            Assert.True(Ui.Named<Image>(panel, "buttonAddVideo").IsEnabled && Ui.Named<Image>(panel, "buttonLoadVideo").IsEnabled);
+            await TapFailingCamera(panel, "buttonAddVideo", "buttonLoadVideo", "OnAddVideoTapped");
             CrossMedia.CameraVideoFile = Input("clip.mp4", new byte[] { 7, 8, 9 });
             Ui.Tap(Ui.Named<Image>(panel, "buttonAddVideo"));
             Assert.True(await Wait.For(() => panel.ListVideo.Count == 1));

@@ -142,7 +142,6 @@ namespace EltaNia.Pages
                 // shown before do not carry over.
                 ListRegexChecker = new List<RegexChecker>();
                 ListComponents = new List<ComponentObject>();
-                int indexSection = 0;
                 foreach (SectionUIDefinition section in sectionUI.Objects)
                 {
                     // An empty ListRolesVisibility means the section is visible to every role.
@@ -501,7 +500,6 @@ namespace EltaNia.Pages
                             };
                             testLayout.Children.Add(separatorImage);
                         }
-                        indexSection++;
                     }
                 }
                 // The previous arrow shows on every page but the first. The next arrow shows on

@@ -983,7 +983,6 @@ namespace EltaNia.Popup
                 try
                 {
                     var directory = DependencyService.Get<IGetDirectory>().GetDirectoryPath(Session.AppWithValues.App.Guid);
-                    var count = 0;
                     foreach (var photo in listPhotoToAdd ?? new List<PhotoVideoToSend>())
                     {
                         using (var bytes = new MemoryStream())
@@ -995,9 +994,7 @@ namespace EltaNia.Popup
                             File.Copy(photo.FilePath, path);
                             listLocalPhotos.Add(new LocalMedia(path, false, DateTime.Now, photo.Description));
                         }
-                        count++;
                     }
-                    count = 0;
                     foreach (var audio in listAudioToAdd ?? new List<UriObject>())
                     {
                         var rowKeyAudio = Guid.NewGuid().ToString();
@@ -1005,15 +1002,12 @@ namespace EltaNia.Popup
                         var audioPath = $"{directory}{"Audio"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.WAV";
                         File.Copy(uriObject, audioPath);
                         listLocalAudios.Add(new LocalMedia(audioPath, false, audio.Timestamp.HasValue ? Convert.ToDateTime(audio.Timestamp) : DateTime.Now, string.Empty));
-                        count++;
                     }
-                    count = 0;
                     foreach (var video in listVideoToAdd ?? new List<PhotoVideoToSend>())
                     {
                         var path = $"{directory}{"Video"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.mp4";
                         File.Copy(video.FilePath, path);
                         listLocalVideos.Add(new LocalMedia(path, false, DateTime.Now, video.Description));
-                        count++;
                     }
                     foreach (var photo in listPhoto ?? new List<PhotoVideo>())
                     {
