@@ -1,4 +1,4 @@
-using EltaNia.popup;
+using EltaNia.Popup;
 using Xamarin.Forms;
 
 namespace EltaNia.CustomRenderer

@@ -1,4 +1,4 @@
-using EltaNia.popup;
+using EltaNia.Popup;
 using EltaNia.UIControls;
 using Rg.Plugins.Popup.Extensions;
 using System;

@@ -2,7 +2,6 @@ using CalbeVo;
 using EltaNia.CustomRenderer;
 using EltaNia.Model;
 using EltaNia.Pages;
-using EltaNia.popup;
 using EltaNia.Popup;
 using EltaNia.Services;
 using LabelHtml.Forms.Plugin.Abstractions;

@@ -5,7 +5,7 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Xaml.Internals;
 
-namespace EltaNia.popup
+namespace EltaNia.Popup
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ImageZoomPopup : Rg.Plugins.Popup.Pages.PopupPage

@@ -9,7 +9,7 @@ using CalbeVo;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace EltaNia.popup
+namespace EltaNia.Popup
 {
     [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
     public partial class PickerPopup : PopupPage

@@ -7,7 +7,7 @@ using EltaNia.CustomRenderer;
 using EltaNia.Helpers;
 using EltaNia.Model;
 using EltaNia.Pages;
-using EltaNia.popup;
+using EltaNia.Popup;
 using EltaNia.Services;
 using Newtonsoft.Json;
 using Plugin.Media;

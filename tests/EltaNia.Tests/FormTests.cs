@@ -62,7 +62,7 @@ namespace EltaNia.Tests
 
         private static async Task Pick(string search, string listName)
         {
-            EltaNia.popup.PickerPopup picker = await Wait.ForPopup<EltaNia.popup.PickerPopup>();
+            EltaNia.Popup.PickerPopup picker = await Wait.ForPopup<EltaNia.Popup.PickerPopup>();
             Ui.Named<Entry>(picker, "entrySearch").Text = search;
             ListView list = Ui.Named<ListView>(picker, listName);
             Assert.Single(list.ItemsSource.Cast<object>());

@@ -79,7 +79,7 @@ namespace EltaNia.Tests
         {
             Ui.Descendants(form).OfType<Entry>().First(x => x.StyleId == "Descrizione").Text = description;
             Ui.Tap(Ui.Descendants(form).OfType<Picker>().First(x => x.StyleId == "Tipo"));
-            EltaNia.popup.PickerPopup tipo = await Wait.ForPopup<EltaNia.popup.PickerPopup>();
+            EltaNia.Popup.PickerPopup tipo = await Wait.ForPopup<EltaNia.Popup.PickerPopup>();
             Ui.Named<ListView>(tipo, "listViewFixed").NotifyRowTapped(0, null);
             await Wait.For(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 0);
             Ui.Tap(Ui.Field<Image>(form, "imageSave"));
@@ -136,7 +136,7 @@ namespace EltaNia.Tests
             // The carousel shows the first photo; a double tap on it zooms.
             CachedImage card = Ui.Descendants(panel).OfType<CachedImage>().Single();
             Ui.Tap(card);
-            EltaNia.popup.ImageZoomPopup zoom = await Wait.ForPopup<EltaNia.popup.ImageZoomPopup>();
+            EltaNia.Popup.ImageZoomPopup zoom = await Wait.ForPopup<EltaNia.Popup.ImageZoomPopup>();
             Assert.Equal(panel.ListPhoto[0].Image, ((FileImageSource)Ui.Named<Image>(zoom, "ProductImg").Source).File);
             Ui.Tap(Ui.Named<Image>(zoom, "ProductImg"));
             await Wait.ForPopup<SliderPhotoView>();
