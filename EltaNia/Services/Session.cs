@@ -164,7 +164,7 @@ namespace EltaNia.Services
         /// back to white for backgrounds and button text, and to black for text and button
         /// backgrounds.
         /// </summary>
-        public static Color GetColor(ColorStyle text, bool colorWhiteDefault = false)
+        public static Color GetColor(ColorStyle colorStyle, bool colorWhiteDefault = false)
         {
             try
             {
@@ -174,7 +174,7 @@ namespace EltaNia.Services
                     // defaults until a real Style is assigned.
                     Style = new AppStyleColor();
                 }
-                switch (text)
+                switch (colorStyle)
                 {
                     case ColorStyle.None:
                         return colorWhiteDefault ? Color.White : Color.Black;
@@ -234,14 +234,14 @@ namespace EltaNia.Services
                 RefreshJWT = string.Empty;
                 // The stored credentials are overwritten with empty strings rather than removed,
                 // so later reads find "" instead of no value.
-                await SecureStorage.SetAsync("USERNAME", string.Empty);
-                await SecureStorage.SetAsync("PASSWORD", string.Empty);
-                await SecureStorage.SetAsync("CODE", string.Empty);
-                await SecureStorage.SetAsync("URL_LOGO", string.Empty);
-                await SecureStorage.SetAsync("STYLE", string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.USERNAME, string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.PASSWORD, string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.CODE, string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.URL_LOGO, string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.STYLE, string.Empty);
                 // A throwaway Button serves only as the message sender. Subscribers must listen on
                 // the object type with this exact message name.
-                MessagingCenter.Send<object>(new Button(), "STOP_TIMER_UPLOAD");
+                MessagingCenter.Send<object>(new Button(), NotificationHelper.STOP_TIMER_UPLOAD);
             }
             catch (Exception ex)
             {
@@ -256,7 +256,7 @@ namespace EltaNia.Services
                 // The comgooglemaps scheme is tried first and gets no coordinate check. The
                 // platform map is used only when both latitude and longitude are set (not zero),
                 // in any hemisphere; an unset position goes to the toast instead.
-                if (await Launcher.CanOpenAsync($"comgooglemaps://"))
+                if (await Launcher.CanOpenAsync("comgooglemaps://"))
                 {
                     await Launcher.OpenAsync($"comgooglemaps://?q={position.Latitude},{position.Longitude} (Pin)");
                 }
@@ -425,7 +425,7 @@ namespace EltaNia.Services
             try
             {
                 // The delay runs only on iOS; on other platforms the call completes at once.
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     await Task.Delay(1000);
                 }
@@ -521,7 +521,7 @@ namespace EltaNia.Services
                             string valueObjSource = ObjectCreater.Instance.GetValueOfComponent(appCustomValuesReturn.ReferencedKey, Pages.Objects);
                             if (!string.IsNullOrEmpty(valueObjSource))
                             {
-                                bool returnTo = false;
+                                bool parsedAsList = false;
                                 //String List
                                 try
                                 {
@@ -534,13 +534,13 @@ namespace EltaNia.Services
                                     {
                                         listobj.Add(new CheckListObjectUI(Convert.ToInt32(item.Key), item.Value, false));
                                     }
-                                    returnTo = true;
+                                    parsedAsList = true;
                                 }
                                 catch (Exception)
                                 {
-                                    returnTo = false;
+                                    parsedAsList = false;
                                 }
-                                if (!returnTo)
+                                if (!parsedAsList)
                                 {
                                     //Single value
                                     try

@@ -44,7 +44,7 @@ namespace EltaNia.Services
             db.CreateTable<Notification>();
         }
 
-        public int UpsertRecord(SavedRecord setting)
+        public int UpsertRecord(SavedRecord record)
         {
             try
             {
@@ -56,7 +56,7 @@ namespace EltaNia.Services
                 // With an auto-increment key, a record whose Id is null is inserted as a new row,
                 // while a record carrying an existing Id replaces that whole row. The result is
                 // the number of rows changed, and 0 also means the call failed.
-                return db.InsertOrReplace(setting);
+                return db.InsertOrReplace(record);
             }
             catch (Exception ex)
             {
@@ -74,11 +74,9 @@ namespace EltaNia.Services
                 {
                     Initialize();
                 }
-                var list = new List<SavedRecord>();
                 // Matching is exact and case-sensitive on both keys, and an empty list is returned
                 // when nothing matches or the query fails.
-                var dbEntries = db.Table<SavedRecord>().Where(s => s.AppGuid.Equals(appGuid) && s.UserGuid.Equals(userGuid)).ToList();
-                return dbEntries;
+                return db.Table<SavedRecord>().Where(s => s.AppGuid.Equals(appGuid) && s.UserGuid.Equals(userGuid)).ToList();
             }
             catch (Exception ex)
             {
@@ -96,7 +94,6 @@ namespace EltaNia.Services
                 {
                     Initialize();
                 }
-                var list = new SavedRecord();
                 var dbEntries = db.Table<SavedRecord>().Where(s => s.AppGuid.Equals(appGuid) && s.UserGuid.Equals(userGuid) && s.RowKey.Equals(rowKey)).FirstOrDefault();
 
 
@@ -120,7 +117,6 @@ namespace EltaNia.Services
                 {
                     Initialize();
                 }
-                var list = new List<SavedRecord>();
                 // The whole matching set is loaded just to read its size, so the cost grows with
                 // the number of saved entries for the user.
                 var dbEntries = db.Table<SavedRecord>().Where(s => s.AppGuid.Equals(appGuid) && s.UserGuid.Equals(userGuid)).ToList();
@@ -160,7 +156,7 @@ namespace EltaNia.Services
             }
         }
 
-        public int UpsertNotification(Notification notify)
+        public int UpsertNotification(Notification notification)
         {
             try
             {
@@ -169,7 +165,7 @@ namespace EltaNia.Services
                 {
                     Initialize();
                 }
-                return db.InsertOrReplace(notify);
+                return db.InsertOrReplace(notification);
             }
             catch (Exception ex)
             {
@@ -187,7 +183,6 @@ namespace EltaNia.Services
                 {
                     Initialize();
                 }
-                var list = new List<Notification>();
                 // Only notifications whose TimeStamp is later than the current local time are
                 // counted, so entries at or before now drop out of the count without being
                 // deleted.

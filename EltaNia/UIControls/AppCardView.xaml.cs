@@ -38,7 +38,7 @@ namespace EltaNia.UIControls
                 if (appPlusCustomValues.LastDateSave.HasValue)
                 {
                     // Day-first, 24-hour text, e.g. 5 March 2024 14:07 shows as 05/03/2024 14:07.
-                    labelLastModify.Text = ((DateTime)appPlusCustomValues.LastDateSave).ToString("dd/MM/yyyy HH:mm"); ;
+                    labelLastModify.Text = ((DateTime)appPlusCustomValues.LastDateSave).ToString("dd/MM/yyyy HH:mm");
                     labelLastModify.IsVisible = true;
                 }else
                     labelLastModify.IsVisible = false;

@@ -249,7 +249,7 @@ namespace EltaNia.UIControls
                 _duration++;
                 var timeSpan = TimeSpan.FromSeconds(_duration);
                 var time = timeSpan.ToString(@"mm\:ss");
-                labelTimer.Text = $"{time}";
+                labelTimer.Text = time;
             }
         }
 
@@ -316,8 +316,8 @@ namespace EltaNia.UIControls
         /// <summary>
         /// Adds the record.
         /// </summary>
-        /// <param name="urlAudio">Path record</param>
-        public void AddRecord(Model.AudioStream urlAudio)
+        /// <param name="audio">Path record</param>
+        public void AddRecord(Model.AudioStream audio)
         {
             try
             {
@@ -346,7 +346,7 @@ namespace EltaNia.UIControls
                 DateTime timestampAudio;
                 // If parsing fails, the value stays at DateTime.MinValue and the row shows that
                 // date.
-                DateTime.TryParse(urlAudio.Timestamp.ToString(), out timestampAudio);
+                DateTime.TryParse(audio.Timestamp.ToString(), out timestampAudio);
 
                 var date = new Label
                 {
@@ -366,14 +366,14 @@ namespace EltaNia.UIControls
                     VerticalOptions = LayoutOptions.CenterAndExpand,
                     StyleId = "Delete",
                     Source = ImageSource.FromResource("EltaNia.Images.error_red.png"),
-                    IsVisible = !urlAudio.IsOnline
+                    IsVisible = !audio.IsOnline
                 };
 
 
                 var tapPlayGestureRecognizer = new TapGestureRecognizer();
                 // The whole AudioStream is carried as the parameter, so a stream loaded on first
                 // play is kept on the same object and reused on later taps.
-                tapPlayGestureRecognizer.CommandParameter = urlAudio;
+                tapPlayGestureRecognizer.CommandParameter = audio;
                 tapPlayGestureRecognizer.Tapped += async (sender, e) =>
                 {
                     try
@@ -434,7 +434,7 @@ namespace EltaNia.UIControls
                 var tapDeleteGestureRecognizer = new TapGestureRecognizer();
                 // Deletion is keyed by the item's Url, passed as a string to the confirmation
                 // popup along with this view.
-                tapDeleteGestureRecognizer.CommandParameter = urlAudio.Url;
+                tapDeleteGestureRecognizer.CommandParameter = audio.Url;
                 tapDeleteGestureRecognizer.Tapped += async (sender, e) =>
                 {
                     try
@@ -442,8 +442,7 @@ namespace EltaNia.UIControls
                         CrossSimpleAudioPlayer.Current.Stop();
                         ResetImagePlayPause();
 
-                        var valueStack = (e as TappedEventArgs).Parameter;
-                        string idToDelete = valueStack.ToString();
+                        string idToDelete = (e as TappedEventArgs).Parameter.ToString();
                         await Navigation.PushPopupAsync(new ConfirmPopup("DeleteAudio", "Attenzione!", "Sei sicuro di voler eliminare l'audio?", "Sì", "No", idToDelete, this), true);
                     }
                     catch (Exception ex)

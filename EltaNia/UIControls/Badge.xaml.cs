@@ -16,7 +16,7 @@ namespace EltaNia.UIControls
         /// The registered name matches the CLR property below, which bindings rely on. The default
         /// count is 0.
         /// </summary>
-        public static readonly BindableProperty CountNotificationProperty = BindableProperty.Create("GetCountNotification", typeof(int), typeof(View), 0, BindingMode.OneWay, null, null, null, null, null);
+        public static readonly BindableProperty CountNotificationProperty = BindableProperty.Create("GetCountNotification", typeof(int), typeof(View), 0);
         #endregion Controles
         #region Atributos
 

@@ -37,9 +37,9 @@ namespace EltaNia.UIControls {
 
             // The whole card gets its own tap recognizer; the calendar and delete areas carry
             // their own recognizers in the XAML.
-            var r_tap_gesture = new TapGestureRecognizer();
-            r_tap_gesture.Tapped += RecordTapped_Tapped;
-            GestureRecognizers.Add(r_tap_gesture);
+            var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += RecordTapped_Tapped;
+            GestureRecognizers.Add(tapGestureRecognizer);
 
         }
 

@@ -72,7 +72,7 @@ namespace EltaNia.UIControls
 
                 // External code can force a rebind by sending REFRESH_GRID_IMAGE, for example
                 // after changing ListPhoto from outside.
-                MessagingCenter.Subscribe<object, object>(this, "REFRESH_GRID_IMAGE", (args, e) =>
+                MessagingCenter.Subscribe<object, object>(this, NotificationHelper.REFRESH_GRID_IMAGE, (args, e) =>
                 {
                     try
                     {
@@ -86,10 +86,10 @@ namespace EltaNia.UIControls
 
                 // UNSUBSCRIBE_ALL removes both subscriptions of this instance, including itself.
                 // After that, refresh messages are ignored.
-                MessagingCenter.Subscribe<object, object>(this, "UNSUBSCRIBE_ALL", (args, e) =>
+                MessagingCenter.Subscribe<object, object>(this, NotificationHelper.UNSUBSCRIBE_ALL, (args, e) =>
                 {
-                    MessagingCenter.Unsubscribe<object, object>(this, "REFRESH_GRID_IMAGE");
-                    MessagingCenter.Unsubscribe<object, object>(this, "UNSUBSCRIBE_ALL");
+                    MessagingCenter.Unsubscribe<object, object>(this, NotificationHelper.REFRESH_GRID_IMAGE);
+                    MessagingCenter.Unsubscribe<object, object>(this, NotificationHelper.UNSUBSCRIBE_ALL);
                 }, null);
             }
             catch (Exception exc)
@@ -292,8 +292,8 @@ namespace EltaNia.UIControls
             {
                 // The tap parameter must be a ZoomImage. Anything else ends up in the catch and is
                 // only logged.
-                var o = (((e as TappedEventArgs).Parameter as ZoomImage));
-                o.OpenPopup();
+                var zoomImage = (e as TappedEventArgs).Parameter as ZoomImage;
+                zoomImage.OpenPopup();
             }
             catch (Exception exc)
             {
@@ -395,7 +395,7 @@ namespace EltaNia.UIControls
                                     DefaultCamera = CameraDevice.Rear,
                                     Name = fileName,
                                     PhotoSize = (conf != null && conf.ImageResizeRate >= 0 && conf.ImageResizeRate < 6) ? (PhotoSize)conf.ImageResizeRate : PhotoSize.Large,
-                                    CompressionQuality = (conf != null && conf.ImageCompressionRate > 0) ? Convert.ToInt32(conf.ImageCompressionRate) : 75,
+                                    CompressionQuality = (conf != null && conf.ImageCompressionRate > 0) ? conf.ImageCompressionRate : 75,
                                     SaveToAlbum = true,
                                     RotateImage = true
                                 });

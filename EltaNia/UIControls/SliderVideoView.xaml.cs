@@ -77,7 +77,7 @@ namespace EltaNia.UIControls
 
                 // Any sender can post REFRESH_GRID_IMAGE to rebuild the list. Exceptions are
                 // caught inside the handler so they never reach the messaging center.
-                MessagingCenter.Subscribe<object, object>(this, "REFRESH_GRID_IMAGE", (args, e) =>
+                MessagingCenter.Subscribe<object, object>(this, NotificationHelper.REFRESH_GRID_IMAGE, (args, e) =>
                 {
                     try
                     {
@@ -95,10 +95,10 @@ namespace EltaNia.UIControls
 
                 // This handler removes both subscriptions, its own included. After
                 // UNSUBSCRIBE_ALL, later refresh messages are ignored by this instance.
-                MessagingCenter.Subscribe<object, object>(this, "UNSUBSCRIBE_ALL", (args, e) =>
+                MessagingCenter.Subscribe<object, object>(this, NotificationHelper.UNSUBSCRIBE_ALL, (args, e) =>
                 {
-                    MessagingCenter.Unsubscribe<object, object>(this, "REFRESH_GRID_IMAGE");
-                    MessagingCenter.Unsubscribe<object, object>(this, "UNSUBSCRIBE_ALL");
+                    MessagingCenter.Unsubscribe<object, object>(this, NotificationHelper.REFRESH_GRID_IMAGE);
+                    MessagingCenter.Unsubscribe<object, object>(this, NotificationHelper.UNSUBSCRIBE_ALL);
                 });
             }
             catch (Exception e)
@@ -416,7 +416,7 @@ namespace EltaNia.UIControls
                             Directory = "TorvaVio",
                             DefaultCamera = CameraDevice.Rear,
                             Name = filename,
-                            CompressionQuality = conf != null && conf.ImageCompressionRate > 0 ? Convert.ToInt32(conf.ImageCompressionRate) : 75,
+                            CompressionQuality = conf != null && conf.ImageCompressionRate > 0 ? conf.ImageCompressionRate : 75,
                             SaveToAlbum = true,
                             Quality = VideoQuality.Medium,
                             DesiredLength = TimeSpan.FromSeconds(30)
@@ -540,9 +540,7 @@ namespace EltaNia.UIControls
 
                         await CrossMedia.Current.Initialize();
 
-                        MediaFile file = null;
-
-                        file = await CrossMedia.Current.PickVideoAsync();
+                        MediaFile file = await CrossMedia.Current.PickVideoAsync();
 
                         if (file == null)
                         {
