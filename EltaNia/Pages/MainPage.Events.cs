@@ -43,13 +43,13 @@ namespace EltaNia.Pages
                 // This flattens each OnPlatform entry into pairs of (entry, platform name), so an
                 // entry listing several platforms sets each of them. If a platform has no entry,
                 // its font stays an empty string.
-                foreach (var (first, second) in fontfamily.Platforms.SelectMany(first => first.Platform,
-                    (first, second) => (first, second)))
+                foreach (var (entry, platform) in fontfamily.Platforms.SelectMany(entry => entry.Platform,
+                    (entry, platform) => (entry, platform)))
                 {
-                    if (second.Equals("iOS"))
-                        iosFamily = first.Value.ToString();
-                    else if (second.Equals("Android"))
-                        androidFamily = first.Value.ToString();
+                    if (platform.Equals(Device.iOS))
+                        iosFamily = entry.Value.ToString();
+                    else if (platform.Equals(Device.Android))
+                        androidFamily = entry.Value.ToString();
                 }
 
                 if (Device.RuntimePlatform == Device.iOS)
@@ -181,10 +181,6 @@ namespace EltaNia.Pages
                 }
                 if (Session.AppWithValues.App.PositionEnabled)
                 {
-                    if (currentObject.Object.Position == null)
-                    {
-                        currentObject.Object.Position = new List<PositionObject>();
-                    }
                     //Serve a prendere la posizione manuale
                     if (Session.AppWithValues.App.ManualPosition)
                     {
@@ -196,7 +192,7 @@ namespace EltaNia.Pages
                             }
                             else
                             {
-                                await EltaNia.Services.Session.GetCurrentPosition(currentObject.Object.Position);
+                                await Session.GetCurrentPosition(currentObject.Object.Position);
                             }
 
                         }
@@ -367,23 +363,23 @@ namespace EltaNia.Pages
                         // at its next tick.
                         _hasTakedPosition = true;
                         Session.ListPosition = new List<PositionObject>();
-                        MessagingCenter.Send<object>(this, "STOP_TIMER_GPS");
+                        MessagingCenter.Send<object>(this, NotificationHelper.STOP_TIMER_GPS);
                         await Navigation.PopModalAsync();
                         return;
                     }
                 }
-                MessagingCenter.Subscribe<object, bool>(this, "CANCEL_OBJECT", async (o, args) =>
+                MessagingCenter.Subscribe<object, bool>(this, NotificationHelper.CANCEL_OBJECT, async (o, confirmed) =>
                      {
-                         if (args)
+                         if (confirmed)
                          {
-                             MessagingCenter.Unsubscribe<object, bool>(this, "CANCEL_OBJECT");
+                             MessagingCenter.Unsubscribe<object, bool>(this, NotificationHelper.CANCEL_OBJECT);
                              if (listObjectSavedPage != null)
                              {
                                  listObjectSavedPage.InitializeList();
                              }
                              _hasTakedPosition = true;
                              Session.ListPosition = new List<PositionObject>();
-                             MessagingCenter.Send<object>(this, "STOP_TIMER_GPS");
+                             MessagingCenter.Send<object>(this, NotificationHelper.STOP_TIMER_GPS);
                              await Navigation.PopModalAsync();
                          }
                      });
@@ -433,8 +429,8 @@ namespace EltaNia.Pages
                 PhotoSlider.EnableDisableComponent(true);
                 VideoSlider.EnableDisableComponent(true);
                 audioView.EnableDisableComponent(true);
-                MessagingCenter.Unsubscribe<object>(this, "STOP_TIMER_GPS");
-                MessagingCenter.Subscribe<object>(this, "STOP_TIMER_GPS", (args) =>
+                MessagingCenter.Unsubscribe<object>(this, NotificationHelper.STOP_TIMER_GPS);
+                MessagingCenter.Subscribe<object>(this, NotificationHelper.STOP_TIMER_GPS, (args) =>
                 {
                     _hasTakedPosition = true;
                 });
@@ -644,23 +640,23 @@ namespace EltaNia.Pages
                 List<RuleChecker> Rules = new List<RuleChecker>();
                 if (!isSection)
                 {
-                    foreach (SectionUIList section in Session.Pages.Objects)
+                    foreach (SectionUIList page in Session.Pages.Objects)
                     {
-                        foreach (SectionUIDefinition secUi in section.Objects)
+                        foreach (SectionUIDefinition section in page.Objects)
                         {
                             // Cloneable sections are skipped in the whole-form pass. Their rules
                             // are checked only through the isSection path with that section's
                             // definition.
-                            if (!secUi.CanCloneSection)
+                            if (!section.CanCloneSection)
                             {
                                 // An empty role list means the section is visible to everyone.
                                 // Otherwise its rules count only when the current user's role is
                                 // listed, so a hidden section never blocks a save. Session.User
                                 // must not be null here, or the check throws and the method
                                 // returns false.
-                                if(secUi.ListRolesVisibility.Count ==0 || secUi.ListRolesVisibility.Contains(Session.User.RoleId))
+                                if(section.ListRolesVisibility.Count ==0 || section.ListRolesVisibility.Contains(Session.User.RoleId))
                                 {
-                                    foreach (RowUI row in secUi.Objects)
+                                    foreach (RowUI row in section.Objects)
                                     {
                                         // All four columns are flattened in order, so every field
                                         // in the row gets a RuleChecker, even fields that have no

@@ -164,7 +164,7 @@ namespace EltaNia.Pages
                             HeightRequest = 30,
                             HorizontalOptions = LayoutOptions.CenterAndExpand,
                             VerticalOptions = LayoutOptions.CenterAndExpand,
-                            Source = ImageSource.FromResource($"{this.GetType().Assembly.GetName().Name}.Images.add.png", (Assembly)null),
+                            Source = ImageSource.FromResource($"{this.GetType().Assembly.GetName().Name}.Images.add.png"),
                             IsVisible = !IsEditing || IsComponentsEnabled
                         };
                         ListView listCloneSection = null;
@@ -201,7 +201,7 @@ namespace EltaNia.Pages
                                     VerticalOptions = LayoutOptions.CenterAndExpand,
                                     WidthRequest = 30,
                                     HeightRequest = 30,
-                                    Source = ImageSource.FromResource($"{this.GetType().Assembly.GetName().Name}.Images.error_red.png", (Assembly)null),
+                                    Source = ImageSource.FromResource($"{this.GetType().Assembly.GetName().Name}.Images.error_red.png"),
                                     Margin = new Thickness(20, 0, 0, 0),
                                     IsVisible = !IsEditing || IsComponentsEnabled
                                 };
@@ -384,7 +384,7 @@ namespace EltaNia.Pages
                             // A plain title is shown only for a section that is not expandable, or
                             // when the page has just one section. Otherwise the expandable's
                             // caption shows the name.
-                            if (section.WithExpandable == false || sectionUI.Objects.Count == 1)
+                            if (!section.WithExpandable || sectionUI.Objects.Count == 1)
                             {
                                 Label labelSection = new Label
                                 {
@@ -399,9 +399,8 @@ namespace EltaNia.Pages
                                 testLayout.Children.Add(labelSection);
                             }
                         }
-                        int rowIndex = 0;
                         Grid Rowgrid = new Grid();
-                        ExpandableGrid expConstraint = new ExpandableGrid(section);
+                        ExpandableGrid expandable = new ExpandableGrid(section);
                         CustomStacklayout content = new CustomStacklayout
                         {
                             BackgroundColor = Color.White,
@@ -409,14 +408,14 @@ namespace EltaNia.Pages
                             GradientOrientation = GradientOrientation.Horizontal,
                             Margin = new Thickness(0)
                         };
-                        expConstraint.Caption = section.Name;
+                        expandable.Caption = section.Name;
                         Rowgrid.StyleId = "Row";
                         // Every row gets a new Grid. The Grid and StyleId set before the loop are
                         // replaced on the first pass.
                         foreach (RowUI row in section.Objects)
                         {
                             Rowgrid = new Grid();
-                            if (Device.RuntimePlatform == "iOS")
+                            if (Device.RuntimePlatform == Device.iOS)
                             {
                                 Rowgrid.Margin = new Thickness(0, 5, 0, 0);
                             }
@@ -459,23 +458,20 @@ namespace EltaNia.Pages
                             AllObjectsRow.AddRange(listColumn3);
                             AllObjectsRow.AddRange(listColumn4);
                             int col = 0;
-                            int tot = 0;
                             foreach (BaseUIObject uiObject in AllObjectsRow)
                             {
                                 // CreateComponent adds each object to Rowgrid and registers it in
-                                // ListComponents and ListRegexChecker. col and tot are not used
-                                // for placement.
+                                // ListComponents and ListRegexChecker. col is not used for
+                                // placement.
                                 Session.CreateComponent(uiObject, ListComponents, Rowgrid, col, ListRegexChecker, Session.Pages.PrimaryObject, this, IsEditing && !IsComponentsEnabled, IsEditing, Navigation, ListInvertVisible,scrollParentContent);
-                                tot++;
                             }
-                            rowIndex++;
                             content.Children.Add(Rowgrid);
-                            expConstraint.Content = content;
+                            expandable.Content = content;
                             // For expandable sections, mainStack is added to testLayout once per
                             // row, and the same content is reassigned each time. This repeats the
                             // add for every row.
-                            mainStack.Children.Add(expConstraint);
-                            if (section.WithExpandable == false || sectionUI.Objects.Count == 1)
+                            mainStack.Children.Add(expandable);
+                            if (!section.WithExpandable || sectionUI.Objects.Count == 1)
                             {
                                 stackVerticalSection.Children.Add(Rowgrid);
                                 testLayout.Children.Add(stackVerticalSection);
@@ -496,7 +492,7 @@ namespace EltaNia.Pages
                                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                                 VerticalOptions = LayoutOptions.Start,
                                 Margin = new Thickness(0, 20),
-                                Source = ImageSource.FromResource($"{this.GetType().Assembly.GetName().Name}.Images.separatore.png", (Assembly)null)
+                                Source = ImageSource.FromResource($"{this.GetType().Assembly.GetName().Name}.Images.separatore.png")
                             };
                             testLayout.Children.Add(separatorImage);
                         }

@@ -27,15 +27,15 @@ namespace EltaNia.Pages
                 // walks all pages.
                 if (Session.Pages.PrimaryObject.Type == CalbeVo.EnumPrimaryObject.CIF)
                     return true;
-                var currentIndex = 0;
-                foreach (var section in Session.Pages.Objects)
+                var pageNumber = 0;
+                foreach (var page in Session.Pages.Objects)
                 {
                     // Incremented before the inner loops, so the page number shown in the message
                     // is 1-based: the first section is reported as page 1.
-                    currentIndex++;
-                    foreach (var definition in section.Objects)
+                    pageNumber++;
+                    foreach (var section in page.Objects)
                     {
-                        foreach (var row in definition.Objects)
+                        foreach (var row in section.Objects)
                         {
                             // Each row holds up to four columns; their objects are merged so
                             // required fields are checked in column order within a row.
@@ -53,7 +53,7 @@ namespace EltaNia.Pages
                                     // ToString output.
                                     if (string.IsNullOrEmpty((objectUi.Value ?? string.Empty).ToString().Trim()))
                                     {
-                                        var cmdExist = false;
+                                        var isHiddenByCondition = false;
 
 
                                         // An empty required field is excused when a condition that
@@ -75,14 +75,14 @@ namespace EltaNia.Pages
                                                 // treated as visible and still required.
                                                 var check = true;
                                                 ComponentObject.CheckCondition(condition, comm.Object, ref check);
-                                                if (comm.Action == ActionType.Show && check == false)
-                                                    cmdExist = true;
+                                                if (comm.Action == ActionType.Show && !check)
+                                                    isHiddenByCondition = true;
                                             }
                                         }
-                                        if (!cmdExist)
+                                        if (!isHiddenByCondition)
                                         {
-                                            var ogl = string.IsNullOrEmpty(objectUi.Label) ? string.Empty : objectUi.Label.Trim();
-                                            if (string.IsNullOrEmpty(ogl))
+                                            var fieldName = string.IsNullOrEmpty(objectUi.Label) ? string.Empty : objectUi.Label.Trim();
+                                            if (string.IsNullOrEmpty(fieldName))
                                             {
                 
                                                     // For these types a placeholder is not used as a
@@ -96,19 +96,19 @@ namespace EltaNia.Pages
                                                        objectUi.Object.Type != CalbeVo.TypeUI.ToggleButton &&
                                                        objectUi.Object.Type != CalbeVo.TypeUI.Filter)
                                                     {
-                                                        ogl = (objectUi.Placeholder ?? string.Empty).ToString().Trim();
+                                                        fieldName = (objectUi.Placeholder ?? string.Empty).ToString().Trim();
                                                         // Falls back to the object name when both label and
                                                         // placeholder are blank, so the message never names
                                                         // an empty field.
-                                                        if (string.IsNullOrEmpty(ogl))
-                                                            ogl = objectUi.Object.Name;
+                                                        if (string.IsNullOrEmpty(fieldName))
+                                                            fieldName = objectUi.Object.Name;
                                                     }
                                                     else
-                                                        ogl = objectUi.Object.Name;
+                                                        fieldName = objectUi.Object.Name;
                                                 
                                             }
 
-                                            DependencyService.Get<IGetToast>().GetToast($"Il campo {ogl} in pagina {currentIndex} è obbligatorio");
+                                            DependencyService.Get<IGetToast>().GetToast($"Il campo {fieldName} in pagina {pageNumber} è obbligatorio");
                                             // Stops at the first missing field, so only one toast
                                             // is shown even when several fields are empty.
                                             return false;
@@ -146,8 +146,7 @@ namespace EltaNia.Pages
                 }
                 else if (obj is DatePicker)
                 {
-                    DatePicker dp = obj as DatePicker;
-                    retObj = dp.Date;
+                    retObj = (obj as DatePicker).Date;
                 }
                 else if (obj is Picker)
                 {
@@ -165,18 +164,15 @@ namespace EltaNia.Pages
                 }
                 else if (obj is Editor)
                 {
-                    Editor ed = obj as Editor;
-                    retObj = ed.Text ?? string.Empty;
+                    retObj = (obj as Editor).Text ?? string.Empty;
                 }
                 else if (obj is TimePicker)
                 {
-                    TimePicker tP = obj as TimePicker;
-                    retObj = tP.Time;
+                    retObj = (obj as TimePicker).Time;
                 }
                 else if (obj is BaseUIObject)
                 {
-                    BaseUIObject bUi = obj as BaseUIObject;
-                    retObj = bUi.Value;
+                    retObj = (obj as BaseUIObject).Value;
                 }
                 else
                 {

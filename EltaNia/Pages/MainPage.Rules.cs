@@ -265,21 +265,21 @@ namespace EltaNia.Pages
                                     }
                                     else
                                     {
-                                        List<DateTime> valor_prova = new List<DateTime>();
+                                        List<DateTime> bounds = new List<DateTime>();
                                         try
                                         {
                                             // If deserialization throws, the failure is logged and
-                                            // valor_prova stays empty. Both bounds then become
+                                            // bounds stays empty. Both bounds then become
                                             // MinValue, so no date can be strictly between them
                                             // and the rule fails.
-                                            valor_prova = JsonConvert.DeserializeObject<List<DateTime>>(rule.ContentOperation.ToString());
+                                            bounds = JsonConvert.DeserializeObject<List<DateTime>>(rule.ContentOperation.ToString());
                                         }
                                         catch (Exception e)
                                         {
                                             Logger.INSTANCE.SendLog(new Log(DateTime.Now, "MainPage", "CheckRule TypeRule.Between DatePicker", string.Empty, e.ToString(), string.Empty, Session.User != null ? Session.User.Username : new UserClient().Username, Session.DeviceInfo, string.Empty));
                                         }
-                                        lowerBound = valor_prova.ElementAtOrDefault(0);
-                                        upperBound = valor_prova.ElementAtOrDefault(1);
+                                        lowerBound = bounds.ElementAtOrDefault(0);
+                                        upperBound = bounds.ElementAtOrDefault(1);
                                     }
 
                                     // Between is exclusive at both ends. With bounds 01/01 and
@@ -303,10 +303,10 @@ namespace EltaNia.Pages
                                     }
                                     else
                                     {
-                                        List<DateTime> valor_prova = new List<DateTime>();
+                                        List<DateTime> bounds = new List<DateTime>();
                                         try
                                         {
-                                            valor_prova = JsonConvert.DeserializeObject<List<DateTime>>(rule.ContentOperation.ToString());
+                                            bounds = JsonConvert.DeserializeObject<List<DateTime>>(rule.ContentOperation.ToString());
                                         }
                                         catch (Exception e)
                                         {
@@ -314,8 +314,8 @@ namespace EltaNia.Pages
                                             // though this branch handles time pickers.
                                             Logger.INSTANCE.SendLog(new Log(DateTime.Now, "MainPage", "CheckRule TypeRule.Between DatePicker", string.Empty, e.ToString(), string.Empty, Session.User != null ? Session.User.Username : new UserClient().Username, Session.DeviceInfo, string.Empty));
                                         }
-                                        lowerBound = valor_prova.ElementAtOrDefault(0);
-                                        upperBound = valor_prova.ElementAtOrDefault(1);
+                                        lowerBound = bounds.ElementAtOrDefault(0);
+                                        upperBound = bounds.ElementAtOrDefault(1);
                                     }
 
                                     // Only the time parts of the bounds and the value are
@@ -342,17 +342,17 @@ namespace EltaNia.Pages
                                     }
                                     else
                                     {
-                                        List<double> valor_prova = new List<double>();
+                                        List<double> bounds = new List<double>();
                                         try
                                         {
-                                            valor_prova = JsonConvert.DeserializeObject<List<double>>(rule.ContentOperation.ToString());
+                                            bounds = JsonConvert.DeserializeObject<List<double>>(rule.ContentOperation.ToString());
                                         }
                                         catch (Exception e)
                                         {
                                             Logger.INSTANCE.SendLog(new Log(DateTime.Now, "MainPage", "CheckRule TypeRule.Between", string.Empty, e.ToString(), string.Empty, Session.User != null ? Session.User.Username : new UserClient().Username, Session.DeviceInfo, string.Empty));
                                         }
-                                        lowerBound = valor_prova.ElementAtOrDefault(0);
-                                        upperBound = valor_prova.ElementAtOrDefault(1);
+                                        lowerBound = bounds.ElementAtOrDefault(0);
+                                        upperBound = bounds.ElementAtOrDefault(1);
                                     }
                                     var actual = 0.0;
                                     var actualParsed = double.TryParse(ReturnComponentValue(ruleChecker.Component).ToString(), out actual);
@@ -382,17 +382,17 @@ namespace EltaNia.Pages
                                     }
                                     else
                                     {
-                                        List<DateTime> valor_prova = new List<DateTime>();
+                                        List<DateTime> bounds = new List<DateTime>();
                                         try
                                         {
-                                            valor_prova = JsonConvert.DeserializeObject<List<DateTime>>(rule.ContentOperation.ToString());
+                                            bounds = JsonConvert.DeserializeObject<List<DateTime>>(rule.ContentOperation.ToString());
                                         }
                                         catch (Exception e)
                                         {
                                             Logger.INSTANCE.SendLog(new Log(DateTime.Now, "MainPage", "CheckRule TypeRule.Between DatePicker", string.Empty, e.ToString(), string.Empty, Session.User != null ? Session.User.Username : new UserClient().Username, Session.DeviceInfo, string.Empty));
                                         }
-                                        lowerBound = valor_prova.ElementAtOrDefault(0);
-                                        upperBound = valor_prova.ElementAtOrDefault(1);
+                                        lowerBound = bounds.ElementAtOrDefault(0);
+                                        upperBound = bounds.ElementAtOrDefault(1);
                                     }
 
                                     // BetweenOrEquals is inclusive. With bounds 01/01 and 10/01,
@@ -416,17 +416,17 @@ namespace EltaNia.Pages
                                     }
                                     else
                                     {
-                                        List<DateTime> valor_prova = new List<DateTime>();
+                                        List<DateTime> bounds = new List<DateTime>();
                                         try
                                         {
-                                            valor_prova = JsonConvert.DeserializeObject<List<DateTime>>(rule.ContentOperation.ToString());
+                                            bounds = JsonConvert.DeserializeObject<List<DateTime>>(rule.ContentOperation.ToString());
                                         }
                                         catch (Exception e)
                                         {
                                             Logger.INSTANCE.SendLog(new Log(DateTime.Now, "MainPage", "CheckRule TypeRule.Between DatePicker", string.Empty, e.ToString(), string.Empty, Session.User != null ? Session.User.Username : new UserClient().Username, Session.DeviceInfo, string.Empty));
                                         }
-                                        lowerBound = valor_prova.ElementAtOrDefault(0);
-                                        upperBound = valor_prova.ElementAtOrDefault(1);
+                                        lowerBound = bounds.ElementAtOrDefault(0);
+                                        upperBound = bounds.ElementAtOrDefault(1);
                                     }
 
                                     if (DateTime.TryParse(ReturnComponentValue(ruleChecker.Component).ToString(), out DateTime dt2) && dt2.TimeOfDay >= lowerBound.TimeOfDay && dt2.TimeOfDay <= upperBound.TimeOfDay)
@@ -448,17 +448,17 @@ namespace EltaNia.Pages
                                     }
                                     else
                                     {
-                                        List<double> valor_prova = new List<double>();
+                                        List<double> bounds = new List<double>();
                                         try
                                         {
-                                            valor_prova = JsonConvert.DeserializeObject<List<double>>(rule.ContentOperation.ToString());
+                                            bounds = JsonConvert.DeserializeObject<List<double>>(rule.ContentOperation.ToString());
                                         }
                                         catch (Exception e)
                                         {
                                             Logger.INSTANCE.SendLog(new Log(DateTime.Now, "MainPage", "CheckRule TypeRule.BetweenOrEquals", string.Empty, e.ToString(), string.Empty, Session.User != null ? Session.User.Username : new UserClient().Username, Session.DeviceInfo, string.Empty));
                                         }
-                                        lowerBound = valor_prova.ElementAtOrDefault(0);
-                                        upperBound = valor_prova.ElementAtOrDefault(1);
+                                        lowerBound = bounds.ElementAtOrDefault(0);
+                                        upperBound = bounds.ElementAtOrDefault(1);
                                     }
                                     var actual = 0.0;
                                     var actualParsed = double.TryParse(ReturnComponentValue(ruleChecker.Component).ToString(), out actual);

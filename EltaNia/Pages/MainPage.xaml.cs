@@ -160,7 +160,7 @@ namespace EltaNia.Pages
                     // Another component can post this message to stop the automatic GPS retries.
                     // Setting the flag also makes any TakePosition call still in flight return
                     // before it asks for a position.
-                    MessagingCenter.Subscribe<object>(this, "STOP_TIMER_GPS", (sender) =>
+                    MessagingCenter.Subscribe<object>(this, NotificationHelper.STOP_TIMER_GPS, (sender) =>
                     {
                         _hasTakedPosition = true;
                     });
@@ -542,10 +542,8 @@ namespace EltaNia.Pages
                 if (_hasTakedPosition)
                     return;
 
-                var resPos = await Session.GetCurrentPosition(Session.ListPosition);
-
                 // A false result leaves the flag unset, so the retry timer keeps trying.
-                _hasTakedPosition = resPos;
+                _hasTakedPosition = await Session.GetCurrentPosition(Session.ListPosition);
             }
             catch (Exception ex)
             {
@@ -636,8 +634,8 @@ namespace EltaNia.Pages
 
                 foreach (UriObject uri in currentObject.ListImages)
                 {
-                    bool isVideo = !new Uri(uri.Uri).IsFile;
-                    PhotoSlider.ListPhoto.Add(new PhotoVideo(uri.Uri, isVideo, uri.Description, uri.IsOnline));
+                    bool isRemote = !new Uri(uri.Uri).IsFile;
+                    PhotoSlider.ListPhoto.Add(new PhotoVideo(uri.Uri, isRemote, uri.Description, uri.IsOnline));
 
                     // Items not yet online are read into streams and queued in ListPhotoToAdd
                     // together with their display entry.
