@@ -1,3 +1,4 @@
+using EltaNia.Helpers;
 using EltaNia.Services;
 using Newtonsoft.Json;
 using CalbeVo;
@@ -34,8 +35,8 @@ namespace EltaNia.Pages
                 // startup.
                 await CheckUid();
 
-                string username = await SecureStorage.GetAsync("USERNAME");
-                string password = await SecureStorage.GetAsync("PASSWORD");
+                string username = await SecureStorage.GetAsync(NotificationHelper.USERNAME);
+                string password = await SecureStorage.GetAsync(NotificationHelper.PASSWORD);
 
                 // Without stored credentials, parameters are still loaded, but before any service
                 // is chosen here, and then the user must log in.
@@ -92,13 +93,13 @@ namespace EltaNia.Pages
         {
             try
             {
-                string uuid = await SecureStorage.GetAsync("UID");
+                string uuid = await SecureStorage.GetAsync(NotificationHelper.UID);
 
                 if (string.IsNullOrEmpty(uuid))
                 {
                     // The id is created only when none is stored, so it stays the same across
                     // launches.
-                    await SecureStorage.SetAsync("UID", Guid.NewGuid().ToString());
+                    await SecureStorage.SetAsync(NotificationHelper.UID, Guid.NewGuid().ToString());
                 }
             }
             catch (Exception e)
@@ -122,7 +123,7 @@ namespace EltaNia.Pages
                     var responseAppParameter = JsonConvert.DeserializeObject<WSResponse>(jsonApplicationParameter);
 
                     if (responseAppParameter.IsValid)
-                        Session.ApplicationParameters = JsonConvert.DeserializeObject<List<ApplicationParameter>>(((List<object>)responseAppParameter.RequestAcceptedInfo.ListData).FirstOrDefault().ToString());
+                        Session.ApplicationParameters = JsonConvert.DeserializeObject<List<ApplicationParameter>>(responseAppParameter.RequestAcceptedInfo.ListData.FirstOrDefault().ToString());
                 }
             }
             catch (Exception e)

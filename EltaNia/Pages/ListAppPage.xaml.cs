@@ -181,7 +181,7 @@ namespace EltaNia.Pages
                         {
                             AppCardView cardView = new AppCardView(app);
 
-                            cardView.CardTapped += new AppCardView.OnCardTappedDelegate(async (app) =>
+                            cardView.CardTapped += async (app) =>
                             {
                                 stackApps.IsEnabled = false;
                                 stackParent.Opacity = 0.5;
@@ -207,7 +207,7 @@ namespace EltaNia.Pages
                                 indicator.IsRunning = false;
 
                                 stackApps.IsEnabled = true;
-                            });
+                            };
 
                             // Cards start fully transparent so the fade-in below can reveal them.
                             cardView.Opacity = 0;
@@ -278,9 +278,7 @@ namespace EltaNia.Pages
             {
                 // CODE is written by SelectApp, so this holds the code of the last app the user
                 // opened.
-                var codeString = await SecureStorage.GetAsync("CODE");
-
-                var code = codeString;
+                var code = await SecureStorage.GetAsync(NotificationHelper.CODE);
                 if (!string.IsNullOrEmpty(code))
                 {
                     // The stored code is matched exactly against the filtered list, so an app that
@@ -332,19 +330,19 @@ namespace EltaNia.Pages
                 if (!string.IsNullOrEmpty(item.App.AppStyleColor))
                 {
                     Session.Style = JsonConvert.DeserializeObject<AppStyleColor>(item.App.AppStyleColor);
-                    await SecureStorage.SetAsync("STYLE", item.App.AppStyleColor);
+                    await SecureStorage.SetAsync(NotificationHelper.STYLE, item.App.AppStyleColor);
                 }
                 else
                 {
                     Session.Style = new AppStyleColor();
-                    await SecureStorage.SetAsync("STYLE", string.Empty);
+                    await SecureStorage.SetAsync(NotificationHelper.STYLE, string.Empty);
                 }
 
 
                 //#2 Aggiorno URL_LOGO e CODE
                 // An app without a logo stores an empty address: the storage takes no null.
-                await SecureStorage.SetAsync("URL_LOGO", Session.AppWithValues.App.UrlLogo ?? string.Empty);
-                await SecureStorage.SetAsync("CODE", item.App.Code);
+                await SecureStorage.SetAsync(NotificationHelper.URL_LOGO, Session.AppWithValues.App.UrlLogo ?? string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.CODE, item.App.Code);
 
                 //#3 Recupero eventuali record salvati da caricare
                 if (SqlLiteService.GetInstance.SelectRecords(Session.AppWithValues.App.Guid, Session.User.Guid).Count > 0)
@@ -486,7 +484,7 @@ namespace EltaNia.Pages
         protected override void OnAppearing()
         {
             //#1 Chiedo stop timer upload
-            MessagingCenter.Send<object>(this, "STOP_TIMER_UPLOAD");
+            MessagingCenter.Send<object>(this, NotificationHelper.STOP_TIMER_UPLOAD);
 
             base.OnAppearing();
         }

@@ -127,7 +127,7 @@ namespace EltaNia.Pages
                 // value. This differs from every failure path below, which reset it to zero.
                 if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
-                    DependencyService.Get<IGetToast>().GetToast("Nessuna connessione ad internet disponibile", string.Empty, false);
+                    DependencyService.Get<IGetToast>().GetToast(NotificationHelper.NO_INTERNET_CONNECTION, string.Empty, false);
                     return;
                 }
 
@@ -222,9 +222,9 @@ namespace EltaNia.Pages
 
                 // Clearing these stored keys and the session values makes the next start ask for
                 // the app again instead of reopening this one.
-                await SecureStorage.SetAsync("CODE", string.Empty);
-                await SecureStorage.SetAsync("URL_LOGO", string.Empty);
-                await SecureStorage.SetAsync("STYLE", string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.CODE, string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.URL_LOGO, string.Empty);
+                await SecureStorage.SetAsync(NotificationHelper.STYLE, string.Empty);
 
                 Session.AppWithValues = new AppPlusCustomValues();
 
@@ -232,7 +232,7 @@ namespace EltaNia.Pages
                 // popped, so no upload starts while this page is closing.
                 _uploadRecord = false;
 
-                MessagingCenter.Send<object>(this, "STOP_TIMER_UPLOAD");
+                MessagingCenter.Send<object>(this, NotificationHelper.STOP_TIMER_UPLOAD);
                 await Navigation.PopModalAsync();
             }
             catch (Exception ex)

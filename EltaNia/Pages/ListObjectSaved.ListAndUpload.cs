@@ -41,9 +41,9 @@ namespace EltaNia.Pages
             {
                 stackRecord.Children.Clear();
 
-                foreach (var _object in List)
+                foreach (var objectDetail in List)
                 {
-                    var record = new RecordCardView(_object);
+                    var record = new RecordCardView(objectDetail);
                     record.CalendarTapped += async delegate (ObjectDetail el)
                     {
                         // The list is disabled while the popup is open, so a second tap cannot
@@ -120,8 +120,8 @@ namespace EltaNia.Pages
             {
                 // The card first nudges 10 units right, then slides to -500 to leave the screen;
                 // the list is rebuilt only after both animations finish.
-                await record.TranslateTo(record.X + 10.0, 0.0, 200U);
-                await record.TranslateTo(-500, 0, 500U);
+                await record.TranslateTo(record.X + 10.0, 0.0, 200);
+                await record.TranslateTo(-500, 0, 500);
 
                 InitializeList();
             }
@@ -247,49 +247,49 @@ namespace EltaNia.Pages
                     var listLocalMedia = JsonConvert.DeserializeObject<List<LocalMedia>>(item.ListPhoto);
                     var listPhotoToSend = new List<PhotoVideoToSend>();
 
-                    foreach (var val in listLocalMedia)
+                    foreach (var photo in listLocalMedia)
                     {
-                        if (!val.IsOnline)
+                        if (!photo.IsOnline)
                         {
                             // Only media not yet online is read from disk and sent. The whole file
                             // is loaded into memory, so a missing path throws and stops the upload
                             // of all remaining records.
-                            var newStream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(val.Path));
-                            listPhotoToSend.Add(new PhotoVideoToSend(newStream, val.Path, val.Description));
+                            var newStream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(photo.Path));
+                            listPhotoToSend.Add(new PhotoVideoToSend(newStream, photo.Path, photo.Description));
                         }
                     }
 
                     var listPhotoUpdate = string.IsNullOrEmpty(item.ListPhotoUpdate) ? new List<FileDescription>() : JsonConvert.DeserializeObject<List<FileDescription>>(item.ListPhotoUpdate);
 
-                    var listVideoUpload = string.IsNullOrEmpty(item.ListVideoUpdate) ? new List<FileDescription>() : JsonConvert.DeserializeObject<List<FileDescription>>(item.ListVideoUpdate);
+                    var listVideoUpdate = string.IsNullOrEmpty(item.ListVideoUpdate) ? new List<FileDescription>() : JsonConvert.DeserializeObject<List<FileDescription>>(item.ListVideoUpdate);
 
                     var listLocalAudio = JsonConvert.DeserializeObject<List<LocalMedia>>(item.ListAudio);
                     List<UriObject> listAudioToSend = new List<UriObject>();
 
-                    foreach (var val in listLocalAudio)
+                    foreach (var audio in listLocalAudio)
                     {
                         // As for photos and videos, only audio not yet online is sent; the online
                         // entries are handed on as references below.
-                        if (!val.IsOnline)
-                            listAudioToSend.Add(new UriObject(val.Path, val.Timestamp, "", val.IsOnline));
+                        if (!audio.IsOnline)
+                            listAudioToSend.Add(new UriObject(audio.Path, audio.Timestamp, "", audio.IsOnline));
                     }
 
                     var listLocalVideo = JsonConvert.DeserializeObject<List<LocalMedia>>(item.ListVideo);
                     var listVideoToSend = new List<PhotoVideoToSend>();
 
-                    foreach (var val in listLocalVideo)
+                    foreach (var video in listLocalVideo)
                     {
-                        if (!val.IsOnline)
+                        if (!video.IsOnline)
                         {
-                            var newStream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(val.Path));
-                            listVideoToSend.Add(new PhotoVideoToSend(newStream, val.Path, val.Description));
+                            var newStream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(video.Path));
+                            listVideoToSend.Add(new PhotoVideoToSend(newStream, video.Path, video.Description));
                         }
                     }
 
                     var listGdpr = JsonConvert.DeserializeObject<List<GDPRDetailObject>>(item.ListGdpr);
                     // The media already online, and the record's state, go along as they are, so
                     // that a refused upload keeps them on the phone.
-                    var result = await ConfirmPopup.SaveRecord(true, item.JsonContent, item.RowKey, listPhotoToSend, listLocalMedia.Where(x => x.IsOnline).Select(x => new PhotoVideo(x.Path, true, x.Description, true)).ToList(), listPhotoUpdate, listVideoUpload, listAudioToSend, listLocalAudio.Where(x => x.IsOnline).Select(x => new UriObject(x.Path, x.Timestamp, "", true)).ToList(), listVideoToSend, listLocalVideo.Where(x => x.IsOnline).Select(x => new PhotoVideo(x.Path, true, x.Description, true)).ToList(), null, true, Navigation, true, item.GDPR1, item.GDPR2, item.GDPR3, listGdpr, item.StateId, item.StateDescription, isManually);
+                    var result = await ConfirmPopup.SaveRecord(true, item.JsonContent, item.RowKey, listPhotoToSend, listLocalMedia.Where(x => x.IsOnline).Select(x => new PhotoVideo(x.Path, true, x.Description, true)).ToList(), listPhotoUpdate, listVideoUpdate, listAudioToSend, listLocalAudio.Where(x => x.IsOnline).Select(x => new UriObject(x.Path, x.Timestamp, "", true)).ToList(), listVideoToSend, listLocalVideo.Where(x => x.IsOnline).Select(x => new PhotoVideo(x.Path, true, x.Description, true)).ToList(), null, true, Navigation, true, item.GDPR1, item.GDPR2, item.GDPR3, listGdpr, item.StateId, item.StateDescription, isManually);
 
                     // A record is deleted locally only after a successful send, so a failed upload
                     // keeps it for the next run. An exception thrown for one record ends the whole

@@ -160,7 +160,7 @@ namespace EltaNia.Pages
                     Connectivity.ConnectivityChanged += OnConnectivityChanged;
                     Session.HasConnectivityEvent = true;
 
-                    MessagingCenter.Subscribe<object>(this, "STOP_TIMER_UPLOAD", sender =>
+                    MessagingCenter.Subscribe<object>(this, NotificationHelper.STOP_TIMER_UPLOAD, sender =>
                     {
                         _uploadRecord = false;
                     });
@@ -361,14 +361,14 @@ namespace EltaNia.Pages
         {
             try
             {
-                if (!string.IsNullOrEmpty(await SecureStorage.GetAsync("URL_LOGO")))
+                if (!string.IsNullOrEmpty(await SecureStorage.GetAsync(NotificationHelper.URL_LOGO)))
                 {
-                    imageLogo.Source = ImageSource.FromUri(new Uri(await SecureStorage.GetAsync("URL_LOGO")));
+                    imageLogo.Source = ImageSource.FromUri(new Uri(await SecureStorage.GetAsync(NotificationHelper.URL_LOGO)));
                     // The URL is read from secure storage once per use, so a missing or malformed
                     // value throws here and is only logged; the logos then stay hidden.
                     imageLogo.IsVisible = true;
 
-                    imageLogoWizard.Source = ImageSource.FromUri(new Uri(await SecureStorage.GetAsync("URL_LOGO")));
+                    imageLogoWizard.Source = ImageSource.FromUri(new Uri(await SecureStorage.GetAsync(NotificationHelper.URL_LOGO)));
                     imageLogoWizard.IsVisible = true;
                 }
             }
@@ -384,7 +384,7 @@ namespace EltaNia.Pages
                 // A null or invalid action list throws and is only logged, leaving the grid empty.
                 List<CustomAction> listAction = JsonConvert.DeserializeObject<List<CustomAction>>(Session.AppWithValues.App.ListCustomActions);
                 int row = -1;
-                int Idx;
+                int column;
                 for (int idx = 0; idx < listAction.Count; idx++)
                 {
                     // Actions are laid out two per row: even indices open a new row in column 0,
@@ -393,15 +393,15 @@ namespace EltaNia.Pages
                     if ((idx % 2) == 0)
                     {
                         row = row + 1;
-                        Idx = 0;
+                        column = 0;
                     }
                     else
-                        Idx = 1;
+                        column = 1;
 
                     CustomActionUI c = new CustomActionUI(listAction[idx]);
                     c.OnItemTapped += CustomActionUI_OnItemTapped;
 
-                    gridCustomAction.Children.Add(c, Idx, row);
+                    gridCustomAction.Children.Add(c, column, row);
                 }
             }
             catch (Exception e)

@@ -22,14 +22,14 @@ namespace EltaNia.Pages
         {
             InitializeComponent();
 
-            imageInfo.Source = ImageSource.FromResource($"EltaNia.Images.info.png");
+            imageInfo.Source = ImageSource.FromResource("EltaNia.Images.info.png");
             labelLogin.Text = "Login";
             #region -------------- Image --------------
 
-            imageUsername.Source = ImageSource.FromResource($"EltaNia.Images.email.png");
-            imagePassword.Source = ImageSource.FromResource($"EltaNia.Images.lock.png");
-            imageLogo.Source = ImageSource.FromResource($"EltaNia.Images.logo.png");
-            imageWrite.Source = ImageSource.FromResource($"EltaNia.Images.TorvaVioScritta.png");
+            imageUsername.Source = ImageSource.FromResource("EltaNia.Images.email.png");
+            imagePassword.Source = ImageSource.FromResource("EltaNia.Images.lock.png");
+            imageLogo.Source = ImageSource.FromResource("EltaNia.Images.logo.png");
+            imageWrite.Source = ImageSource.FromResource("EltaNia.Images.TorvaVioScritta.png");
 
             #endregion 
 
@@ -66,13 +66,13 @@ namespace EltaNia.Pages
         {
             try
             {
-                if(!string.IsNullOrEmpty(await SecureStorage.GetAsync("URL_LOGO")))
+                if(!string.IsNullOrEmpty(await SecureStorage.GetAsync(NotificationHelper.URL_LOGO)))
                 {
-                    imageLogo.Source = await SecureStorage.GetAsync("URL_LOGO");
+                    imageLogo.Source = await SecureStorage.GetAsync(NotificationHelper.URL_LOGO);
                 }
                 else
                 {
-                    imageLogo.Source = ImageSource.FromResource($"EltaNia.Images.logo.png");
+                    imageLogo.Source = ImageSource.FromResource("EltaNia.Images.logo.png");
                 }
             }
             catch (Exception ex)
@@ -89,7 +89,7 @@ namespace EltaNia.Pages
         {
             try
             {
-                string storageStyleString = await SecureStorage.GetAsync("STYLE");
+                string storageStyleString = await SecureStorage.GetAsync(NotificationHelper.STYLE);
                 AppStyleColor style = new AppStyleColor();
                 if (!string.IsNullOrEmpty(storageStyleString))
                 {
@@ -170,7 +170,7 @@ namespace EltaNia.Pages
             {
                 if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
-                    DependencyService.Get<IGetToast>().GetToast("Nessuna connessione ad internet disponibile");
+                    DependencyService.Get<IGetToast>().GetToast(NotificationHelper.NO_INTERNET_CONNECTION);
                     return false;
                 }
 
@@ -211,13 +211,13 @@ namespace EltaNia.Pages
                         // auto-login. Otherwise they are overwritten with empty strings.
                         if (isSwitchToggled || isFromAutoLogin)
                         {
-                            await SecureStorage.SetAsync("USERNAME", usernameLocalStorage);
-                            await SecureStorage.SetAsync("PASSWORD", password);
+                            await SecureStorage.SetAsync(NotificationHelper.USERNAME, usernameLocalStorage);
+                            await SecureStorage.SetAsync(NotificationHelper.PASSWORD, password);
                         }
                         else
                         {
-                            await SecureStorage.SetAsync("USERNAME", string.Empty);
-                            await SecureStorage.SetAsync("PASSWORD", string.Empty);
+                            await SecureStorage.SetAsync(NotificationHelper.USERNAME, string.Empty);
+                            await SecureStorage.SetAsync(NotificationHelper.PASSWORD, string.Empty);
                         }
                         // Callers that set isFromApp sign in from inside the app and must not have
                         // the list page pushed again.

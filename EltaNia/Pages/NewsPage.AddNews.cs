@@ -295,15 +295,15 @@ namespace EltaNia.Pages
                     stackSlider.Children.Add(labelDuration);
                     stackSlider.Children.Add(indicator);
 
-                    var gestureclick = new TapGestureRecognizer();
-                    gestureclick.CommandParameter = item;
-                    gestureclick.Tapped += new NewsAudioContext { imagePlay = imagePlay, imagePause = imagePause, indicator = indicator, labelDuration = labelDuration, slider = slider, section = section }.AudioPlayTapped;
-                    imagePlay.GestureRecognizers.Add(gestureclick);
+                    var gesturePlay = new TapGestureRecognizer();
+                    gesturePlay.CommandParameter = item;
+                    gesturePlay.Tapped += new NewsAudioContext { imagePlay = imagePlay, imagePause = imagePause, indicator = indicator, labelDuration = labelDuration, slider = slider, section = section }.AudioPlayTapped;
+                    imagePlay.GestureRecognizers.Add(gesturePlay);
 
-                    var gestureclick2 = new TapGestureRecognizer();
-                    gestureclick2.CommandParameter = item;
-                    gestureclick2.Tapped += newsItem.AudioPauseTapped;
-                    imagePause.GestureRecognizers.Add(gestureclick2);
+                    var gesturePause = new TapGestureRecognizer();
+                    gesturePause.CommandParameter = item;
+                    gesturePause.Tapped += newsItem.AudioPauseTapped;
+                    imagePause.GestureRecognizers.Add(gesturePause);
 
                     BoxView boxLineAudio = new BoxView()
                     {

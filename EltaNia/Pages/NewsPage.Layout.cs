@@ -2,7 +2,6 @@ using Xamarin.Forms;
 
 namespace EltaNia.Pages {
 
-    [Xamarin.Forms.Xaml.XamlFilePath("Pages\\NewsPage.xaml")]
     [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class NewsPage : ContentPage {
 
@@ -269,8 +268,8 @@ namespace EltaNia.Pages {
             stackParentPage.Children.Add(pancakeContent);
 
             RelativeContainer.Children.Add(stackParentPage,
-                Constraint.RelativeToParent(parent => parent.X * 0.0),
-                Constraint.RelativeToParent(parent => parent.Y * 0.0),
+                Constraint.RelativeToParent(parent => 0),
+                Constraint.RelativeToParent(parent => 0),
                 Constraint.RelativeToParent(parent => parent.Width),
                 Constraint.RelativeToParent(parent => parent.Height));
 

@@ -112,13 +112,13 @@ namespace EltaNia.Pages
                 string stringResponse = await ServiceClient.SendData("DataWS/GetInfoContent", request, Navigation, false);
                 if (!string.IsNullOrEmpty(stringResponse))
                 {
-                    WSResponse nResponse = JsonConvert.DeserializeObject<WSResponse>(stringResponse);
+                    WSResponse wsResponse = JsonConvert.DeserializeObject<WSResponse>(stringResponse);
 
-                    if (nResponse.IsValid)
+                    if (wsResponse.IsValid)
                     {
                         // Only the first element of ListData is read. It is converted back to a
                         // JSON string and parsed again as InfoContentPlusCount.
-                        InfoContentPlusCount response = JsonConvert.DeserializeObject<InfoContentPlusCount>(nResponse.RequestAcceptedInfo.ListData.FirstOrDefault().ToString());
+                        InfoContentPlusCount response = JsonConvert.DeserializeObject<InfoContentPlusCount>(wsResponse.RequestAcceptedInfo.ListData.FirstOrDefault().ToString());
                         // CountAllSave is the total across all pages, not the size of this page.
                         // The paging check uses it to decide whether more pages exist.
                         NewsCounter = response.CountAllSave;
@@ -143,7 +143,7 @@ namespace EltaNia.Pages
                     }
                     else
                     {
-                        DependencyService.Get<IGetToast>().GetToast(nResponse.RequestRefusedInfo.Message);
+                        DependencyService.Get<IGetToast>().GetToast(wsResponse.RequestRefusedInfo.Message);
                     }
                 }
                 else

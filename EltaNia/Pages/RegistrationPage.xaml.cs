@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Mail;
 using System.Threading.Tasks;
+using EltaNia.Helpers;
 using EltaNia.Model;
 using EltaNia.Services;
 using Newtonsoft.Json;
@@ -16,7 +17,7 @@ namespace EltaNia.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RegistrationPage : ContentPage
     {
-        private bool _isObligatority;
+        private bool _isCompanyDataRequired;
         private bool _isTimerRunning;
 
         public RegistrationPage()
@@ -39,13 +40,13 @@ namespace EltaNia.Pages
             // mandatory; a missing key, an unparseable value or "false" leaves them optional.
             if (Session.ApplicationParameters.Any(x => x.KeyDict.Equals("VisibleSupportEmail")) && bool.TryParse(Session.ApplicationParameters.Where(x => x.KeyDict.Equals("VisibleSupportEmail")).FirstOrDefault().ValueDict, out bool visible) && visible)
             {
-                _isObligatority = true;
+                _isCompanyDataRequired = true;
                 entryCompanyVat.Placeholder = "Partita IVA *";
                 entryCompanyName.Placeholder = "Ragione sociale *";
             }
             else
             {
-                _isObligatority = false;
+                _isCompanyDataRequired = false;
             }
             // The page always registers a company: the switch is forced on, disabled and hidden,
             // so IsPrivate is always false and the company fields are always sent.
@@ -132,12 +133,12 @@ namespace EltaNia.Pages
         {
             try
             {
-                string v = await SecureStorage.GetAsync("STYLE");
+                string storedStyle = await SecureStorage.GetAsync(NotificationHelper.STYLE);
                 AppStyleColor color = new AppStyleColor();
                 // An empty or missing "STYLE" entry keeps the default AppStyleColor instead of
                 // deserialising nothing.
-                if (!string.IsNullOrEmpty(v))
-                    color = JsonConvert.DeserializeObject<AppStyleColor>(v);
+                if (!string.IsNullOrEmpty(storedStyle))
+                    color = JsonConvert.DeserializeObject<AppStyleColor>(storedStyle);
                 Session.Style = color;
                 // The await above may resume off the UI thread, so the colours are applied on the
                 // main thread.
@@ -206,7 +207,7 @@ namespace EltaNia.Pages
                 if (string.IsNullOrWhiteSpace(entryName.Text)
                                             || string.IsNullOrWhiteSpace(entryLastName.Text)
                                             || string.IsNullOrWhiteSpace(entryEmail.Text)
-                                            || (_isObligatority && (string.IsNullOrWhiteSpace(entryCompanyName.Text) || (string.IsNullOrWhiteSpace(entryCompanyVat.Text)))))
+                                            || (_isCompanyDataRequired && (string.IsNullOrWhiteSpace(entryCompanyName.Text) || (string.IsNullOrWhiteSpace(entryCompanyVat.Text)))))
                 {
                     DependencyService.Get<Helpers.IGetToast>().GetToast("Inserire tutti i campi", "", false);
                     EnableComponent();
