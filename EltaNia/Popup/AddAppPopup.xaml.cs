@@ -59,8 +59,8 @@ namespace EltaNia.Popup
                     return;
                 }
 
-                AssociateUsersAppRequest rq = new AssociateUsersAppRequest { AppCode = entryCode.Text.Trim() };
-                string result = await ServiceClient.SendData("AuthWS/AssociateUsersApp", rq, Navigation, false);
+                AssociateUsersAppRequest request = new AssociateUsersAppRequest { AppCode = entryCode.Text.Trim() };
+                string result = await ServiceClient.SendData("AuthWS/AssociateUsersApp", request, Navigation, false);
                 // A null or empty reply is treated as a failure and falls through to the generic
                 // retry toast.
                 if (!String.IsNullOrEmpty(result))

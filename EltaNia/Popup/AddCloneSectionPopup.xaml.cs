@@ -144,17 +144,17 @@ namespace EltaNia.Popup
                     // Each object's Column is set on the section definition itself, from the
                     // column it came from, before all objects are merged into one list for
                     // CreateComponent.
-                    var list = item.Column1.Objects; list.ForEach(x => x.Column = 0);
-                    var list1 = item.Column2.Objects; list1.ForEach(x => x.Column = 1);
-                    var list2 = item.Column3.Objects; list2.ForEach(x => x.Column = 2);
-                    var list3 = item.Column4.Objects; list3.ForEach(x => x.Column = 3);
-                    items.AddRange(list);
-                    items.AddRange(list1);
-                    items.AddRange(list2);
-                    items.AddRange(list3);
-                    foreach (var items1 in items)
+                    var listColumn1 = item.Column1.Objects; listColumn1.ForEach(x => x.Column = 0);
+                    var listColumn2 = item.Column2.Objects; listColumn2.ForEach(x => x.Column = 1);
+                    var listColumn3 = item.Column3.Objects; listColumn3.ForEach(x => x.Column = 2);
+                    var listColumn4 = item.Column4.Objects; listColumn4.ForEach(x => x.Column = 3);
+                    items.AddRange(listColumn1);
+                    items.AddRange(listColumn2);
+                    items.AddRange(listColumn3);
+                    items.AddRange(listColumn4);
+                    foreach (var uiObject in items)
                     {
-                        Session.CreateComponent(items1, ListComponents, grid, row, ListRegexChecker, section.PrimaryObjectSectionName, mainPage, readOnly, isEditing, Navigation, null, scrollParentContent);
+                        Session.CreateComponent(uiObject, ListComponents, grid, row, ListRegexChecker, section.PrimaryObjectSectionName, mainPage, readOnly, isEditing, Navigation, null, scrollParentContent);
                     }
                     // This increment is overwritten by the reset at the start of the next row.
                     row++;
@@ -307,31 +307,31 @@ namespace EltaNia.Popup
                     items.AddRange(item.Column3.Objects);
                     items.AddRange(item.Column4.Objects);
 
-                    foreach (var test in items)
+                    foreach (var uiObject in items)
                     {
                         // Only objects whose Name is listed as a key field are checked. Any other
                         // field may be left empty.
-                        if (section.PrimaryObjectSectionName.ListObjectsName.Contains(test.Name))
+                        if (section.PrimaryObjectSectionName.ListObjectsName.Contains(uiObject.Name))
                         {
                             // A value that is null, empty or only whitespace counts as missing.
-                            if (string.IsNullOrEmpty((test.Value ?? string.Empty).ToString().Trim()))
+                            if (string.IsNullOrEmpty((uiObject.Value ?? string.Empty).ToString().Trim()))
                             {
                                 // The field name in the message comes from the label, then the
                                 // placeholder, then the object's name. Pickers, images, camera,
                                 // app-version and action fields skip the placeholder.
-                                string label = string.IsNullOrEmpty(test.Label) ? string.Empty : test.Label.Trim();
+                                string label = string.IsNullOrEmpty(uiObject.Label) ? string.Empty : uiObject.Label.Trim();
                                 if (string.IsNullOrEmpty(label))
                                 {
-                                    if (test.Object.Type == TypeUI.Picker || test.Object.Type == TypeUI.Image || test.Object.Type == TypeUI.ImageBase64 || test.Object.Type == TypeUI.Camera || test.Object.Type == TypeUI.CustomPicker || test.Object.Type == TypeUI.AppVersion || test.Object.Type == TypeUI.Action)
+                                    if (uiObject.Object.Type == TypeUI.Picker || uiObject.Object.Type == TypeUI.Image || uiObject.Object.Type == TypeUI.ImageBase64 || uiObject.Object.Type == TypeUI.Camera || uiObject.Object.Type == TypeUI.CustomPicker || uiObject.Object.Type == TypeUI.AppVersion || uiObject.Object.Type == TypeUI.Action)
                                     {
-                                        label = test.Object.Name;
+                                        label = uiObject.Object.Name;
                                     }
                                     else
                                     {
-                                        label = (test.Placeholder ?? string.Empty).ToString().Trim();
+                                        label = (uiObject.Placeholder ?? string.Empty).ToString().Trim();
                                         if (string.IsNullOrEmpty(label))
                                         {
-                                            label = test.Object.Name;
+                                            label = uiObject.Object.Name;
                                         }
                                     }
                                 }

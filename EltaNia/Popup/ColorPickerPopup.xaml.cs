@@ -53,8 +53,7 @@ namespace EltaNia.Popup
         {
             try
             {
-                string hex = String.Empty;
-                entryHex.Text = hex;
+                entryHex.Text = String.Empty;
             }
             catch (Exception e)
             {
@@ -86,7 +85,7 @@ namespace EltaNia.Popup
 
                 // The message is sent before the popup closes. If anything here throws, the popup
                 // stays open and the user sees a toast.
-                MessagingCenter.Send<object>(this, "REFRESH_COLOR");
+                MessagingCenter.Send<object>(this, NotificationHelper.REFRESH_COLOR);
 
                 await Navigation.PopPopupAsync();
             }
@@ -148,10 +147,9 @@ namespace EltaNia.Popup
                 // Convert.ToInt32 rounds halves to even, so 127.5 becomes 128 and 128.5 becomes
                 // 128.
                 Color color = Color.FromRgb(Convert.ToInt32(sliderRed.Value), Convert.ToInt32(sliderGreen.Value), Convert.ToInt32(sliderBlue.Value));
-                string hexValue = Session.GetHexFromColor(color);
                 // Callers hold the flag while this runs, so OnHexTextChanged returns early. For
                 // that reason the preview is updated here directly.
-                entryHex.Text = hexValue;
+                entryHex.Text = Session.GetHexFromColor(color);
                 boxPreview.Color = color;
             }
             catch (Exception ex)

@@ -373,7 +373,7 @@ namespace EltaNia.Popup
             _photo = currentPhoto;
         }
 
-        public ConfirmPopup(string id, string title, string text, string confirmButton, string deleteButton, SliderVideoView sliderVideoView, PhotoVideo currentPhoto)
+        public ConfirmPopup(string id, string title, string text, string confirmButton, string deleteButton, SliderVideoView sliderVideoView, PhotoVideo currentVideo)
             : this()
         {
             labelTitle.Text = title;
@@ -382,7 +382,7 @@ namespace EltaNia.Popup
             buttonDelete.Text = deleteButton;
             IdObject = id;
             SliderVideoView = sliderVideoView;
-            _photo = currentPhoto;
+            _photo = currentVideo;
         }
 
         async void OnConfirmClicked(object sender, EventArgs e)
@@ -415,7 +415,7 @@ namespace EltaNia.Popup
                             {
                                 if (Connectivity.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet)
                                 {
-                                    DependencyService.Get<IGetToast>().GetToast("Nessuna connessione ad internet disponibile");
+                                    DependencyService.Get<IGetToast>().GetToast(NotificationHelper.NO_INTERNET_CONNECTION);
                                     await Navigation.PopPopupAsync();
                                     return;
                                 }
@@ -445,8 +445,8 @@ namespace EltaNia.Popup
                         await Navigation.PopPopupAsync();
                         break;
                     case "SaveObject":
-                        var pages = JsonConvert.SerializeObject(Session.Pages);
-                        var obj = new SavedObject(DateTime.Now, GetPrimaryObjectDescription(Session.Pages.PrimaryObject, Session.Pages.Objects), pages, currentObject.Object.Position, Session.User.Username);
+                        var pagesJson = JsonConvert.SerializeObject(Session.Pages);
+                        var obj = new SavedObject(DateTime.Now, GetPrimaryObjectDescription(Session.Pages.PrimaryObject, Session.Pages.Objects), pagesJson, currentObject.Object.Position, Session.User.Username);
                         // An edit keeps the record's rowKey so both the server and the local cache
                         // update the same record. A new record gets a fresh Guid.
                         var rowKey = isEditing ? currentObject.RowKey : Guid.NewGuid().ToString();
@@ -460,7 +460,7 @@ namespace EltaNia.Popup
                         {
                             if (Connectivity.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet)
                             {
-                                DependencyService.Get<IGetToast>().GetToast("Nessuna connessione ad internet disponibile");
+                                DependencyService.Get<IGetToast>().GetToast(NotificationHelper.NO_INTERNET_CONNECTION);
                                 await Navigation.PopPopupAsync();
                                 return;
                             }
@@ -498,7 +498,7 @@ namespace EltaNia.Popup
                     case "CancelObject":
                         // True tells subscribers to cancel; the delete button sends false for the
                         // same message.
-                        MessagingCenter.Send<object, bool>(this, "CANCEL_OBJECT", true);
+                        MessagingCenter.Send<object, bool>(this, NotificationHelper.CANCEL_OBJECT, true);
                         await Navigation.PopPopupAsync();
                         break;
                     case "SavePosition":
@@ -533,7 +533,7 @@ namespace EltaNia.Popup
                     case "LoadSavedRecord":
                         if (Connectivity.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet)
                         {
-                            DependencyService.Get<IGetToast>().GetToast("Nessuna connessione ad internet disponibile");
+                            DependencyService.Get<IGetToast>().GetToast(NotificationHelper.NO_INTERNET_CONNECTION);
                             // With no connection, the saved list opens in offline mode instead of
                             // resending.
                             await Navigation.PushModalAsync(new ListObjectSaved(isGoingOnline: false));
@@ -748,7 +748,7 @@ namespace EltaNia.Popup
                 switch (IdObject)
                 {
                     case "CancelObject":
-                        MessagingCenter.Send<object, bool>(this, "CANCEL_OBJECT", false);
+                        MessagingCenter.Send<object, bool>(this, NotificationHelper.CANCEL_OBJECT, false);
                         await Navigation.PopPopupAsync();
                         break;
                     case "SavePosition":
@@ -838,10 +838,10 @@ namespace EltaNia.Popup
             {
                 // Holds the file name and description of each newly added photo. It is sent
                 // alongside the upload so the server can pair each description with its file.
-                List<FileDescription> listGdprUpdate = new List<FileDescription>();
+                List<FileDescription> listFileDesc = new List<FileDescription>();
                 foreach (var photo in listPhotoToAdd)
                 {
-                    listGdprUpdate.Add(new FileDescription(Path.GetFileName(photo.FilePath), photo.Description));
+                    listFileDesc.Add(new FileDescription(Path.GetFileName(photo.FilePath), photo.Description));
                 }
                 var listGdprDetailObject = new List<GDPRDetailObject>();
                 if (listGdpr == null)
@@ -858,7 +858,7 @@ namespace EltaNia.Popup
                 {
                     listGdprDetailObject = GetGDPRList(false, gdpr1Checked, gdpr2Checked, gdpr3Checked, new List<GDPRDetailObject>());
                 }
-                var saveContentRequest = new SaveContentRequest(Session.AppWithValues.App.Guid, jsonContent, "APP", rowKey, listGdprUpdate, listPhotoToUpdate ?? new List<FileDescription>(), gdpr1Checked, gdpr2Checked, gdpr3Checked, listGdprDetailObject);
+                var saveContentRequest = new SaveContentRequest(Session.AppWithValues.App.Guid, jsonContent, Session.OBJECT_NAME, rowKey, listFileDesc, listPhotoToUpdate ?? new List<FileDescription>(), gdpr1Checked, gdpr2Checked, gdpr3Checked, listGdprDetailObject);
                 var json = await ServiceClient.SendDataWithPhotoAudioAndVideo("DataWS/SaveOrUpdateContent", saveContentRequest, listPhotoToAdd ?? new List<PhotoVideoToSend>(), listVideoToAdd ?? new List<PhotoVideoToSend>(), (listAudioToAdd ?? new List<UriObject>()).Select(x => x.Uri).ToList(), Navigation, isManually);
                 if (!string.IsNullOrEmpty(json))
                 {
@@ -990,7 +990,7 @@ namespace EltaNia.Popup
                             // The file name is a timestamp to the second plus a Guid, so photos
                             // copied within the same second, by one save or by several, never
                             // share a name.
-                            var path = $"{directory}{"Foto"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.jpg";
+                            var path = $"{directory}{NotificationHelper.PHOTO_FOLDER}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.jpg";
                             File.Copy(photo.FilePath, path);
                             listLocalPhotos.Add(new LocalMedia(path, false, DateTime.Now, photo.Description));
                         }
@@ -998,14 +998,13 @@ namespace EltaNia.Popup
                     foreach (var audio in listAudioToAdd ?? new List<UriObject>())
                     {
                         var rowKeyAudio = Guid.NewGuid().ToString();
-                        var uriObject = audio.Uri;
-                        var audioPath = $"{directory}{"Audio"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.WAV";
-                        File.Copy(uriObject, audioPath);
+                        var audioPath = $"{directory}{NotificationHelper.AUDIO_FOLDER}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.WAV";
+                        File.Copy(audio.Uri, audioPath);
                         listLocalAudios.Add(new LocalMedia(audioPath, false, audio.Timestamp.HasValue ? Convert.ToDateTime(audio.Timestamp) : DateTime.Now, string.Empty));
                     }
                     foreach (var video in listVideoToAdd ?? new List<PhotoVideoToSend>())
                     {
-                        var path = $"{directory}{"Video"}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.mp4";
+                        var path = $"{directory}{NotificationHelper.VIDEO_FOLDER}/{DateTime.Now.ToString("yyyyMMdd_HHmmss")}_{Guid.NewGuid()}.mp4";
                         File.Copy(video.FilePath, path);
                         listLocalVideos.Add(new LocalMedia(path, false, DateTime.Now, video.Description));
                     }
@@ -1057,16 +1056,16 @@ namespace EltaNia.Popup
                 // A record with the same app, user and rowKey reuses its existing Id, so the
                 // upsert overwrites that row instead of adding a duplicate. A failed resend from
                 // LoadSavedRecord therefore updates the cached row in place.
-                var check = SqlLiteService.GetInstance.SelectRecord(Session.AppWithValues.App.Guid, Session.User.Guid, rowKey);
-                if (check != null)
+                var existingRecord = SqlLiteService.GetInstance.SelectRecord(Session.AppWithValues.App.Guid, Session.User.Guid, rowKey);
+                if (existingRecord != null)
                 {
-                    if (check.Id.HasValue)
+                    if (existingRecord.Id.HasValue)
                     {
-                        savedRecord.Id = check.Id;
+                        savedRecord.Id = existingRecord.Id;
                     }
                 }
-                var savedId = SqlLiteService.GetInstance.UpsertRecord(savedRecord);
-                if (savedId > 0)
+                var changedRows = SqlLiteService.GetInstance.UpsertRecord(savedRecord);
+                if (changedRows > 0)
                 {
                     DependencyService.Get<IGetToast>().GetToast("Il record è stato salvato in locale.", string.Empty, true);
                     if (listObjectSavedPage != null)

@@ -49,7 +49,7 @@ namespace EltaNia.Popup
                 
                 // The user name comes from SecureStorage, so only the password is asked for; the
                 // popup closes only when Login returns true.
-                if (await  LoginPage.Login(await Xamarin.Essentials.SecureStorage.GetAsync("USERNAME"), password, true, false, true, Navigation))
+                if (await  LoginPage.Login(await Xamarin.Essentials.SecureStorage.GetAsync(NotificationHelper.USERNAME), password, true, false, true, Navigation))
                     await Navigation.PopPopupAsync();
 
             } catch(Exception ex)

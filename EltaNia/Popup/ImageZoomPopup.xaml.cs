@@ -18,11 +18,11 @@ namespace EltaNia.Popup
 		/// <summary>
 		/// Chaining to this() builds ProductImg before its Source is set.
 		/// </summary>
-		public ImageZoomPopup(ImageSource obj) : this()
+		public ImageZoomPopup(ImageSource source) : this()
 		{
 			try
 			{
-				ProductImg.Source = obj;
+				ProductImg.Source = source;
 			}
 			catch (Exception ex)
 			{

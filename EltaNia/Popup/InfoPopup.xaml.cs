@@ -1,4 +1,5 @@
 using System;
+using EltaNia.Helpers;
 using EltaNia.Services;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
@@ -23,7 +24,7 @@ namespace EltaNia.Popup
 
             // Subscribing with this page as subscriber lets the picker broadcast "REFRESH_COLOR"
             // so the swatches redraw after a colour is chosen.
-            MessagingCenter.Subscribe<object>(this, "REFRESH_COLOR", (args) =>
+            MessagingCenter.Subscribe<object>(this, NotificationHelper.REFRESH_COLOR, (args) =>
             {
                 RefreshColor();
             });
@@ -37,8 +38,7 @@ namespace EltaNia.Popup
             {
                 // StyleId comes from the XAML swatch ("BackgroundColor", "ButtonBackground" or
                 // "ButtonTextColor") and tells the picker which of the three colours to edit.
-                String element = (sender as BoxView).StyleId;
-                await Navigation.PushPopupAsync(new ColorPickerPopup(element));
+                await Navigation.PushPopupAsync(new ColorPickerPopup((sender as BoxView).StyleId));
             }
             catch (Exception ex)
             {

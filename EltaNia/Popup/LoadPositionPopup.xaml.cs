@@ -57,17 +57,17 @@ namespace EltaNia.Popup
 				// lookup has finished, in the order given.
 				foreach (var item in listPosition)
 				{
-					IEnumerable<Placemark> placemark = await Xamarin.Essentials.Geocoding.GetPlacemarksAsync(item.Latitude, item.Longitude);
-					Placemark placemarkk = new Placemark();
+					IEnumerable<Placemark> placemarks = await Xamarin.Essentials.Geocoding.GetPlacemarksAsync(item.Latitude, item.Longitude);
+					Placemark placemark = new Placemark();
 
-					if (placemark != null)
+					if (placemarks != null)
 					{
 						// With no placemark found, an empty one is used, so the address shows only
 						// its separators.
-						placemarkk = placemark.FirstOrDefault() ?? new Placemark();
+						placemark = placemarks.FirstOrDefault() ?? new Placemark();
 					}
 
-					ListPosition.Add(new PositionBinding(placemarkk.Thoroughfare + ", " + placemarkk.SubThoroughfare + ", " + placemarkk.PostalCode + ", " + placemarkk.Locality + ", " + placemarkk.CountryName, item, Session.GetHexFromColor(Session.GetColor(ColorStyle.TextColor, false)), item.Timestamp));
+					ListPosition.Add(new PositionBinding(placemark.Thoroughfare + ", " + placemark.SubThoroughfare + ", " + placemark.PostalCode + ", " + placemark.Locality + ", " + placemark.CountryName, item, Session.GetHexFromColor(Session.GetColor(ColorStyle.TextColor, false)), item.Timestamp));
 				}
 
 				// Clearing the source first makes the list view rebind even though the same list

@@ -22,7 +22,7 @@ namespace EltaNia.Popup
     {
         private bool calendarFromPicker;
 
-        private CalbeVo.ObjectDetail _obj;
+        private CalbeVo.ObjectDetail _record;
         public ListObjectSaved ListObjectSaved { get; set; }
 
         public NotificationPopup()
@@ -51,11 +51,11 @@ namespace EltaNia.Popup
             }
         }
 
-        public NotificationPopup(CalbeVo.ObjectDetail obj, ListObjectSaved listObjectSaved) : this()
+        public NotificationPopup(CalbeVo.ObjectDetail record, ListObjectSaved listObjectSaved) : this()
         {
-            _obj = obj;
+            _record = record;
             ListObjectSaved = listObjectSaved;
-            labelRecord.Text = obj.Object.Description;
+            labelRecord.Text = record.Object.Description;
         }
 
         private async void OnClosePopup(object sender, EventArgs e)
@@ -97,7 +97,7 @@ namespace EltaNia.Popup
                         frameCalendar.IsVisible = true;
                         calendarFromPicker = true;
 
-                        var storageCalendarString = await SecureStorage.GetAsync("CALENDAR");
+                        var storageCalendarString = await SecureStorage.GetAsync(NotificationHelper.CALENDAR);
                         if (!string.IsNullOrEmpty(storageCalendarString))
                         {
                             var storageCalendar = JsonConvert.DeserializeObject<PickerBinding>(storageCalendarString);
@@ -156,19 +156,19 @@ namespace EltaNia.Popup
                     // device list.
                     if (calendarFromPicker)
                     {
-                        var tmp = pickerCalendar.SelectedItem as PickerBinding;
+                        var selectedCalendar = pickerCalendar.SelectedItem as PickerBinding;
 
                         // The calendar list is read again so the picked ExternalID resolves to a
                         // current Calendar object. If it is missing, cal keeps an empty ExternalID
                         // and the error toast is shown.
                         var calendars = await Session.GetListCalendar();
-                        if (calendars.Any(x => x.ExternalID.Equals(tmp.Key)))
-                            cal = calendars.Where(x => x.ExternalID.Equals(tmp.Key)).FirstOrDefault() ??
+                        if (calendars.Any(x => x.ExternalID.Equals(selectedCalendar.Key)))
+                            cal = calendars.Where(x => x.ExternalID.Equals(selectedCalendar.Key)).FirstOrDefault() ??
                                   new Calendar();
                     }
                     else
                     {
-                        var storageCalendarString = await SecureStorage.GetAsync("CALENDAR");
+                        var storageCalendarString = await SecureStorage.GetAsync(NotificationHelper.CALENDAR);
                         if (!string.IsNullOrEmpty(storageCalendarString))
                         {
                             var calendars = await Session.GetListCalendar();
@@ -216,9 +216,9 @@ namespace EltaNia.Popup
                     notification.AppGuid = Session.AppWithValues.App.Guid;
                     notification.UserGuid = Session.User.Guid;
                     // The stored row ties the scheduled notification to this record, the current
-                    // app and the current user. That means Session.User and _obj must be set here,
+                    // app and the current user. That means Session.User and _record must be set here,
                     // so this path needs the two-argument constructor.
-                    notification.RowKey = _obj.RowKey;
+                    notification.RowKey = _record.RowKey;
                     notification.TimeStamp = dt;
 
                     SqlLiteService.GetInstance.UpsertNotification(notification);

@@ -11,7 +11,7 @@ using Xamarin.Forms.Xaml;
 
 namespace EltaNia.Popup
 {
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PickerPopup : PopupPage
     {
         private List<string> list;

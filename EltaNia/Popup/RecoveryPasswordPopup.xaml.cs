@@ -56,16 +56,15 @@ namespace EltaNia.Popup
                 request.Email = (entryEmail.Text ?? string.Empty).Trim();
 
                 //Invio la richeista di recupero password
-                var url = "AuthWS/RecoveryPassword";
-                var result = await ServiceClient.SendData(url, request, base.Navigation, true);
+                var result = await ServiceClient.SendData("AuthWS/RecoveryPassword", request, Navigation, true);
                 
                 if (!string.IsNullOrEmpty(result))
                 {
                     //Devo smistare diversamente a seconda del ritorno
-                    WSResponse r = JsonConvert.DeserializeObject<WSResponse>(result);
+                    WSResponse response = JsonConvert.DeserializeObject<WSResponse>(result);
 
 
-                    if (r.IsValid)
+                    if (response.IsValid)
                     {
                         //Comunico all'utente che la richiesta è andata bene
                         DependencyService.Get<IGetToast>().GetToast("Richiesta inviata", "", false);
@@ -80,7 +79,7 @@ namespace EltaNia.Popup
                     {
                         // A refused request shows the server's message and keeps the form visible
                         // so the user can correct the address and try again.
-                        DependencyService.Get<IGetToast>().GetToast(r.RequestRefusedInfo.Message, "", false);
+                        DependencyService.Get<IGetToast>().GetToast(response.RequestRefusedInfo.Message, "", false);
                         return;
                     }
                 }

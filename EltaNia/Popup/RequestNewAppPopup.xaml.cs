@@ -2,6 +2,7 @@ using CalbeVo;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using EltaNia.Helpers;
 using EltaNia.Services;
@@ -60,13 +61,13 @@ namespace EltaNia.Popup
                 {
                     Object = (entryObject.Text ?? string.Empty).Trim(),
                     Body = (editorMessage.Text ?? string.Empty).Trim(),
-                    Email = !string.IsNullOrWhiteSpace(entryEmail.Text ?? string.Empty) ? entryEmail.Text ?? string.Empty : Session.User.Email,
+                    Email = !string.IsNullOrWhiteSpace(entryEmail.Text) ? entryEmail.Text : Session.User.Email,
                     Telephone = (entryPhone.Text ?? string.Empty).Trim(),
                     IsFromApp = true,
                     UserGuid = Session.User.Guid
                 };
 
-                string res = await ServiceClient.SendData("SharedWS/SendMailToSupport", request, base.Navigation, false);
+                string res = await ServiceClient.SendData("SharedWS/SendMailToSupport", request, Navigation, false);
 
                 // A null or empty reply counts as a failure and gets a generic retry message.
                 if (!string.IsNullOrEmpty(res))
@@ -80,7 +81,7 @@ namespace EltaNia.Popup
                     {
                         DependencyService.Get<IGetToast>().GetToast("Richiesta inviata con successo", "", false);
                         await Session.DelayForIOS();
-                        await Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(base.Navigation);
+                        await Navigation.PopPopupAsync();
                     }
                     else
                     {
@@ -116,7 +117,7 @@ namespace EltaNia.Popup
 
         private async void OnClosePopup(object sender, EventArgs e)
         {
-            await Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(base.Navigation);
+            await Navigation.PopPopupAsync();
         }
     }
 }

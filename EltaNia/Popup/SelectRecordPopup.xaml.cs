@@ -80,7 +80,7 @@ namespace EltaNia.Popup
         {
             // Starts true so that any error path, including an exception, ends on the no-result
             // notice rather than a stale list.
-            bool _isNoResultVisible = true;
+            bool isNoResultVisible = true;
 
             try
             {
@@ -123,7 +123,7 @@ namespace EltaNia.Popup
                                 // the page is shown once, first occurrence kept.
                                 if (!listObjectDetail.Any(x => x.RowKey.Equals(item.RowKey)))
                                 {
-                                    var notifications = SqlLiteService.GetInstance.CountNotification(Session.AppWithValues.App.Guid, Session.User.Guid, item.RowKey);
+                                    var notificationCounter = SqlLiteService.GetInstance.CountNotification(Session.AppWithValues.App.Guid, Session.User.Guid, item.RowKey);
 
                                     // Marks attachments as server-side so consumers do not look
                                     // for them on the device.
@@ -133,7 +133,7 @@ namespace EltaNia.Popup
                                     listObjectDetail.Add(new ObjectDetail(item.RowKey, JsonConvert.DeserializeObject<SavedObject>(item.AppContent), item.ListURI,
                                     Session.GetHexFromColor(Session.GetColor(ColorStyle.TextColor, false)),
                                     false, -1, item.ListAudio, item.ListVideo, item.AllowModify,
-                                    notifications, item.CreationDate, new List<FileDescription>(),
+                                    notificationCounter, item.CreationDate, new List<FileDescription>(),
                                     new List<FileDescription>(),
                                     item.GDPR1, item.GDPR2, item.GDPR3, item.ListGDPRDetail,
                                     item.StateId, item.StateDescription));
@@ -148,7 +148,7 @@ namespace EltaNia.Popup
                             // give 3 × 40 + 5 = 125.
                             listView.HeightRequest = listView.RowHeight * listObjectDetail.Count + 5;
 
-                            _isNoResultVisible = listObjectDetail.Count <= 0;
+                            isNoResultVisible = listObjectDetail.Count <= 0;
                         }
                         else
                         {
@@ -177,7 +177,7 @@ namespace EltaNia.Popup
                 indicator.IsRunning = false;
                 stackIndicator.IsVisible = false;
 
-                if (_isNoResultVisible)
+                if (isNoResultVisible)
                 {
                     listView.IsVisible = false;
                     stackNoResult.IsVisible = true;

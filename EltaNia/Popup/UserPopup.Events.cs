@@ -76,13 +76,13 @@ namespace EltaNia.Popup
 
                 switch (key)
                 {
-                    case 0:
+                    case (int)UserDataTransmissionType.ALWAYS:
                         labelInfoTransmission.Text = "I dati vengono inviati automaticamente";
                         break;
-                    case 1:
+                    case (int)UserDataTransmissionType.ONLY_WIFI:
                         labelInfoTransmission.Text = "I dati vengono inviati solo in presenza di una connessione Wi-Fi";
                         break;
-                    case 2:
+                    case (int)UserDataTransmissionType.MANUAL:
                         labelInfoTransmission.Text = "I dati vengono inviati solo quando lo decidi tu, tramite l'apposita icona";
                         break;
                 }
@@ -159,7 +159,7 @@ namespace EltaNia.Popup
 
                 var selectedItem = pickerCalendar.SelectedItem as Model.PickerBinding;
 
-                await SecureStorage.SetAsync("CALENDAR", Newtonsoft.Json.JsonConvert.SerializeObject(selectedItem));
+                await SecureStorage.SetAsync(Helpers.NotificationHelper.CALENDAR, Newtonsoft.Json.JsonConvert.SerializeObject(selectedItem));
                 // The save button must carry StyleId "calendar" for the calendar section to close.
                 OnBackToIconTapped(sender, e);
                 return;
@@ -183,7 +183,7 @@ namespace EltaNia.Popup
             {
                 // The key is overwritten with an empty string, not removed. Readers of "CALENDAR"
                 // must treat empty as "no calendar".
-                await SecureStorage.SetAsync("CALENDAR", string.Empty);
+                await SecureStorage.SetAsync(Helpers.NotificationHelper.CALENDAR, string.Empty);
                 pickerCalendar.SelectedItem = null;
                 imageCancelCalendar.IsVisible = false;
                 // With the cancel image hidden, the picker spans both columns.

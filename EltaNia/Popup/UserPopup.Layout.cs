@@ -14,7 +14,7 @@ namespace EltaNia.Popup
         /// </summary>
         private Frame frameParent;
         private StackLayout stackParent;
-        private Frame framekHeader;
+        private Frame frameHeader;
         private Grid gridHeader;
         private Image imageLogout;
         private Label labelDev;
@@ -34,7 +34,7 @@ namespace EltaNia.Popup
         private Image imageTransmission;
         private Label labelTransmission;
         private StackLayout stackIconCalendar;
-        private Image iamgeCalendar;
+        private Image imageCalendar;
         private Label labelCalendar;
         private StackLayout stackInfo;
         private StackLayout stackInfoLoader;
@@ -98,7 +98,7 @@ namespace EltaNia.Popup
             {
                 var image = new Image
                 {
-                    Source = (ImageSource)new ImageResourceExtension { Source = "EltaNia.Images.arrow-left_blk.png" }.ProvideValue(null),
+                    Source = ImageSource.FromResource("EltaNia.Images.arrow-left_blk.png"),
                     StyleId = styleId,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
                     VerticalOptions = LayoutOptions.Start,
@@ -306,7 +306,7 @@ namespace EltaNia.Popup
             gridHeader.Children.Add(stackUser);
             gridHeader.Children.Add(labelVersion);
 
-            framekHeader = new Frame
+            frameHeader = new Frame
             {
                 IsClippedToBounds = true,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -330,9 +330,9 @@ namespace EltaNia.Popup
             labelTransmission = CreateIconLabel();
             stackIconTransmission = CreateIconStack(0, 1, OnTransmissionTapped, imageTransmission, labelTransmission);
 
-            iamgeCalendar = CreateIconImage();
+            imageCalendar = CreateIconImage();
             labelCalendar = CreateIconLabel();
-            stackIconCalendar = CreateIconStack(1, 1, OnCalendarTapped, iamgeCalendar, labelCalendar);
+            stackIconCalendar = CreateIconStack(1, 1, OnCalendarTapped, imageCalendar, labelCalendar);
 
             gridIcons = new Grid
             {
@@ -641,7 +641,7 @@ namespace EltaNia.Popup
                 Padding = new Thickness(0),
                 Spacing = 0
             };
-            stackParent.Children.Add(framekHeader);
+            stackParent.Children.Add(frameHeader);
             stackParent.Children.Add(stackContent);
 
             frameParent = new Frame

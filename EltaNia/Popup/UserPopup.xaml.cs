@@ -37,8 +37,8 @@ namespace EltaNia.Popup
             labelCompany.Text = Session.User.CompanyName;
             labelDev.Text = "Dev";
 
-            // The version label is built from fixed numbers and shows "v 1.8".
-            labelVersion.Text = string.Format("v {0}.{1}", 1, 8);
+            // The version label is built from the app's version numbers and shows "v 1.8".
+            labelVersion.Text = string.Format("v {0}.{1}", Session.MAJOR_VERSION, Session.MINOR_VERSION);
             labelInfo.Text = "Profilo";
             imageInfo.Source = ImageSource.FromResource("EltaNia.Images.info.png");
             buttonSaveInfo.Text = "Salva";
@@ -87,13 +87,13 @@ namespace EltaNia.Popup
             buttonChangeTransmission.Text = "Cambia";
             pickerTransmission.Title = "Transmissione dati";
             labelInfoTransmissionTitle.Text = "Modalità di sincronizzazione";
-            List<PickerBinding> listPayment = ObjectCreater.GetListBinding(new Dictionary<object, string>
+            List<PickerBinding> listTransmission = ObjectCreater.GetListBinding(new Dictionary<object, string>
             {
                 { (int)UserDataTransmissionType.ALWAYS, "Sempre" },
                 { (int)UserDataTransmissionType.ONLY_WIFI, "Solo con Wi-Fi" },
                 { (int)UserDataTransmissionType.MANUAL, "Manuale" }
             });
-            pickerTransmission.ItemsSource = listPayment;
+            pickerTransmission.ItemsSource = listTransmission;
             pickerTransmission.ItemDisplayBinding = new Binding(nameof(PickerBinding.Value));
             // The picker index is taken straight from the stored sync mode, so this relies on the
             // DataTransmissionType values matching the order of the three entries above;
@@ -101,7 +101,7 @@ namespace EltaNia.Popup
             pickerTransmission.SelectedIndex = Session.User.DataTransmissionType;
 
             // Calendario
-            iamgeCalendar.Source = ImageSource.FromResource("EltaNia.Images.calendar.png");
+            imageCalendar.Source = ImageSource.FromResource("EltaNia.Images.calendar.png");
             labelCalendar.Text = "Calendario";
             labelInfoCalendar.Text = "Seleziona il tuo calendario predefinito";
             pickerCalendar.Title = "Calendario";
@@ -147,9 +147,9 @@ namespace EltaNia.Popup
         {
             try
             {
-                List<Calendar> listC = await Session.GetListCalendar();
+                List<Calendar> listCalendars = await Session.GetListCalendar();
                 List<PickerBinding> listPicker = new List<PickerBinding>();
-                foreach (Calendar c in listC)
+                foreach (Calendar c in listCalendars)
                 {
                     listPicker.Add(new PickerBinding(c.ExternalID, c.Name));
                 }
@@ -157,9 +157,9 @@ namespace EltaNia.Popup
                 pickerCalendar.ItemDisplayBinding = new Binding(nameof(PickerBinding.Value));
                 // The saved default calendar is read twice; the first read only checks that
                 // something was stored before deserializing.
-                if (!string.IsNullOrEmpty(await SecureStorage.GetAsync("CALENDAR")))
+                if (!string.IsNullOrEmpty(await SecureStorage.GetAsync(NotificationHelper.CALENDAR)))
                 {
-                    string s = await SecureStorage.GetAsync("CALENDAR");
+                    string s = await SecureStorage.GetAsync(NotificationHelper.CALENDAR);
                     PickerBinding cal = JsonConvert.DeserializeObject<PickerBinding>(s);
                     // The stored calendar is selected only if its key is still among the device
                     // calendars; otherwise the picker is left with no selection.
@@ -307,8 +307,8 @@ namespace EltaNia.Popup
                 string response = await ServiceClient.SendData("AuthWS/UpdateUserInfo", request, Navigation);
                 if (!string.IsNullOrEmpty(response))
                 {
-                    WSResponse ev = JsonConvert.DeserializeObject<WSResponse>(response);
-                    if (ev.IsValid)
+                    WSResponse responseObj = JsonConvert.DeserializeObject<WSResponse>(response);
+                    if (responseObj.IsValid)
                     {
                         // Session.User is updated only after the service reports success, so a
                         // refused or failed save leaves the local profile as it was while the
@@ -322,7 +322,7 @@ namespace EltaNia.Popup
                     }
                     else
                     {
-                        DependencyService.Get<IGetToast>().GetToast(ev.RequestRefusedInfo.Message);
+                        DependencyService.Get<IGetToast>().GetToast(responseObj.RequestRefusedInfo.Message);
                     }
                 }
                 else
