@@ -49,7 +49,7 @@ namespace EltaNia.CustomRenderer
             // A null or empty section color falls back to black text and the default background.
             lblDesc.TextColor = !string.IsNullOrEmpty(section.TextColor) ? Color.FromHex(section.TextColor) : Color.Black;
             icon.TextColor = !string.IsNullOrEmpty(section.TextColor) ? Color.FromHex(section.TextColor) : Color.Black;
-            Helpers.ObjectCreater.Instance.AddBoldFontFamily(lblDesc);
+            ObjectCreater.Instance.AddBoldFontFamily(lblDesc);
             stackContainer.BackgroundColor = !string.IsNullOrEmpty(section.BackgroundColor) ? Color.FromHex(section.BackgroundColor) : Color.Default;
 
 

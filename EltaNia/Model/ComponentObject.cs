@@ -135,7 +135,7 @@ namespace EltaNia.Model
                             // A field paired with a pick list stays hidden when that list has no
                             // items, even if its conditions hold. Otherwise a blank drop-down
                             // would show with nothing to choose.
-                            if (!(ThirdComponent != null && ThirdComponent is Picker picker) || (ThirdComponent != null && ThirdComponent is Picker pick && pick.ItemsSource != null && pick.ItemsSource.Count > 0))
+                            if (!(ThirdComponent is Picker picker) || (picker.ItemsSource != null && picker.ItemsSource.Count > 0))
                             {
                                 Component.IsVisible = true;
                                 break;
@@ -174,25 +174,25 @@ namespace EltaNia.Model
         {
             try
             {
-                if (Component is Entry en)
+                if (Component is Entry entry)
                 {
-                    en.Text = string.Empty;
+                    entry.Text = string.Empty;
                 }
                 else if (Component is Editor editor)
                 {
                     editor.Text = string.Empty;
                 }
-                else if (Component is NullableDatePicker data)
+                else if (Component is NullableDatePicker datePicker)
                 {
-                    data.NullableDate = null;
+                    datePicker.NullableDate = null;
                 }
-                else if (Component is Picker pi)
+                else if (Component is Picker picker)
                 {
-                    pi.SelectedItem = null;
+                    picker.SelectedItem = null;
                 }
-                else if (Component is Switch switc)
+                else if (Component is Switch switchControl)
                 {
-                    switc.IsToggled = false;
+                    switchControl.IsToggled = false;
                 }
                 else if (Component is Slider slider)
                 {
@@ -248,11 +248,11 @@ namespace EltaNia.Model
                                         value = new DictionaryAppCustomValues();
                                     }
                                     List<DictionaryAppCustomValues> result = new List<DictionaryAppCustomValues>();
-                                    if (value is DictionaryAppCustomValues val)
+                                    if (value is DictionaryAppCustomValues picked)
                                     {
-                                        if (!string.IsNullOrEmpty((val.Key ?? string.Empty).ToString()))
+                                        if (!string.IsNullOrEmpty((picked.Key ?? string.Empty).ToString()))
                                         {
-                                            result = listValues.DictionaryValues.Where(x => Equals(x.ReferencedKey, (value as DictionaryAppCustomValues).Key)).ToList();
+                                            result = listValues.DictionaryValues.Where(x => Equals(x.ReferencedKey, picked.Key)).ToList();
                                         }
                                     }
                                     else if (value is List<CheckListObjectUI> list)
@@ -308,7 +308,7 @@ namespace EltaNia.Model
                                     }
                                 }
                             }
-                            else if (Component is ListView tabellaRif)
+                            else if (Component is ListView)
                             {
                                 if (value == null)
                                 {
@@ -319,14 +319,13 @@ namespace EltaNia.Model
                                 var listChecked = ((Component as ListView).ItemsSource as List<CheckListObjectUI>).Where(x => x.Checkbox).ToList();
                                 if (value is DictionaryAppCustomValues)
                                 {
-                                    List<CheckListObjectUI> checkedtest = new List<CheckListObjectUI>();
+                                    List<CheckListObjectUI> pickedRows = new List<CheckListObjectUI>();
                                     // A single picked dictionary item is turned into a one-row
                                     // checked list, so both kinds of input share the checklist
                                     // path. A key that is not numeric becomes id 0.
-                                    long.TryParse((((value as DictionaryAppCustomValues).Key) ?? string.Empty).ToString(), out long idtest);
-                                    checkedtest.Add(new CheckListObjectUI(idtest, (value as DictionaryAppCustomValues).Value, true));
-                                    value = new List<CheckListObjectUI>();
-                                    value = checkedtest;
+                                    long.TryParse((((value as DictionaryAppCustomValues).Key) ?? string.Empty).ToString(), out long pickedId);
+                                    pickedRows.Add(new CheckListObjectUI(pickedId, (value as DictionaryAppCustomValues).Value, true));
+                                    value = pickedRows;
                                 }
                                 if (!string.IsNullOrEmpty((value ?? string.Empty).ToString()) && value is List<CheckListObjectUI> && (value as List<CheckListObjectUI>).Count > 0)
                                 {
@@ -336,7 +335,7 @@ namespace EltaNia.Model
                                     var items = listValues.DictionaryValues.Where(el => (value as List<CheckListObjectUI>).Any(x => x.Id.ToString().Equals(el.ReferencedKey))).Select(x => new CheckListObjectUI(Convert.ToInt32(x.Key), x.Value, false)).ToList();
                                     items.ForEach(x =>
                                     {
-                                        if ((listChecked).Any(y => y.Id.Equals(x.Id)))
+                                        if (listChecked.Any(y => y.Id.Equals(x.Id)))
                                         {
                                             x.Checkbox = true;
                                         }
@@ -365,7 +364,7 @@ namespace EltaNia.Model
                                     var items = listValues.DictionaryValues.Where(x => value.Equals(x.ReferencedKey)).Select(x => new CheckListObjectUI(Convert.ToInt32(x.Key), x.Value, false)).ToList();
                                     items.ForEach(x =>
                                     {
-                                        if ((listChecked).Any(y => y.Id.Equals(x.Id)))
+                                        if (listChecked.Any(y => y.Id.Equals(x.Id)))
                                         {
                                             x.Checkbox = true;
                                         }
@@ -424,7 +423,7 @@ namespace EltaNia.Model
                 string valueCommander = string.Empty;
                 // The literal "Stato record" stands for the current record's state, not a form
                 // field, and is read from the object open in the main page.
-                if (condition.Commander.Equals("Stato record"))
+                if (condition.Commander.Equals(Session.STATE_CONDITION))
                 {
                     valueCommander = MainPage.currentObject.StateId ?? string.Empty;
                 }
