@@ -133,9 +133,8 @@ namespace CalbeVo
             GDPR1 = gdpr1;
             GDPR2 = gdpr2;
             GDPR3 = gdpr3;
-            // The IsNullOrWhiteSpace test already covers null and empty; blank input keeps the
-            // empty list from this().
-            if (!String.IsNullOrEmpty(gdprDetailStr) && !String.IsNullOrWhiteSpace(gdprDetailStr))
+            // Null, empty or blank input keeps the empty list from this().
+            if (!String.IsNullOrWhiteSpace(gdprDetailStr))
             {
                 // Malformed JSON throws from JsonConvert; the literal text "null" yields a null
                 // list.

@@ -23,14 +23,14 @@ namespace CalbeVo
         /// Unlike the parameterless constructor, this keeps nulls as given, so App and the lists
         /// can be null.
         /// </summary>
-        public AppPlusCustomValues(App app, List<AppCustomValuesReturn> listCustomValues, int countSave, DateTime? lastDateSave, List<UserAppCountState> listCountSave,
+        public AppPlusCustomValues(App app, List<AppCustomValuesReturn> listCustomValues, int countSave, DateTime? lastDateSave, List<UserAppCountState> listCountState,
             bool existDLL = false, DateTime? dateUploadDLL = null)
         {
             App = app;
             ListCustomValues = listCustomValues;
             CountSave = countSave;
             LastDateSave = lastDateSave;
-            ListCountState = listCountSave;
+            ListCountState = listCountState;
             ExistCustomDLL = existDLL;
             DateUploadCustomDLL = dateUploadDLL;
         }
@@ -48,7 +48,7 @@ namespace CalbeVo
         /// Missing save date gives DateTime.MinValue instead of null, so the value binds directly
         /// in the UI.
         /// </summary>
-        public DateTime LastDateSaveLocal => LastDateSave.HasValue ? Convert.ToDateTime(LastDateSave).ToLocalTime() : new DateTime();
+        public DateTime LastDateSaveLocal => LastDateSave.HasValue ? LastDateSave.Value.ToLocalTime() : new DateTime();
         public List<UserAppCountState> ListCountState { get; set; }
         public bool ExistCustomDLL { get; set; }
         public DateTime? DateUploadCustomDLL { get; set; }

@@ -18,8 +18,8 @@ namespace CalbeVo
             Timestamp = new DateTime();
             ScheduledTime = new DateTime();
             LastDateModified = new DateTime();
-            // new long() is 0, so UserId starts at 0, not null.
-            UserId = new long();
+            // UserId starts at 0, not null.
+            UserId = 0;
         }
 
         /// <summary>

@@ -25,9 +25,9 @@ namespace CalbeVo
             Type = primaryObject.Type;
             Separator = primaryObject.Separator;
             FormattedText = primaryObject.FormattedText;
-            foreach (string obj in primaryObject.ListObjectsName)
+            foreach (string name in primaryObject.ListObjectsName)
             {
-                ListObjectsName.Add(obj);
+                ListObjectsName.Add(name);
             }
         }
 

@@ -32,7 +32,7 @@ namespace CalbeVo
             this.ListUserNotify = listUserNotify;
             // Null, empty or whitespace JSON gives an empty list. Malformed JSON makes
             // Newtonsoft.Json throw. Example: "[\"u1\",\"u2\"]" gives two entries.
-            this.ListUserNotifyObj = !string.IsNullOrEmpty(listUserNotify) && !string.IsNullOrWhiteSpace(listUserNotify) ? JsonConvert.DeserializeObject<List<string>>(listUserNotify) : new List<string>();
+            this.ListUserNotifyObj = !string.IsNullOrWhiteSpace(listUserNotify) ? JsonConvert.DeserializeObject<List<string>>(listUserNotify) : new List<string>();
             // Timestamp may stay null if the caller passes null.
             this.Timestamp = timestamp;
         }

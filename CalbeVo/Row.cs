@@ -28,10 +28,10 @@ namespace CalbeVo
         public RowUI(RowUI row)
             : this()
         {
-            this.Column1 = new RowColumnDefinition(row.Column1 != null ? row.Column1 : new RowColumnDefinition());
-            this.Column2 = new RowColumnDefinition(row.Column2 != null ? row.Column2 : new RowColumnDefinition());
-            this.Column3 = new RowColumnDefinition(row.Column3 != null ? row.Column3 : new RowColumnDefinition());
-            this.Column4 = new RowColumnDefinition(row.Column4 != null ? row.Column4 : new RowColumnDefinition());
+            this.Column1 = new RowColumnDefinition(row.Column1 ?? new RowColumnDefinition());
+            this.Column2 = new RowColumnDefinition(row.Column2 ?? new RowColumnDefinition());
+            this.Column3 = new RowColumnDefinition(row.Column3 ?? new RowColumnDefinition());
+            this.Column4 = new RowColumnDefinition(row.Column4 ?? new RowColumnDefinition());
         }
 
         /// <summary>

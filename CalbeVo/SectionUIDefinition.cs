@@ -30,7 +30,7 @@ namespace CalbeVo
             this.CanCloneSection = item.CanCloneSection;
             // A null PrimaryObject in the source becomes an empty one, so the copy never holds
             // null here.
-            this.PrimaryObjectSectionName = new PrimaryObject(item.PrimaryObjectSectionName != null ? item.PrimaryObjectSectionName : new PrimaryObject());
+            this.PrimaryObjectSectionName = new PrimaryObject(item.PrimaryObjectSectionName ?? new PrimaryObject());
             this.WithExpandable = item.WithExpandable;
             this.TextColor = item.TextColor;
             this.HideTitle = item.HideTitle;
@@ -48,7 +48,7 @@ namespace CalbeVo
                 list.Add(new CloneSection(cs.Id, cs.Description, new SectionUIDefinition(cs.Item)));
             }
 
-            this.ListClonedSection = new List<CloneSection>(list);
+            this.ListClonedSection = list;
 
             foreach (long id in item.ListRolesVisibility)
             {

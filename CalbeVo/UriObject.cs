@@ -10,7 +10,7 @@ namespace CalbeVo
         public UriObject()
         {
             // The default timestamp is DateTime.MinValue, not null.
-            this.Timestamp = new DateTime?(new DateTime());
+            this.Timestamp = new DateTime();
         }
 
         /// <summary>

@@ -14,9 +14,9 @@ namespace CalbeVo
         {
             // se fossero null almeno in c# li setta a DateTime.MinDate cosa che su C++ non succede,
             // lì li setta a null
-            this.LastDateChangePassword = new DateTime?(new DateTime());
-            this.NewsletterAcceptDate = new DateTime?(new DateTime());
-            this.CreationDate = new DateTime?(new DateTime());
+            this.LastDateChangePassword = new DateTime();
+            this.NewsletterAcceptDate = new DateTime();
+            this.CreationDate = new DateTime();
         }
 
         /// <summary>
